@@ -218,16 +218,16 @@ namespace Linia2D
                         Node nd = Model.CurModel.Struct.NodeAt(GhostNodes[i].X, GhostNodes[i].Y);
                         if (nd == null)
                         {
-                            nd = new Node(GhostNodes[i].X, GhostNodes[i].Y, Nodes[i].Restr);
+                            nd = new Node(GhostNodes[i].X, GhostNodes[i].Y, Nodes[i].Restr, -1);
                             Model.CurModel.Struct.AddNode(nd);
                         }
                         Model.CurModel.CloneNodeLoads(Nodes[i], nd);
                     }
                     for (int i = 0; i < Members.Count(); i++)
                     {
-                            ModRestr originalRestr = Nodes[GhostNodes.IndexOf(GhostMembers[i].SNode)].Restr;
+                            DOF originalRestr = Nodes[GhostNodes.IndexOf(GhostMembers[i].SNode)].Restr;
                             Node sNode = Model.CurModel.Struct.NodeAt(GhostMembers[i].SNode.X, GhostMembers[i].SNode.Y);
-                        ModRestr originalRestrE = Nodes[GhostNodes.IndexOf(GhostMembers[i].ENode)].Restr;
+                        DOF originalRestrE = Nodes[GhostNodes.IndexOf(GhostMembers[i].ENode)].Restr;
                             Node eNode = Model.CurModel.Struct.NodeAt(GhostMembers[i].ENode.X, GhostMembers[i].ENode.Y);
                         Member mb = Model.CurModel.Struct.MemberAt(eNode, sNode);
                         if (mb != null)

@@ -6,6 +6,7 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Media.Effects;
 using LiniaModel;
+using Section = LiniaModel.Section;
 
 namespace Linia2D {
   /// <summary>

@@ -21,7 +21,7 @@ namespace Linia2D {
         private void Window_Loaded(object sender, RoutedEventArgs e) {
             if (_NodeLoad.IsAForce) {
                 this.ForceRB.IsChecked = true;
-                if (TheNodeLoad.Dir == LoadDir.X) {
+                if (TheNodeLoad.Dir == LoadDir.DirX) {
                     this.DirXRB.IsChecked = true;
                 } else {
                     this.DirYRB.IsChecked = true;
@@ -38,7 +38,7 @@ namespace Linia2D {
             this.DirYRB.IsEnabled = false;
             this.DirYRB.IsChecked = false;
             _NodeLoad.IsAForce = false;
-            _NodeLoad.Dir = LoadDir.Z;
+            _NodeLoad.Dir = LoadDir.DirZ;
             labelValueUnit.Content = LiniaModel.Units.MomentUnit.ShortName(Model.CurModel.InputUnits);
         }
 
@@ -48,17 +48,17 @@ namespace Linia2D {
                 this.DirXRB.IsChecked = true;
                 this.DirYRB.IsEnabled = true;
                 _NodeLoad.IsAForce = true;
-                _NodeLoad.Dir = LoadDir.X;
+                _NodeLoad.Dir = LoadDir.DirX;
                 labelValueUnit.Content = Model.CurModel.InputUnits.ForceUnit.ShortName;
             }
         }
 
         private void DirXRB_Checked(object sender, RoutedEventArgs e) {
-            _NodeLoad.Dir = LoadDir.X;
+            _NodeLoad.Dir = LoadDir.DirX;
         }
 
         private void DirYRB_Checked(object sender, RoutedEventArgs e) {
-            _NodeLoad.Dir = LoadDir.Y;
+            _NodeLoad.Dir = LoadDir.DirY;
         }
 
         private void ValueTB_LostFocus(object sender, RoutedEventArgs e) {

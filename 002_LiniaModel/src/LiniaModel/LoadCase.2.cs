@@ -335,12 +335,12 @@ namespace LiniaModel
 
                     foreach (Node nd in Model.CurModel.Struct.Nodes)
                     {
-                        Model.CurModel._DisplacementsPBDrawer.DrawShuffledLabel(aCanvas, "∆X " + NodesDisplacements[nd.Ord].Values[0].ToString("F4") + Ld_U, ModelDrawer.Colors.LabelsPen, nd.X, nd.Y, shuffleRadius: 5, shuffleAngle: 0); //Draw X label
+                        Model.CurModel._DisplacementsPBDrawer.DrawShuffledLabel(aCanvas, "∆X " + NodesDisplacements[nd.Ord].Values[0].ToString("F4") + Ld_U, ModelDrawer.Colors.LabelsPen, nd.X, nd.Y, 5, 0); //Draw X label
                         (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = nd;
-                        Model.CurModel._DisplacementsPBDrawer.DrawShuffledLabel(aCanvas, "∆Y " + NodesDisplacements[nd.Ord].Values[1].ToString("F4") + Ld_U, ModelDrawer.Colors.LabelsPen, nd.X, nd.Y, shuffleRadius: 5, shuffleAngle: 15); //Draw Y label
+                        Model.CurModel._DisplacementsPBDrawer.DrawShuffledLabel(aCanvas, "∆Y " + NodesDisplacements[nd.Ord].Values[1].ToString("F4") + Ld_U, ModelDrawer.Colors.LabelsPen, nd.X, nd.Y, 5, 15); //Draw Y label
                         (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = nd;
                         float relt = NodesDisplacements[nd.Ord].Values[2] * Model.CurModel.AngleConvFactor;
-                        Model.CurModel._DisplacementsPBDrawer.DrawShuffledLabel(aCanvas, "Ѳ " + relt.ToString("F4") + Ang_U, ModelDrawer.Colors.LabelsPen, nd.X, nd.Y, shuffleRadius: 5, shuffleAngle: 30); //Draw Z lab
+                        Model.CurModel._DisplacementsPBDrawer.DrawShuffledLabel(aCanvas, "Ѳ " + relt.ToString("F4") + Ang_U, ModelDrawer.Colors.LabelsPen, nd.X, nd.Y, 5, 30); //Draw Z lab
                         (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = nd;
                     }
                 }

@@ -114,16 +114,16 @@ namespace LiniaSolver
 
             switch (selfWeight)
             {
-                case SlfWDir.Downward:
+                case SlfWDir.YNeg:
                     curSW[0] = value;
                     break;
-                case SlfWDir.Left:
+                case SlfWDir.XNeg:
                     curSW[1] = value;
                     break;
-                case SlfWDir.Upward:
+                case SlfWDir.YPos:
                     curSW[0] = -value;
                     break;
-                case SlfWDir.Right:
+                case SlfWDir.XPos:
                     curSW[1] = -value;
                     break;
             }
@@ -255,19 +255,19 @@ namespace LiniaSolver
             for (int i = 0; i < fix.Length; i++)
                 fix[i] = 0.0f;
 
-            if (MDL.IsAForce && MDL.Dir == LoadDir.X)
+            if (MDL.IsAForce && MDL.Dir == LoadDir.DirX)
             {
                 // Carga Axial
                 fix[ni] = (((MDL.SValue + MDL.EValue) / 2) * MDL.Length * (Length - Dtrap(MDL.SValue, MDL.EValue, MDL.SDist, MDL.Length))) / Length;
                 fix[nj] = ((MDL.SValue + MDL.EValue) / 2) * MDL.Length - fix[ni];
-                if (MDL.Member.SReleases.HasFlag(DOF.Ux))
+                if (MDL.Member.SReleases.HasFlag(DOF.Dx))
                 {
                     //Viga biarticulada
                     fix[nj] += fix[ni];
                     fix[ni] = 0.0F;
                 }
 
-                if (MDL.Member.EReleases.HasFlag(DOF.Ux))
+                if (MDL.Member.EReleases.HasFlag(DOF.Dx))
                 {
                     //Viga biarticulada
                     fix[ni] += fix[nj];
@@ -299,7 +299,7 @@ namespace LiniaSolver
                 double Paso1 = (B * B) * A + ((2 * B * B * B) / 3) + 2 * B * C * A + 2 * B * B * C + B * C * C;
                 double Paso2 = 2 * B * (B + C);
 
-                if (MDL.Member.SReleases.HasFlag(DOF.Phi) && MDL.Member.EReleases.HasFlag(DOF.Phi))
+                if (MDL.Member.SReleases.HasFlag(DOF.Gz) && MDL.Member.EReleases.HasFlag(DOF.Gz))
                 {
                     //Viga biarticulada
                     fix[mi] = 0.0F;
@@ -327,12 +327,12 @@ namespace LiniaSolver
                         fix[mj] = factor4 * (18 * (Paso1) / Length / Length - 10 * (Paso2) / Length + 2 * B);
                     }
 
-                    if (MDL.Member.SReleases.HasFlag(DOF.Phi))
+                    if (MDL.Member.SReleases.HasFlag(DOF.Gz))
                     {
                         fix[mj] -= 0.5 * fix[mi];
                         fix[mi] = 0.0;
                     }
-                    else if (MDL.Member.EReleases.HasFlag(DOF.Phi))
+                    else if (MDL.Member.EReleases.HasFlag(DOF.Gz))
                     {
                         fix[mi] -= 0.5 * fix[mj];
                         fix[mj] = 0.0;
@@ -362,13 +362,13 @@ namespace LiniaSolver
 
                 }
                 
-                if (MDL.Member.SReleases.HasFlag(DOF.Uy))
+                if (MDL.Member.SReleases.HasFlag(DOF.Dy))
                 {
-                    if (MDL.Member.SReleases.HasFlag(DOF.Phi))
+                    if (MDL.Member.SReleases.HasFlag(DOF.Gz))
                     {
                         fix[mj] = fix[mj] - fix[ni] * Length;
                     }
-                    else if (MDL.Member.EReleases.HasFlag(DOF.Phi))
+                    else if (MDL.Member.EReleases.HasFlag(DOF.Gz))
                     {
                         fix[mi] = fix[mi] - fix[ni] * Length;
                     }
@@ -382,13 +382,13 @@ namespace LiniaSolver
                     fix[nj] = fix[ni] + fix[nj];
                     fix[ni] = 0.0;
                 }
-                else if (MDL.Member.EReleases.HasFlag(DOF.Uy))
+                else if (MDL.Member.EReleases.HasFlag(DOF.Dy))
                 {
-                    if (MDL.Member.EReleases.HasFlag(DOF.Phi))
+                    if (MDL.Member.EReleases.HasFlag(DOF.Gz))
                     {
                         fix[mi] = fix[mi] + fix[nj] * Length;
                     }
-                    else if (MDL.Member.SReleases.HasFlag(DOF.Phi))
+                    else if (MDL.Member.SReleases.HasFlag(DOF.Gz))
                     {
                         fix[mj] = fix[mj] + fix[nj] * Length;
                     }
@@ -469,19 +469,19 @@ namespace LiniaSolver
             double DistSED = MCL.Dist;
             double DnD = Length - DistSED;
 
-            if (MCL.IsAForce && MCL.Dir == LoadDir.X)
+            if (MCL.IsAForce && MCL.Dir == LoadDir.DirX)
             {
                 //Carga Axial
                 fix[ni] = MCL.Value * DnD / Length;
                 fix[nj] = MCL.Value * DistSED / Length;
-                if (MCL.Member.SReleases.HasFlag(DOF.Ux))
+                if (MCL.Member.SReleases.HasFlag(DOF.Dx))
                 {
                     //Viga biarticulada
                     fix[nj] += fix[ni];
                     fix[ni] = 0;
                 }
 
-                if (MCL.Member.EReleases.HasFlag(DOF.Ux))
+                if (MCL.Member.EReleases.HasFlag(DOF.Dx))
                 {
                     //Viga biarticulada
                     fix[ni] += fix[nj];
@@ -492,7 +492,7 @@ namespace LiniaSolver
             else
             {
                 //Carga concentrada transversal y/o axial
-                if (MCL.Member.SReleases.HasFlag(DOF.Phi) && MCL.Member.EReleases.HasFlag(DOF.Phi))
+                if (MCL.Member.SReleases.HasFlag(DOF.Gz) && MCL.Member.EReleases.HasFlag(DOF.Gz))
                 {
                     //Viga biarticulada
                     fix[mi] = 0.0;
@@ -513,13 +513,13 @@ namespace LiniaSolver
                         fix[mj] = -MCL.Value / Length / Length * (2 * Length * DistSED - 3 * DistSED * DistSED);
                     }
 
-                    if (MCL.Member.SReleases.HasFlag(DOF.Phi))
+                    if (MCL.Member.SReleases.HasFlag(DOF.Gz))
                     {
                         fix[mj] = fix[mj] - 0.5 * fix[mi];
                         fix[mi] = 0.0;
                     }
 
-                    else if (MCL.Member.EReleases.HasFlag(DOF.Phi))
+                    else if (MCL.Member.EReleases.HasFlag(DOF.Gz))
                     {
                         fix[mi] = fix[mi] - 0.5 * fix[mj];
                         fix[mj] = 0.0;
@@ -542,13 +542,13 @@ namespace LiniaSolver
 
                 fix[ni] = fix[ni] + (fix[mi] + fix[mj]) / Length;
                 fix[nj] = fix[nj] - (fix[mi] + fix[mj]) / Length;
-                if (MCL.Member.SReleases.HasFlag(DOF.Uy))
+                if (MCL.Member.SReleases.HasFlag(DOF.Dy))
                 {
-                    if (MCL.Member.SReleases.HasFlag(DOF.Phi))
+                    if (MCL.Member.SReleases.HasFlag(DOF.Gz))
                     {
                         fix[mj] = fix[mj] - fix[ni] * Length;
                     }
-                    else if (MCL.Member.EReleases.HasFlag(DOF.Phi))
+                    else if (MCL.Member.EReleases.HasFlag(DOF.Gz))
                     {
                         fix[mi] = fix[mi] - fix[ni] * Length;
                     }
@@ -562,13 +562,13 @@ namespace LiniaSolver
                     fix[nj] = fix[ni] + fix[nj];
                     fix[ni] = 0.0;
                 }
-                else if (MCL.Member.EReleases.HasFlag(DOF.Uy))
+                else if (MCL.Member.EReleases.HasFlag(DOF.Dy))
                 {
-                    if (MCL.Member.EReleases.HasFlag(DOF.Phi))
+                    if (MCL.Member.EReleases.HasFlag(DOF.Gz))
                     {
                         fix[mi] = fix[mi] + fix[nj] * Length;
                     }
-                    else if (MCL.Member.SReleases.HasFlag(DOF.Phi))
+                    else if (MCL.Member.SReleases.HasFlag(DOF.Gz))
                     {
                         fix[mj] = fix[mj] + fix[nj] * Length;
                     }
@@ -648,14 +648,14 @@ namespace LiniaSolver
 
             fix[ni] = Mat.ThermCoeff * (MTL.TopValue + MTL.BottomValue) / 2 * Mat.E * Sec.A;
             fix[nj] = -fix[ni];
-            if (MTL.Member.SReleases.HasFlag(DOF.Ux))
+            if (MTL.Member.SReleases.HasFlag(DOF.Dx))
             {
                 //Viga biarticulada
                 fix[nj] += fix[ni];
                 fix[ni] = 0.0F;
             }
 
-            if (MTL.Member.EReleases.HasFlag(DOF.Ux))
+            if (MTL.Member.EReleases.HasFlag(DOF.Dx))
             {
                 //Viga biarticulada
                 fix[ni] += fix[nj];
@@ -664,7 +664,7 @@ namespace LiniaSolver
 
             int mi = 2, mj = 5; // Cortante y Momento
 
-            if (MTL.Member.SReleases.HasFlag(DOF.Phi) && MTL.Member.EReleases.HasFlag(DOF.Phi))
+            if (MTL.Member.SReleases.HasFlag(DOF.Gz) && MTL.Member.EReleases.HasFlag(DOF.Gz))
             {
                 //Viga biarticulada
                 fix[mi] = 0.0F;
@@ -675,13 +675,13 @@ namespace LiniaSolver
                 fix[mi] = Mat.ThermCoeff * (MTL.TopValue + MTL.BottomValue) / Sec.H * Mat.E * Sec.A;
                 fix[mj] = -fix[mi];
 
-                if (MTL.Member.SReleases.HasFlag(DOF.Phi))
+                if (MTL.Member.SReleases.HasFlag(DOF.Gz))
                 {
                     fix[mj] = fix[mj] - 0.5 * fix[mi];
                     fix[mi] = 0.0;
                 }
 
-                else if (MTL.Member.EReleases.HasFlag(DOF.Phi))
+                else if (MTL.Member.EReleases.HasFlag(DOF.Gz))
                 {
                     fix[mi] = fix[mi] - 0.5 * fix[mj];
                     fix[mj] = 0.0;
@@ -693,13 +693,13 @@ namespace LiniaSolver
             mi = 2; mj = 5;
             float signY = -1.0F, signYphi = 1.0F;
 
-            if (MTL.Member.SReleases.HasFlag(DOF.Uy))
+            if (MTL.Member.SReleases.HasFlag(DOF.Dy))
             {
-                if (MTL.Member.SReleases.HasFlag(DOF.Phi))
+                if (MTL.Member.SReleases.HasFlag(DOF.Gz))
                 {
                     fix[mj] += signY * fix[ni] * Length;
                 }
-                else if (MTL.Member.EReleases.HasFlag(DOF.Phi))
+                else if (MTL.Member.EReleases.HasFlag(DOF.Gz))
                 {
                     fix[mi] += signY * fix[ni] * Length;
                 }
@@ -713,13 +713,13 @@ namespace LiniaSolver
                 fix[nj] = fix[ni] + fix[nj];
                 fix[ni] = 0.0;
             }
-            else if (MTL.Member.EReleases.HasFlag(DOF.Uy))
+            else if (MTL.Member.EReleases.HasFlag(DOF.Dy))
             {
-                if (MTL.Member.EReleases.HasFlag(DOF.Phi))
+                if (MTL.Member.EReleases.HasFlag(DOF.Gz))
                 {
                     fix[mi] += signYphi * fix[nj] * Length;
                 }
-                else if (MTL.Member.SReleases.HasFlag(DOF.Phi))
+                else if (MTL.Member.SReleases.HasFlag(DOF.Gz))
                 {
                     fix[mj] += signYphi * fix[nj] * Length;
                 }
@@ -1034,15 +1034,15 @@ namespace LiniaSolver
                 {
                     if (releases[r] != DOF.None)
                     {
-                        if (releases[r].HasFlag(DOF.Ux))
+                        if (releases[r].HasFlag(DOF.Dx))
                         {
                             ReleaseDOF(rigMatrixLoc, r * NDF);
                         }
-                        if (releases[r].HasFlag(DOF.Uy))
+                        if (releases[r].HasFlag(DOF.Dy))
                         {
                             ReleaseDOF(rigMatrixLoc, r * NDF + 1);
                         }
-                        if (releases[r].HasFlag(DOF.Phi))
+                        if (releases[r].HasFlag(DOF.Gz))
                         {
                             ReleaseDOF(rigMatrixLoc, r * NDF + 2);
                         }
@@ -1183,7 +1183,7 @@ namespace LiniaSolver
                     for (int j = curDegCoeffs.FirstCoeffDegree; j < curDegCoeffs.FirstCoeffDegree + curDegCoeffs.Coeffs.Count(); j++)
                         if (IESM[j])
                         {
-                            if (myDispl.Dir == LoadDir.Phi)
+                            if (myDispl.Dir == LoadDir.DirZ)
                                 LoadVectors[curLoadCaseNum][j] += -curDegCoeffs.Coeffs[j - curDegCoeffs.FirstCoeffDegree] * myDispl.Value * toRadians;
                             else
                                 LoadVectors[curLoadCaseNum][j] += -curDegCoeffs.Coeffs[j - curDegCoeffs.FirstCoeffDegree] * myDispl.Value ;
@@ -1252,7 +1252,7 @@ namespace LiniaSolver
                     var disp = from displacements in curLoadCase.NodesDisplacements
                                where displacements.Node == ND.Node
                                select displacements;
-                    if (ND.Dir == LoadDir.Phi)
+                    if (ND.Dir == LoadDir.DirZ)
                         disp.First().Values[(int)ND.Dir] += ND.Value * toRadians;
                     else
                         disp.First().Values[(int)ND.Dir] += ND.Value;
@@ -1277,7 +1277,7 @@ namespace LiniaSolver
                     int curEq = ND.Node.OrdN * NDF + (byte)ND.Dir;
                     DegreeCoeffs curDegCoeffs = SupportEquationsCoeffs[curEq];
 
-                    if (ND.Dir == LoadDir.Phi)
+                    if (ND.Dir == LoadDir.DirZ)
                         LoadVectors[curLoadCaseNum][curEq] -= curDegCoeffs.Coeffs[curEq - curDegCoeffs.FirstCoeffDegree] * ND.Value * toRadians;
                     else
                         LoadVectors[curLoadCaseNum][curEq] -= curDegCoeffs.Coeffs[curEq - curDegCoeffs.FirstCoeffDegree] * ND.Value;
@@ -1306,11 +1306,11 @@ namespace LiniaSolver
                     LoadDir aDir = 0;
                     switch (aSupport.RestrDir)
                     {
-                        case DOF.Uy:
-                            aDir = LoadDir.Y;
+                        case DOF.Dy:
+                            aDir = LoadDir.DirY;
                             break;
-                        case DOF.Phi:
-                            aDir = LoadDir.Phi;
+                        case DOF.Gz:
+                            aDir = LoadDir.DirZ;
                             break;
                     }
 
@@ -1331,10 +1331,10 @@ namespace LiniaSolver
                 GlobalEquilibrium[LoadCaseIndex][(int)reaction.Dir] -= reaction.Value;
                 switch (reaction.Dir)
                 {
-                    case LoadDir.X:
+                    case LoadDir.DirX:
                         GlobalEquilibrium[LoadCaseIndex][NDF - 1] += reaction.Value * reaction.Node.Y;
                         break;
-                    case LoadDir.Y:
+                    case LoadDir.DirY:
                         GlobalEquilibrium[LoadCaseIndex][NDF - 1] -= reaction.Value * reaction.Node.X;
                         break;
                 }
@@ -1586,13 +1586,13 @@ namespace LiniaSolver
 
                     //Cálculo las deformaciones de la Sección
 
-                    if (!aMember.SReleases.HasFlag(DOF.Ux))
+                    if (!aMember.SReleases.HasFlag(DOF.Dx))
                         Bexi[0].SDeltaX = FSurp[0];
 
-                    if (!aMember.SReleases.HasFlag(DOF.Uy))
+                    if (!aMember.SReleases.HasFlag(DOF.Dy))
                         Bexi[0].SDeltaY = FSurp[1];
 
-                    if (!aMember.SReleases.HasFlag(DOF.Phi))
+                    if (!aMember.SReleases.HasFlag(DOF.Gz))
                         Bexi[0].SSlope = (double)FSurp[2];
 
 
@@ -1611,7 +1611,7 @@ namespace LiniaSolver
 
                     //Desplazamientos de los extremos incluyendo nconds
                     //Controla dezplazamientos lineales y angulares
-                    if (aMember.SReleases.HasFlag(DOF.Phi) && aMember.EReleases.HasFlag(DOF.Phi))
+                    if (aMember.SReleases.HasFlag(DOF.Gz) && aMember.EReleases.HasFlag(DOF.Gz))
                     {
                         //Viga biarticulada
                         FSurp[2] = ( FSurp[4]  - Bexi.Last().DeltaYAtDist(aMember.Length,aMember.Mat.E,aMember.Mat.G,aMember.Sec.I,aMember.Sec.A,aMember.Sec.Ay))
@@ -1625,7 +1625,7 @@ namespace LiniaSolver
                     }
                     else
                     {
-                        if (aMember.SReleases.HasFlag(DOF.Phi))
+                        if (aMember.SReleases.HasFlag(DOF.Gz))
                         {
                             FSurp[2] = FSurp[5] - Bexi.Last().SlopeAtDist(aMember.Length,aMember.Mat.E,aMember.Mat.G,aMember.Sec.I,aMember.Sec.Ay);
                             for (int i = 0; i < Bexi.Count; i++)
@@ -1635,7 +1635,7 @@ namespace LiniaSolver
                             }
                         }
 
-                        if (aMember.SReleases.HasFlag(DOF.Uy))
+                        if (aMember.SReleases.HasFlag(DOF.Dy))
                         {
                             FSurp[1] = FSurp[4] - Bexi.Last().DeltaYAtDist(aMember.Length,aMember.Mat.E,aMember.Mat.G,aMember.Sec.I,aMember.Sec.A,aMember.Sec.Ay);
                             for (int i = 0; i < Bexi.Count; i++)
@@ -1643,7 +1643,7 @@ namespace LiniaSolver
                         }
                     }
 
-                    if (aMember.SReleases.HasFlag(DOF.Ux))
+                    if (aMember.SReleases.HasFlag(DOF.Dx))
                     {
 
                         FSurp[0] = FSurp[3] - Bexi.Last().DeltaXAtDist(aMember.Length,aMember.Mat.E,aMember.Sec.A);

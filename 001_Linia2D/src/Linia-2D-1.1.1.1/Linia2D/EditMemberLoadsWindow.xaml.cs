@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using LiniaModel;
-using LiniaModel.Units;
+using static LiniaModel.Units;
 using System.Windows.Data;
 
 namespace Linia2D
@@ -121,7 +121,7 @@ namespace Linia2D
         // AddConcLoadBtn
         private void AddConcLoadBtn_Click(object sender, RoutedEventArgs e)
         {
-            EditMemberLoadWindow entryWin = new EditMemberLoadWindow(new MemberConcLoad(Model.CurModel.CurLoadCase.CurMember, LoadDir.Y, true, true, true, 0f, 1f));
+            EditMemberLoadWindow entryWin = new EditMemberLoadWindow(new MemberConcLoad(Model.CurModel.CurLoadCase.CurMember, LoadDir.DirY, true, true, true, 0f, 1f));
             entryWin.Title = "New Concentrated Load";
             entryWin.Owner = this;
             bool? result = entryWin.ShowDialog();
@@ -167,7 +167,7 @@ namespace Linia2D
         // AddDistrLoadBtn
         private void AddDistrLoadBtn_Click(object sender, RoutedEventArgs e)
         {
-            EditMemberLoadWindow entryWin = new EditMemberLoadWindow(new MemberDistrLoad(Model.CurModel.CurLoadCase.CurMember, LoadDir.Y, true, true, true, 0f, 0f, 0f, 1f));
+            EditMemberLoadWindow entryWin = new EditMemberLoadWindow(new MemberDistrLoad(Model.CurModel.CurLoadCase.CurMember, LoadDir.DirY, true, true, true, 0f, 0f, 0f, 1f));
             entryWin.Title = "New Distributed Load";
             entryWin.Owner = this;
             bool? result = entryWin.ShowDialog();

@@ -9,12 +9,8 @@ using System.Xml.Serialization;
 
 using System.Drawing.Printing;
 
-using Utilities;
-using LinesWork;
-using FrameWork;
-using SectionDatabase;
-using Units;
 using Sections;
+using Section = Sections.Section;
 
 namespace Linia2D
 {

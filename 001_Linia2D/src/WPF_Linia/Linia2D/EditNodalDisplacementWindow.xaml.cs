@@ -22,9 +22,9 @@ namespace Linia2D
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            if (_NodalDisplacement.Dir == LoadDir.X)
+            if (_NodalDisplacement.Dir == LoadDir.DirX)
                 DirXRB.IsChecked = true;
-            else if (_NodalDisplacement.Dir == LoadDir.Y)
+            else if (_NodalDisplacement.Dir == LoadDir.DirY)
                 DirYRB.IsChecked = true;
             else
                 DirZRB.IsChecked = true;
@@ -33,21 +33,21 @@ namespace Linia2D
 
         private void DirXRB_Checked(object sender, RoutedEventArgs e)
         {
-            _NodalDisplacement.Dir = LoadDir.X;
+            _NodalDisplacement.Dir = LoadDir.DirX;
             _NodalDisplacement.IsADisplacement = true;
             labelValueUnit.Content = Model.CurModel.InputUnits.LengthUnit.ShortName;
         }
 
         private void DirYRB_Checked(object sender, RoutedEventArgs e)
         {
-            _NodalDisplacement.Dir = LoadDir.Y;
+            _NodalDisplacement.Dir = LoadDir.DirY;
             _NodalDisplacement.IsADisplacement = true;
             labelValueUnit.Content = Model.CurModel.InputUnits.LengthUnit.ShortName;
         }
 
         private void DirZRB_Checked(object sender, RoutedEventArgs e)
         {
-            _NodalDisplacement.Dir = LoadDir.Z;
+            _NodalDisplacement.Dir = LoadDir.DirZ;
             _NodalDisplacement.IsADisplacement = false;
             labelValueUnit.Content = Model.CurModel.InputUnits.AngleUnit.ShortName;
         }

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
 using LiniaModel;
+using Section = LiniaModel.Section;
 
 namespace Linia2D
 {

@@ -1,6 +1,6 @@
 using System.Windows;
 using LiniaModel;
-using LiniaModel.Units;
+using static LiniaModel.Units;
 
 namespace Linia2D
 {
@@ -52,7 +52,7 @@ namespace Linia2D
                 {
                     ForceRB.IsChecked = true;
 
-                    if (TheLoad.Dir == LoadDir.Xdir)
+                    if (TheLoad.Dir == LoadDir.DirX)
                     {
                         DirXRB.IsChecked = true;
                     }
@@ -442,17 +442,17 @@ namespace Linia2D
 
                 if (DirXRB.IsChecked == true)
                 {
-                    if (TheLoad.Dir != LoadDir.Xdir)
+                    if (TheLoad.Dir != LoadDir.DirX)
                     {
-                        TheLoad.Dir = LoadDir.Xdir;
+                        TheLoad.Dir = LoadDir.DirX;
                         LoadChanged = true;
                     }
                 }
                 else
                 {
-                    if (TheLoad.Dir != LoadDir.Ydir)
+                    if (TheLoad.Dir != LoadDir.DirY)
                     {
-                        TheLoad.Dir = LoadDir.Ydir;
+                        TheLoad.Dir = LoadDir.DirY;
                         LoadChanged = true;
                     }
                 }
@@ -461,9 +461,9 @@ namespace Linia2D
             {
                 TheLoad.IsAForce = false;
 
-                if (TheLoad.Dir != LoadDir.MomentDir)
+                if (TheLoad.Dir != LoadDir.DirZ)
                 {
-                    TheLoad.Dir = LoadDir.MomentDir;
+                    TheLoad.Dir = LoadDir.DirZ;
                     LoadChanged = true;
                 }
             }

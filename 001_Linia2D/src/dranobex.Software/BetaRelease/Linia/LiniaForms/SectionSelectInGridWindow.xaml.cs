@@ -7,6 +7,7 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using LiniaModel;
+using Section = LiniaModel.Section;
 
 
 namespace Linia2D

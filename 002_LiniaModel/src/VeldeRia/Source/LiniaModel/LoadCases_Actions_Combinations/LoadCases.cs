@@ -170,7 +170,7 @@ namespace LiniaModel
                 //adding the values in the label
                 if (ModelDrawer.ShowGraphicsValuesLabels)
                 {
-                    Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.Value.ToString("F3"), ModelDrawer.Colors.LabelsPen, (float)this.Node.X, (float)this.Node.Y, 3, -(float)Model.CurModel._LoadsPBDrawer.MomentSize - 3);
+                    Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.Value.ToString("F3"), ModelDrawer.Colors.LabelsPen, (float)this.Node.X, (float)this.Node.Y, 3, -Model.CurModel._LoadsPBDrawer.MomentSize - 3);
                     (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = this;
                 }
             }
@@ -356,7 +356,7 @@ namespace LiniaModel
                 LoadPath = Model.CurModel._LoadsPBDrawer.Arc(aCanvas, ModelDrawer.Colors.NodalDisplacementsPen, Model.CurModel._LoadsPBDrawer.NodalDisplacementsStrokeWidth, (float)this.Node.X, (float)this.Node.Y, Model.CurModel._LoadsPBDrawer.NodalDisplacementsSize, 270 - 135 * Math.Sign(Value), 270 * Math.Sign(Value), true);
                 if (ModelDrawer.ShowGraphicsValuesLabels)
                 {
-                    Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.Value.ToString("F3"), ModelDrawer.Colors.LabelsPen, (float)this.Node.X, (float)this.Node.Y, 3, -(float)Model.CurModel._LoadsPBDrawer.NodalDisplacementsSize - 3);
+                    Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.Value.ToString("F3"), ModelDrawer.Colors.LabelsPen, (float)this.Node.X, (float)this.Node.Y, 3, -Model.CurModel._LoadsPBDrawer.NodalDisplacementsSize - 3);
                     (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = this;
                 }
             }
