@@ -80,12 +80,12 @@ namespace Linia2D
                     {
                         if (!Nodes.Contains(mb.SNode))
                         {
-                            MembersToAdjustLoadsAtBeginning.Add(new Tuple<Member, float>(mb, mb.Length));
+                            MembersToAdjustLoadsAtEnd.Add(new Tuple<Member, float>(mb, mb.Length));
                             GhostMembers.Add(new GhostMember(mb.SNode, GhostNodes[i]));
                         }
                         else if (!Nodes.Contains(mb.ENode))
                         {
-                            MembersToAdjustLoadsAtEnd.Add(new Tuple<Member, float>(mb, mb.Length));
+                            MembersToAdjustLoadsAtBeginning.Add(new Tuple<Member, float>(mb, mb.Length));
                             GhostMembers.Add(new GhostMember(GhostNodes[i], mb.ENode));
                         }
                     }

@@ -1,11 +1,16 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using Microsoft.Win32;
 using LiniaModel;
+using LiniaSolver;
 
 namespace Linia2D
 {
@@ -16,11 +21,37 @@ namespace Linia2D
     {
         private Model TheModel;
         private string FileName;
+        private List<ReadymadeCombination> ReadymadeCombinations = new List<ReadymadeCombination>();
+        private bool Refreshing;
 
         public MainWindow()
         {
             InitializeComponent();
+            LoadCaseTypeCB.ItemsSource = Enum.GetValues(typeof(LoadCaseType));
+            SelfWeightCB.ItemsSource = Enum.GetValues(typeof(SlfWDir));
+            LoadReadymadeCombinations();
             NewModel();
+        }
+
+        // The readymade combinations ship with the program; the file's numbers are written invariantly.
+        private void LoadReadymadeCombinations()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+                XElement XCombinations = XElement.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ReadymadeCombinations.xml"));
+                foreach (XElement XCombination in XCombinations.Elements("ReadymadeCombination"))
+                    ReadymadeCombinations.Add(new ReadymadeCombination(XCombination));
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("The readymade combinations could not be read: " + ex.Message, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         private Canvas CurCanvas
@@ -40,8 +71,55 @@ namespace Linia2D
             foreach (TabItem ti in ViewsTC.Items)
                 ((Canvas)ti.Content).Background = ModelDrawer.Colors.CanvasBackgroundPen;
             Title = "Linia2D - " + (FileName == null ? "Untitled" : Path.GetFileName(FileName));
+            if (TheModel.CurLoadCase == null && TheModel.LoadCases.Count > 0)
+                TheModel.CurLoadCase = TheModel.LoadCases[0];
+            if (TheModel.CurResultTarget == null && TheModel.ResultTargets.Count > 0)
+                TheModel.CurResultTarget = TheModel.ResultTargets[0];
+            RefreshSelectors();
             if (IsLoaded)
                 TheModel.SetFrontView(CurCanvas);
+        }
+
+        // Puts the load case and result selectors in step with the model.
+        private void RefreshSelectors()
+        {
+            Refreshing = true;
+            LoadCasesCB.ItemsSource = TheModel.LoadCases;
+            LoadCasesCB.Items.Refresh();
+            LoadCasesCB.SelectedItem = TheModel.CurLoadCase;
+            LoadCaseTypeCB.SelectedItem = TheModel.CurLoadCase == null ? null : (object)TheModel.CurLoadCase.Type;
+            SelfWeightCB.SelectedItem = TheModel.CurLoadCase == null ? null : (object)TheModel.CurLoadCase.SelfWeight;
+            ResultTargetsCB.ItemsSource = TheModel.ResultTargets;
+            ResultTargetsCB.Items.Refresh();
+            ResultTargetsCB.SelectedItem = TheModel.CurResultTarget;
+            Refreshing = false;
+        }
+
+        // Draws the tab shown, keeping its view.
+        private void Redraw()
+        {
+            Canvas aCanvas = CurCanvas;
+            if (aCanvas == StructurePB) TheModel.DrawStructure(aCanvas);
+            else if (aCanvas == LoadsPB) TheModel.DrawLoads(aCanvas);
+            else if (aCanvas == DisplacementsPB) TheModel.DrawDisplacements(aCanvas);
+            else if (aCanvas == AxialForcesPB) TheModel.DrawAxialForces(aCanvas);
+            else if (aCanvas == ShearForcesPB) TheModel.DrawShearForces(aCanvas);
+            else TheModel.DrawMoments(aCanvas);
+        }
+
+        // Every edit that can change the results ends here: the results of the former model go, and the tab is drawn again.
+        private void ModelEdited()
+        {
+            ClearResults();
+            Redraw();
+        }
+
+        private void ClearResults()
+        {
+            foreach (LoadCase lc in TheModel.LoadCases)
+                lc.ClearResults();
+            foreach (Combination cmb in TheModel.Combinations)
+                cmb.ClearResults();
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -113,6 +191,131 @@ namespace Linia2D
         private void ExitMI_Click(object sender, RoutedEventArgs e)
         {
             Close();
+        }
+
+        private void LoadCasesCB_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (Refreshing || LoadCasesCB.SelectedItem == null)
+                return;
+            TheModel.CurLoadCase = (LoadCase)LoadCasesCB.SelectedItem;
+            RefreshSelectors();
+            Redraw();
+        }
+
+        private void LoadCaseTypeCB_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (Refreshing || TheModel.CurLoadCase == null || LoadCaseTypeCB.SelectedItem == null)
+                return;
+            TheModel.CurLoadCase.Type = (LoadCaseType)LoadCaseTypeCB.SelectedItem;
+            ModelEdited();
+        }
+
+        private void SelfWeightCB_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (Refreshing || TheModel.CurLoadCase == null || SelfWeightCB.SelectedItem == null)
+                return;
+            TheModel.CurLoadCase.SelfWeight = (SlfWDir)SelfWeightCB.SelectedItem;
+            ModelEdited();
+        }
+
+        private void ResultTargetsCB_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (Refreshing || ResultTargetsCB.SelectedItem == null)
+                return;
+            TheModel.CurResultTarget = (ResultTarget)ResultTargetsCB.SelectedItem;
+            Redraw();
+        }
+
+        private void NewLoadCaseMI_Click(object sender, RoutedEventArgs e)
+        {
+            LoadCase lc = new LoadCase();
+            TheModel.LoadCases.Add(lc);
+            TheModel.ResultTargets.Add(lc);
+            TheModel.CurLoadCase = lc;
+            RefreshSelectors();
+            ModelEdited();
+        }
+
+        private void NewCombinationMI_Click(object sender, RoutedEventArgs e)
+        {
+            SelectReadymadeCombinationWindow srcw = new SelectReadymadeCombinationWindow(ReadymadeCombinations);
+            srcw.Owner = this;
+            if (srcw.ShowDialog() != true || srcw.SelectedReadymadeCombination == null)
+                return;
+            ReadymadeCombination rc = srcw.SelectedReadymadeCombination;
+            Combination cmb = new Combination();
+            cmb.Name = rc.Name;
+            cmb.IsCategorized = true;
+            cmb.GenericFactor = rc.GenericFactor;
+            cmb.DeadFactor = rc.DeadFactor;
+            cmb.LiveFactor = rc.LiveFactor;
+            cmb.WindFactor = rc.WindFactor;
+            cmb.SeismFactor = rc.SeismFactor;
+            cmb.EarthPressureFactor = rc.EarthPressureFactor;
+            cmb.LiquidPressureFactor = rc.LiquidPressureFactor;
+            cmb.SettlementFactor = rc.SettlementFactor;
+            cmb.TemperatureFactor = rc.TemperatureFactor;
+            cmb.ResetWeightedLoadCases();
+            TheModel.Combinations.Add(cmb);
+            int i = TheModel.ResultTargets.FindIndex(rt => rt.IsALoadCase);
+            TheModel.ResultTargets.Insert(i < 0 ? TheModel.ResultTargets.Count : i, cmb);
+            RefreshSelectors();
+            ModelEdited();
+        }
+
+        private void AnalyseMI_Click(object sender, RoutedEventArgs e)
+        {
+            List<Tuple<string, string>> errors = TheModel.Struct.Validate();
+            if (errors.Count > 0)
+            {
+                ValidationErrorsWindow vew = new ValidationErrorsWindow(errors);
+                vew.Owner = this;
+                vew.ShowDialog();
+                return;
+            }
+            if (!TheModel.Struct.ReduceBandWidth())
+                return;
+            ClearResults();
+
+            AnalysisProgressWindow apw = new AnalysisProgressWindow();
+            apw.Owner = this;
+            bool cancelled = false;
+            apw.button1.Click += (s, a) => cancelled = true;
+            apw.Show();
+            IsEnabled = false;
+            try
+            {
+                Solver solver = new Solver(TheModel);
+                List<Func<bool>> steps = new List<Func<bool>> {
+                    solver.ComputeLoadVectors, solver.ComputeSStiffnessMatrix, solver.Triangulate, solver.SetForcedNodalDisplacements,
+                    solver.ComputeNodesDisplacements, solver.ComputeSupportForces, solver.ComputeEndsForces, solver.ComputeInternalForcesData };
+                apw.progressBar1.Maximum = steps.Count;
+                foreach (Func<bool> step in steps)
+                {
+                    // lets the window draw its progress and take a click on Cancel
+                    Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
+                    if (cancelled || !step())
+                    {
+                        ClearResults();
+                        break;
+                    }
+                    apw.progressBar1.Value++;
+                }
+            }
+            catch (Exception ex)
+            {
+                ClearResults();
+                MessageBox.Show(ex.Message, "Analysis error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            finally
+            {
+                IsEnabled = true;
+                apw.Close();
+            }
+            if (TheModel.CurResultTarget == null && TheModel.ResultTargets.Count > 0)
+                TheModel.CurResultTarget = TheModel.ResultTargets[0];
+            RefreshSelectors();
+            Redraw();
         }
     }
 }

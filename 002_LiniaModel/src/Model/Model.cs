@@ -463,6 +463,10 @@ namespace LiniaModel
                 {
                     lc.MemberConcLoads.Add(antmc);
                 }
+                foreach (MemberThermalLoad mtl in lc.MemberThermalLoads.Where(el => el.Member == SourceMember).ToList())
+                {
+                    lc.MemberThermalLoads.Add(new MemberThermalLoad(DestinationMember, mtl.TopValue, mtl.BottomValue));
+                }
             }
         }
 
@@ -481,7 +485,7 @@ namespace LiniaModel
                 mdls = lc.MemberDistrLoads.Where(el => el.Member == SourceMember);
                 foreach (MemberDistrLoad mdl in mdls)
                 {
-                    aldm = new MemberDistrLoad(DestinationMember, mdl.Dir, mdl.IsGlobal, mdl.IsAForce, mdl.AreDistancesRelative, mdl.EValue, mdl.SValue, DestinationMember.Length - mdl.Length - mdl.SDist, mdl.Length);
+                    aldm = new MemberDistrLoad(DestinationMember, mdl.Dir, mdl.IsGlobal, mdl.IsAForce, mdl.AreDistancesRelative, mdl.EValue, mdl.SValue, mdl.AreDistancesRelative ? 1 - mdl.RelSDist - mdl.RelLength : DestinationMember.Length - mdl.Length - mdl.SDist, mdl.AreDistancesRelative ? mdl.RelLength : mdl.Length);
                     lst.Add(aldm);
                 }
                 foreach (MemberDistrLoad antm in lst)
@@ -492,12 +496,16 @@ namespace LiniaModel
                 mcls = lc.MemberConcLoads.Where(el => el.Member == SourceMember);
                 foreach (MemberConcLoad mcl in mcls)
                 {
-                    amcl = new MemberConcLoad(DestinationMember, mcl.Dir, mcl.IsGlobal, mcl.IsAForce, mcl.AreDistancesRelative, mcl.Value, DestinationMember.Length - mcl.Dist);
+                    amcl = new MemberConcLoad(DestinationMember, mcl.Dir, mcl.IsGlobal, mcl.IsAForce, mcl.AreDistancesRelative, mcl.Value, mcl.AreDistancesRelative ? 1 - mcl.RelDist : DestinationMember.Length - mcl.Dist);
                     lst2.Add(amcl);
                 }
                 foreach (MemberConcLoad antmc in lst2)
                 {
                     lc.MemberConcLoads.Add(antmc);
+                }
+                foreach (MemberThermalLoad mtl in lc.MemberThermalLoads.Where(el => el.Member == SourceMember).ToList())
+                {
+                    lc.MemberThermalLoads.Add(new MemberThermalLoad(DestinationMember, mtl.TopValue, mtl.BottomValue));
                 }
             }
         }
@@ -579,6 +587,7 @@ namespace LiniaModel
                 {
                     lc.MemberConcLoads.Remove(Mcl);
                 }
+                lc.MemberThermalLoads.RemoveAll(el => el.Member == aMember);
             }
             Struct.RemoveMember(aMember);
         }
@@ -854,6 +863,13 @@ namespace LiniaModel
                         mcl.Dist = TStdis;
                     }
                 }
+                foreach (MemberThermalLoad mtl in lc.MemberThermalLoads)
+                {
+                    if (mtl.Member == SourceMember)
+                    {
+                        mtl.Member = DestinationMember;
+                    }
+                }
             }
         }
 
@@ -924,7 +940,7 @@ namespace LiniaModel
                 while (ListOfOverlapped.Count > 0)
                 {
                     Member olap = ListOfOverlapped[0];
-                    this.CloneMemberLoadsBackward(olap, item);
+                    if (olap.SNode == item.SNode) this.CloneMemberLoads(olap, item); else this.CloneMemberLoadsBackward(olap, item);
                     DeleteMember(olap);
                     ListOfOverlapped.RemoveAt(0);
                 }

@@ -185,6 +185,7 @@ namespace LiniaModel
 
                     if (valuesArray.Count<string>()==factorsArray.Count<string>())
                     {                        
+                        WeightedLoadCases.Clear();
                         int iCase;
                         float fFactor;
 

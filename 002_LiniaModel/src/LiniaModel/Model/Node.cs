@@ -282,7 +282,7 @@ namespace LiniaModel
             }
             set
             {
-                IsPinned = false;
+                IsPinned = !value;
             }
         }
 
