@@ -29,6 +29,7 @@ namespace Linia2D
             InitializeComponent();
             LoadCaseTypeCB.ItemsSource = Enum.GetValues(typeof(LoadCaseType));
             SelfWeightCB.ItemsSource = Enum.GetValues(typeof(SlfWDir));
+            InitEditor();
             LoadReadymadeCombinations();
             NewModel();
         }
@@ -76,6 +77,7 @@ namespace Linia2D
             if (TheModel.CurResultTarget == null && TheModel.ResultTargets.Count > 0)
                 TheModel.CurResultTarget = TheModel.ResultTargets[0];
             RefreshSelectors();
+            ResetEditor();
             if (IsLoaded)
                 TheModel.SetFrontView(CurCanvas);
         }
@@ -99,12 +101,16 @@ namespace Linia2D
         private void Redraw()
         {
             Canvas aCanvas = CurCanvas;
+            TheModel.NodeAtCursor = null;
+            TheModel.MemberAtCursor = null;
+            TheModel.LoadAtCursor = null;
             if (aCanvas == StructurePB) TheModel.DrawStructure(aCanvas);
             else if (aCanvas == LoadsPB) TheModel.DrawLoads(aCanvas);
             else if (aCanvas == DisplacementsPB) TheModel.DrawDisplacements(aCanvas);
             else if (aCanvas == AxialForcesPB) TheModel.DrawAxialForces(aCanvas);
             else if (aCanvas == ShearForcesPB) TheModel.DrawShearForces(aCanvas);
             else TheModel.DrawMoments(aCanvas);
+            MarkSelection();
         }
 
         // Every edit that can change the results ends here: the results of the former model go, and the tab is drawn again.
