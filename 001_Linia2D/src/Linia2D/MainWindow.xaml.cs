@@ -199,6 +199,41 @@ namespace Linia2D
             Close();
         }
 
+        private void NodesMI_Click(object sender, RoutedEventArgs e)
+        {
+            NodeSelectInGridWindow nsw = new NodeSelectInGridWindow(null, true);
+            nsw.Owner = this;
+            nsw.ShowDialog();
+            if (nsw.NodesChanged)
+                ModelEdited();
+        }
+
+        private void SectionsMI_Click(object sender, RoutedEventArgs e)
+        {
+            SectionSelectInGridWindow ssw = new SectionSelectInGridWindow(false);
+            ssw.Owner = this;
+            ssw.ShowDialog();
+            RefreshSections();
+            if (ssw.SectionsChanged)
+                ModelEdited();
+        }
+
+        private void MaterialsMI_Click(object sender, RoutedEventArgs e)
+        {
+            MaterialSelectInGridWindow msw = new MaterialSelectInGridWindow(false);
+            msw.Owner = this;
+            msw.ShowDialog();
+            if (msw.MaterialsChanged)
+                ModelEdited();
+        }
+
+        private void SectionsLibraryMI_Click(object sender, RoutedEventArgs e)
+        {
+            SectionsLibraryWindow slw = new SectionsLibraryWindow(false);
+            slw.Owner = this;
+            slw.ShowDialog();
+        }
+
         private void LoadCasesCB_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (Refreshing || LoadCasesCB.SelectedItem == null)

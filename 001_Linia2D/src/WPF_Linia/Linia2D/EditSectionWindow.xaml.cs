@@ -157,7 +157,7 @@ namespace Linia2D
                 ITB.Text = _Section.I.ToString();
                 AyTB.Text = _Section.Ay.ToString();
                 HTB.Text = _Section.H.ToString();
-                _Section.Material = Model.CurModel.Struct.Materials[MaterialCB.SelectedIndex];
+                _Section.Material = MaterialCB.SelectedIndex < 0 ? null : Model.CurModel.Struct.Materials[MaterialCB.SelectedIndex];
             }
         }
     }

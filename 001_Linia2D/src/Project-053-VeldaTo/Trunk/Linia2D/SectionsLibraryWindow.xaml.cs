@@ -70,6 +70,7 @@ namespace Linia2D
 
         private void SaveSectionsLibrary()
         {
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Linia2D");
             Stream stream = File.Open(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Linia2D\\Sections.llb", FileMode.Create);
             BinaryFormatter formatter = new BinaryFormatter();
 
