@@ -473,7 +473,7 @@ namespace Linia2D
                 default:
                     return;
             }
-            ModelEdited();
+            ModelEdited(CurAction.ToString());
         }
 
         // Load actions, on the Loads tab, act on the current load case.
@@ -548,7 +548,7 @@ namespace Linia2D
                 default:
                     return;
             }
-            ModelEdited();
+            ModelEdited(CurAction.ToString());
         }
 
         private static DOF RestraintOf(LoadDir dir)
@@ -604,25 +604,25 @@ namespace Linia2D
         private void DeleteOverlappedNodesMI_Click(object sender, RoutedEventArgs e)
         {
             TheModel.DeleteOverlappedNodes();
-            ModelEdited();
+            ModelEdited("Delete overlapped nodes");
         }
 
         private void DeleteOverlappedMembersMI_Click(object sender, RoutedEventArgs e)
         {
             TheModel.DeleteOverlappedMembers();
-            ModelEdited();
+            ModelEdited("Delete overlapped members");
         }
 
         private void DeleteLength0MembersMI_Click(object sender, RoutedEventArgs e)
         {
             TheModel.DeleteLength0Members();
-            ModelEdited();
+            ModelEdited("Delete length 0 members");
         }
 
         private void DeleteOrphanNodesMI_Click(object sender, RoutedEventArgs e)
         {
             TheModel.DeleteOrphanNodes();
-            ModelEdited();
+            ModelEdited("Delete orphan nodes");
         }
     }
 }

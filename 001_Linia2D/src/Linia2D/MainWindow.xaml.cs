@@ -7,6 +7,9 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using System.Xml.Linq;
 using Microsoft.Win32;
 using LiniaModel;
@@ -21,6 +24,7 @@ namespace Linia2D
     {
         private Model TheModel;
         private string FileName;
+        private UndoManager Undo;
         private List<ReadymadeCombination> ReadymadeCombinations = new List<ReadymadeCombination>();
         private bool Refreshing;
 
@@ -30,6 +34,13 @@ namespace Linia2D
             LoadCaseTypeCB.ItemsSource = Enum.GetValues(typeof(LoadCaseType));
             SelfWeightCB.ItemsSource = Enum.GetValues(typeof(SlfWDir));
             InitEditor();
+            FillUnitsMenu();
+            ShowOriginAxesMI.IsChecked = ModelDrawer.ShowOriginAxes;
+            ShowNodesLabelsMI.IsChecked = ModelDrawer.ShowNodesLabels;
+            ShowMembersLabelsMI.IsChecked = ModelDrawer.ShowMembersLabels;
+            ShowSecLabelsMI.IsChecked = ModelDrawer.ShowSecLabels;
+            ShowMatLabelsMI.IsChecked = ModelDrawer.ShowMatLabels;
+            ShowGraphicsValuesLabelsMI.IsChecked = ModelDrawer.ShowGraphicsValuesLabels;
             LoadReadymadeCombinations();
             NewModel();
         }
@@ -72,6 +83,11 @@ namespace Linia2D
             foreach (TabItem ti in ViewsTC.Items)
                 ((Canvas)ti.Content).Background = ModelDrawer.Colors.CanvasBackgroundPen;
             Title = "Linia2D - " + (FileName == null ? "Untitled" : Path.GetFileName(FileName));
+            Undo = new UndoManager(TheModel);
+            Undo.UndoEnabled_Changed = enabled => UndoMI.IsEnabled = enabled;
+            Undo.RedoEnabled_Changed = enabled => RedoMI.IsEnabled = enabled;
+            UndoMI.IsEnabled = Undo.UndoEnabled;
+            RedoMI.IsEnabled = Undo.RedoEnabled;
             if (TheModel.CurLoadCase == null && TheModel.LoadCases.Count > 0)
                 TheModel.CurLoadCase = TheModel.LoadCases[0];
             if (TheModel.CurResultTarget == null && TheModel.ResultTargets.Count > 0)
@@ -113,10 +129,54 @@ namespace Linia2D
             MarkSelection();
         }
 
-        // Every edit that can change the results ends here: the results of the former model go, and the tab is drawn again.
-        private void ModelEdited()
+        // Every edit that can change the results ends here: the results of the former model go,
+        // the edited model becomes an undo step, and the tab is drawn again.
+        private void ModelEdited(string edit)
         {
             ClearResults();
+            PushUndoStep(edit);
+            Redraw();
+        }
+
+        private void PushUndoStep(string edit)
+        {
+            MemoryStream stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, TheModel);
+            Undo.Push(new UndoStep(edit, new List<Operation>() { new Operation(OperationKind.Undefined, stream) }));
+        }
+
+        private void UndoMI_Click(object sender, RoutedEventArgs e)
+        {
+            Model old = TheModel;
+            Undo.Undo(ref TheModel);
+            ModelRestored(old);
+        }
+
+        private void RedoMI_Click(object sender, RoutedEventArgs e)
+        {
+            Model old = TheModel;
+            Undo.Redo(ref TheModel);
+            ModelRestored(old);
+        }
+
+        // A restored model has no drawers, current load case or result target: they are not serialised.
+        private void ModelRestored(Model old)
+        {
+            if (TheModel == old)
+                return;
+            TheModel._StructurePBDrawer = old._StructurePBDrawer;
+            TheModel._LoadsPBDrawer = old._LoadsPBDrawer;
+            TheModel._DisplacementsPBDrawer = old._DisplacementsPBDrawer;
+            TheModel._AxialForcesPBDrawer = old._AxialForcesPBDrawer;
+            TheModel._ShearForcesPBDrawer = old._ShearForcesPBDrawer;
+            TheModel._MomentsPBDrawer = old._MomentsPBDrawer;
+            int i = old.LoadCases.IndexOf(old.CurLoadCase);
+            TheModel.CurLoadCase = i >= 0 && i < TheModel.LoadCases.Count ? TheModel.LoadCases[i] : TheModel.LoadCases.FirstOrDefault();
+            i = old.ResultTargets.IndexOf(old.CurResultTarget);
+            TheModel.CurResultTarget = i >= 0 && i < TheModel.ResultTargets.Count ? TheModel.ResultTargets[i] : TheModel.ResultTargets.FirstOrDefault();
+            TheModel.Struct.ResetLimits();
+            RefreshSelectors();
+            ResetEditor();
             Redraw();
         }
 
@@ -199,13 +259,91 @@ namespace Linia2D
             Close();
         }
 
+        private void PrintMI_Click(object sender, RoutedEventArgs e)
+        {
+            Canvas aCanvas = CurCanvas;
+            // the canvas drawn through a brush, so that its place in the window does not shift the bitmap
+            DrawingVisual dv = new DrawingVisual();
+            using (DrawingContext dc = dv.RenderOpen())
+                dc.DrawRectangle(new VisualBrush(aCanvas), null, new Rect(0, 0, aCanvas.ActualWidth, aCanvas.ActualHeight));
+            RenderTargetBitmap bmp = new RenderTargetBitmap((int)aCanvas.ActualWidth, (int)aCanvas.ActualHeight, 96, 96, PixelFormats.Pbgra32);
+            bmp.Render(dv);
+            try
+            {
+                ViewPrintWindow vpw = new ViewPrintWindow(bmp);
+                vpw.Owner = this;
+                if (vpw.ShowDialog() != true)
+                    return;
+                PrintDialog pd = new PrintDialog();
+                pd.PrintQueue = vpw.CurrentPrinter;
+                pd.PrintTicket = vpw.CurrentPrinter.UserPrintTicket;
+                pd.PrintVisual(vpw.PrinterViewPort, "Linia2D - " + Title);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Print", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        // The Units menu lists the units of Units' dictionaries; choosing one converts the model.
+        private void FillUnitsMenu()
+        {
+            var kinds = new[] {
+                Tuple.Create("_Length", Units.LengthUnits), Tuple.Create("_Force", Units.ForceUnits),
+                Tuple.Create("_Temperature", Units.TempUnits), Tuple.Create("_Angle", Units.AngleUnits) };
+            for (int k = 0; k < kinds.Length; k++)
+            {
+                MenuItem kindMI = new MenuItem() { Header = kinds[k].Item1, Tag = k };
+                foreach (BasicUnit unit in kinds[k].Item2.Values)
+                {
+                    MenuItem unitMI = new MenuItem() { Header = unit.LongName + " (" + unit.ShortName + ")", Tag = unit };
+                    unitMI.Click += UnitMI_Click;
+                    kindMI.Items.Add(unitMI);
+                }
+                UnitsMI.Items.Add(kindMI);
+            }
+        }
+
+        private void UnitsMI_SubmenuOpened(object sender, RoutedEventArgs e)
+        {
+            ModelUnitsC cur = TheModel.InputUnits;
+            foreach (MenuItem kindMI in UnitsMI.Items)
+                foreach (MenuItem unitMI in kindMI.Items)
+                {
+                    BasicUnit unit = (BasicUnit)unitMI.Tag;
+                    unitMI.IsChecked = new[] { cur.LengthUnit, cur.ForceUnit, cur.TempUnit, cur.AngleUnit }.Any(u => u.ShortName == unit.ShortName);
+                }
+        }
+
+        private void UnitMI_Click(object sender, RoutedEventArgs e)
+        {
+            BasicUnit unit = (BasicUnit)((MenuItem)sender).Tag;
+            ModelUnitsC cur = TheModel.InputUnits;
+            int kind = (int)((MenuItem)((MenuItem)sender).Parent).Tag;
+            TheModel.ConvertTo(new ModelUnitsC(kind == 0 ? unit : cur.LengthUnit, kind == 1 ? unit : cur.ForceUnit,
+                kind == 2 ? unit : cur.TempUnit, kind == 3 ? unit : cur.AngleUnit, cur.TimeUnit));
+            PushUndoStep("Units");
+            Redraw();
+        }
+
+        private void ViewOptionMI_Click(object sender, RoutedEventArgs e)
+        {
+            ModelDrawer.ShowOriginAxes = ShowOriginAxesMI.IsChecked;
+            ModelDrawer.ShowNodesLabels = ShowNodesLabelsMI.IsChecked;
+            ModelDrawer.ShowMembersLabels = ShowMembersLabelsMI.IsChecked;
+            ModelDrawer.ShowSecLabels = ShowSecLabelsMI.IsChecked;
+            ModelDrawer.ShowMatLabels = ShowMatLabelsMI.IsChecked;
+            ModelDrawer.ShowGraphicsValuesLabels = ShowGraphicsValuesLabelsMI.IsChecked;
+            Redraw();
+        }
+
         private void NodesMI_Click(object sender, RoutedEventArgs e)
         {
             NodeSelectInGridWindow nsw = new NodeSelectInGridWindow(null, true);
             nsw.Owner = this;
             nsw.ShowDialog();
             if (nsw.NodesChanged)
-                ModelEdited();
+                ModelEdited("Nodes");
         }
 
         private void SectionsMI_Click(object sender, RoutedEventArgs e)
@@ -215,7 +353,7 @@ namespace Linia2D
             ssw.ShowDialog();
             RefreshSections();
             if (ssw.SectionsChanged)
-                ModelEdited();
+                ModelEdited("Sections");
         }
 
         private void MaterialsMI_Click(object sender, RoutedEventArgs e)
@@ -224,7 +362,7 @@ namespace Linia2D
             msw.Owner = this;
             msw.ShowDialog();
             if (msw.MaterialsChanged)
-                ModelEdited();
+                ModelEdited("Materials");
         }
 
         private void SectionsLibraryMI_Click(object sender, RoutedEventArgs e)
@@ -248,7 +386,7 @@ namespace Linia2D
             if (Refreshing || TheModel.CurLoadCase == null || LoadCaseTypeCB.SelectedItem == null)
                 return;
             TheModel.CurLoadCase.Type = (LoadCaseType)LoadCaseTypeCB.SelectedItem;
-            ModelEdited();
+            ModelEdited("Load case type");
         }
 
         private void SelfWeightCB_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -256,7 +394,7 @@ namespace Linia2D
             if (Refreshing || TheModel.CurLoadCase == null || SelfWeightCB.SelectedItem == null)
                 return;
             TheModel.CurLoadCase.SelfWeight = (SlfWDir)SelfWeightCB.SelectedItem;
-            ModelEdited();
+            ModelEdited("Self weight");
         }
 
         private void ResultTargetsCB_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -274,7 +412,7 @@ namespace Linia2D
             TheModel.ResultTargets.Add(lc);
             TheModel.CurLoadCase = lc;
             RefreshSelectors();
-            ModelEdited();
+            ModelEdited("New load case");
         }
 
         private void NewCombinationMI_Click(object sender, RoutedEventArgs e)
@@ -301,7 +439,7 @@ namespace Linia2D
             int i = TheModel.ResultTargets.FindIndex(rt => rt.IsALoadCase);
             TheModel.ResultTargets.Insert(i < 0 ? TheModel.ResultTargets.Count : i, cmb);
             RefreshSelectors();
-            ModelEdited();
+            ModelEdited("New combination");
         }
 
         private void AnalyseMI_Click(object sender, RoutedEventArgs e)

@@ -101,6 +101,8 @@ namespace LiniaModel
                             MemoryStream model = (MemoryStream)item.Involved;
                             model.Position = 0;
                             Target = (Model)formatter.Deserialize(model);
+                            Model.CurModel = Target;
+                            Structure.CurStructure = Target.Struct;
                             StepPointer++;
                             break;
                         case OperationKind.NewNode:
@@ -161,6 +163,7 @@ namespace LiniaModel
                 if (value != _UndoEnabled)
 	            { 
                     _UndoEnabled = value;
+                    if (UndoEnabled_Changed != null) UndoEnabled_Changed(value);
 	            }
             }
         }
@@ -173,6 +176,7 @@ namespace LiniaModel
                 if (value != _RedoEnabled)
 	            { 
                     _RedoEnabled = value;
+                    if (RedoEnabled_Changed != null) RedoEnabled_Changed(value);
 	            }
             }
         }
