@@ -403,6 +403,7 @@ namespace LiniaModel
             {
                 //Starting list
                 int NBandwidth = 0;
+                int MaxBandwidth = 0;
                 int NBw;
                 int MinimumLength = 0;
                 int LengthN;
@@ -463,12 +464,14 @@ namespace LiniaModel
                             return false;
                         Warning = false;
                     }
+                    if (NBandwidth > MaxBandwidth)
+                        MaxBandwidth = NBandwidth;
                     ncount += EnsembleFinal.Count;
                     foreach(Node aNode in EnsembleFinal)                       
                         Nds.Remove(aNode);
                 }
 
-                NodalBandWidth = NBandwidth + 1;
+                NodalBandWidth = MaxBandwidth + 1;
                 return true;
             }
             catch (Exception ex)

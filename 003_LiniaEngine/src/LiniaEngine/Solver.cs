@@ -115,16 +115,16 @@ namespace LiniaSolver
             switch (selfWeight)
             {
                 case SlfWDir.YNeg:
-                    curSW[0] = value;
+                    curSW[1] = -value;
                     break;
                 case SlfWDir.XNeg:
-                    curSW[1] = value;
-                    break;
-                case SlfWDir.YPos:
                     curSW[0] = -value;
                     break;
+                case SlfWDir.YPos:
+                    curSW[1] = value;
+                    break;
                 case SlfWDir.XPos:
-                    curSW[1] = -value;
+                    curSW[0] = value;
                     break;
             }
 
@@ -646,7 +646,7 @@ namespace LiniaSolver
             for (int i = 0; i < fix.Length; i++)
                 fix[i] = 0.0;
 
-            fix[ni] = Mat.ThermCoeff * (MTL.TopValue + MTL.BottomValue) / 2 * Mat.E * Sec.A;
+            fix[ni] = -Mat.ThermCoeff * (MTL.TopValue + MTL.BottomValue) / 2 * Mat.E * Sec.A;
             fix[nj] = -fix[ni];
             if (MTL.Member.SReleases.HasFlag(DOF.Dx))
             {
@@ -672,7 +672,7 @@ namespace LiniaSolver
             }
             else
             {
-                fix[mi] = Mat.ThermCoeff * (MTL.TopValue + MTL.BottomValue) / Sec.H * Mat.E * Sec.A;
+                fix[mi] = Sec.H > 0 ? Mat.ThermCoeff * (MTL.TopValue - MTL.BottomValue) / Sec.H * Mat.E * Sec.I : 0.0;
                 fix[mj] = -fix[mi];
 
                 if (MTL.Member.SReleases.HasFlag(DOF.Gz))
@@ -692,6 +692,8 @@ namespace LiniaSolver
             ni = 1; nj = 4;
             mi = 2; mj = 5;
             float signY = -1.0F, signYphi = 1.0F;
+            fix[ni] = (fix[mi] + fix[mj]) / Length;
+            fix[nj] = -fix[ni];
 
             if (MTL.Member.SReleases.HasFlag(DOF.Dy))
             {
@@ -860,10 +862,7 @@ namespace LiniaSolver
                     SpringSupport custSup = _Model.Struct.SpringSupportAtNode(aNode, (DOF)(byte)Math.Pow(2, i));
                     if (custSup != null)
                     {
-                        if (i == NDF - 1)
-                            custSup.Stiffness *= ToRadians;
-
-                        Rk[curEq][0] += custSup.Stiffness;
+                        Rk[curEq][0] += (i == NDF - 1) ? custSup.Stiffness * ToRadians : custSup.Stiffness;
                     }
                     else if (((byte)Math.Pow(2, i) & (byte)aNode.Restr) != 0 || Rk[curEq][0] == 0)
                     {
@@ -1315,7 +1314,7 @@ namespace LiniaSolver
                     }
 
                     //El valor del desplazamiento en el nodo
-                    ReactionForce = LoadVectors[curLoadCaseNum][aSupport.Node.OrdN * NDF + (byte)aDir] * aSupport.Stiffness * toRadians;
+                    ReactionForce = LoadVectors[curLoadCaseNum][aSupport.Node.OrdN * NDF + (byte)aDir] * aSupport.Stiffness * (aDir == LoadDir.DirZ ? toRadians : 1.0F);
                     myLoadCase.SupportForces.Add(new SupportForce(aSupport.Node, aDir, (float)ReactionForce));
                 }
 

@@ -2,6 +2,8 @@ using System;
 using System.Xml.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Shapes;
 
 namespace LiniaModel
 {
@@ -33,6 +35,58 @@ namespace LiniaModel
 
         public void Draw(Canvas aCanvas)
         {
+            ModelDrawer drawer = Model.CurModel._LoadsPBDrawer;
+            float length = _Member.Length;
+            if (length <= 0 || drawer.Scale <= 0)
+                return;
+
+            //Unit normal towards the member's local +y side (top), and an offset of 6 px in world units
+            float nx = -_Member.DeltaY / length, ny = _Member.DeltaX / length;
+            float off = 6 / drawer.Scale;
+            float sx = _Member.SNode.X, sy = _Member.SNode.Y, ex = _Member.ENode.X, ey = _Member.ENode.Y;
+
+            //A line along the top fibre and one along the bottom fibre
+            Line topLine = drawer.Line(aCanvas, ModelDrawer.Colors.MemberThermalLoadsPen, drawer.MemberThermalLoadsStrokeWidth,
+                sx + nx * off, sy + ny * off, ex + nx * off, ey + ny * off);
+            Line bottomLine = drawer.Line(aCanvas, ModelDrawer.Colors.MemberThermalLoadsPen, drawer.MemberThermalLoadsStrokeWidth,
+                sx - nx * off, sy - ny * off, ex - nx * off, ey - ny * off);
+
+            //Labels with the top and bottom temperatures at mid-member
+            if (ModelDrawer.ShowGraphicsValuesLabels)
+            {
+                float mx = (sx + ex) / 2, my = (sy + ey) / 2;
+                drawer.DrawShuffledLabel(aCanvas, "Tt " + _TopValue.ToString("F3"), ModelDrawer.Colors.LabelsPen, mx + nx * 2 * off, my + ny * 2 * off, 3, -16);
+                (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = this;
+                drawer.DrawShuffledLabel(aCanvas, "Tb " + _BottomValue.ToString("F3"), ModelDrawer.Colors.LabelsPen, mx - nx * 2 * off, my - ny * 2 * off, 3, 2);
+                (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = this;
+            }
+
+            //Mouse event handlers
+            foreach (Line aLine in new Line[] { topLine, bottomLine })
+            {
+                aLine.DataContext = this;
+                aLine.MouseEnter += new MouseEventHandler(MemberThermalLoadEnter);
+                aLine.MouseLeave += new MouseEventHandler(MemberThermalLoadLeave);
+            }
+        }
+
+        public void MemberThermalLoadEnter(object sender, MouseEventArgs e)
+        {
+            Model.CurModel.LoadAtCursor = (sender as Shape).DataContext as Load;
+            Model.CurModel.ShapeAtCursor = sender as Shape;
+            if (Model.CurModel.HighlightLoadWhenMouseEnter)
+            {
+                (sender as Shape).Stroke = ModelDrawer.Colors.HighlightMemberThermalLoadPen;
+                (sender as Shape).InvalidateVisual();
+            }
+        }
+
+        public void MemberThermalLoadLeave(object sender, MouseEventArgs e)
+        {
+            Model.CurModel.LoadAtCursor = null;
+            Model.CurModel.ShapeAtCursor = null;
+            (sender as Shape).Stroke = ModelDrawer.Colors.MemberThermalLoadsPen;
+            (sender as Shape).InvalidateVisual();
         }
 
         internal void ConvertTo(ModelUnitsC NewUnits)

@@ -26,6 +26,10 @@ namespace LiniaModel
         private float _m1;
         private float _m2;
 
+        //Free thermal deformation (not forces): axial strain and curvature
+        private float _ThermStrain;
+        private float _ThermCurv;
+
         public SubMember(float sDist, float eDist)
         {
             _SDist = sDist;
@@ -189,6 +193,13 @@ namespace LiniaModel
 
         public void InsertThermalLoad(MemberThermalLoad aLoad)
         {
+            //The restraint forces are already in the member end forces (SAxial, SShear, SMoment);
+            //only the free thermal deformation is added, so n, q and m stay as they are.
+            Material mat = aLoad.Member.Mat;
+            Section sec = aLoad.Member.Sec;
+            _ThermStrain += mat.ThermCoeff * (aLoad.TopValue + aLoad.BottomValue) / 2;
+            if (sec.H > 0)
+                _ThermCurv += mat.ThermCoeff * (aLoad.BottomValue - aLoad.TopValue) / sec.H;
         }
 
 
@@ -221,7 +232,7 @@ namespace LiniaModel
             float x = dist - this.SDist;
             float x2 = x * x;
             float n_in_dist = this.n1 + (this.n2 - this.n1) * x / (this.EDist - this.SDist);
-            return ((float)this.SAxial * x + (this.n1 + n_in_dist) * x2 / 4) / E / A + (float)this.SDeltaX;
+            return ((float)this.SAxial * x + (this.n1 + n_in_dist) * x2 / 4) / E / A + (float)this.SDeltaX + _ThermStrain * x;
         }
 
         public float DeltaYAtDist(float dist, float E, float G, float I, float A, float Ay)
@@ -232,7 +243,7 @@ namespace LiniaModel
             float x3 = x2 * x;
             float x4 = x3 * x;
             float x5 = x4 * x;
-            float deltaY = (this.SMoment / 2 * x2 + this.SShear / 6 * x3 + this.q1 / 24 * x4 + (this.q2 - this.q1) / 120 / memberLength * x5) / E / I + (float)this.SSlope * x + (float)this.SDeltaY;
+            float deltaY = (this.SMoment / 2 * x2 + this.SShear / 6 * x3 + this.q1 / 24 * x4 + (this.q2 - this.q1) / 120 / memberLength * x5) / E / I + (float)this.SSlope * x + (float)this.SDeltaY + _ThermCurv * x2 / 2;
             //Deformation produced by shear:
             if (G > 0 && Ay > 0)
                 deltaY -= (this.SShear * x + this.q1 / 2 * x2 + (this.q2 - this.q1) / 6 / memberLength * x3) / G / Ay;
@@ -246,7 +257,7 @@ namespace LiniaModel
             float x2 = x * x;
             float x3 = x2 * x;
             float x4 = x3 * x;
-            float slope = (float)this.SSlope + (this.SMoment * x + this.SShear / 2 * x2 + this.q1 / 6 * x3 + (this.q2 - this.q1) / 24 / memberLength * x4) / E / I;
+            float slope = (float)this.SSlope + (this.SMoment * x + this.SShear / 2 * x2 + this.q1 / 6 * x3 + (this.q2 - this.q1) / 24 / memberLength * x4) / E / I + _ThermCurv * x;
             //Deformation produced by shear:
             if (G > 0 && Ay > 0)
                 slope -= (this.SShear + this.q1 * x + (this.q2 - this.q1) / 2 / memberLength * x2) / G / Ay;
@@ -268,6 +279,7 @@ namespace LiniaModel
             q2 *= Units.DistributedForceUnit.ConversionFactor(Model.CurModel.InputUnits, NewUnits);
             m1 *= Model.CurModel.InputUnits.ForceUnit.FactorTo(NewUnits.ForceUnit.ShortName);
             m2 *= Model.CurModel.InputUnits.ForceUnit.FactorTo(NewUnits.ForceUnit.ShortName);
+            _ThermCurv /= Model.CurModel.InputUnits.LengthUnit.FactorTo(NewUnits.LengthUnit.ShortName);
         }
     }
 }

@@ -1,0 +1,64 @@
+using LiniaModel;
+using LiniaSolver;
+using Xunit;
+
+namespace LiniaTests
+{
+    // The internal-force and displacement data that the Solver leaves on each member, worked by hand.
+    public class SubMemberTests
+    {
+        // A simply supported span L = 4 under w = 2 downwards, as the Solver sets it up: start shear wL/2 and q = -w.
+        [Fact]
+        public void UniformLoadGivesTheParabolicMoment()
+        {
+            SubMember sm = new SubMember(0, 4) { SShear = 4, q1 = -2, q2 = -2 };
+
+            Assert.Equal(4f, sm.MomentAtDist(2), 4);      // wL²/8
+            Assert.Equal(0f, sm.ShearAtDist(2), 4);
+            Assert.Equal(-4f, sm.ShearAtDist(4), 4);
+            Assert.Equal(3f, sm.MomentAtDist(1), 4);      // 4·1 - 2·1²/2
+        }
+
+        // A cantilever of 4 m, free end, 10° on top and 30° below: it grows by αT·L and bends by κ = α(Tb-Tt)/h,
+        // and the thermal load itself adds no internal force.
+        [Fact]
+        public void ThermalLoadAddsTheFreeThermalDeformation()
+        {
+            Section sec = new Section("S", 0.01f, 0.005f, 1e-4f, 0.5f);
+            sec.Material = new Material("Steel", 2e8f, 8e7f, 78.5f, 1e-5f);
+            Member mb = new Member(null, null, sec, DOF.None, DOF.None);
+            SubMember sm = new SubMember(0, 4);
+
+            sm.InsertThermalLoad(new MemberThermalLoad(mb, 10, 30));
+
+            Assert.Equal(8e-4, sm.DeltaXAtDist(4, 2e8f, 0.01f), 7);                       // 1e-5·20·4
+            Assert.Equal(1.6e-3, sm.SlopeAtDist(4, 2e8f, 8e7f, 1e-4f, 0.005f), 7);        // κL, κ = 1e-5·20/0.5
+            Assert.Equal(3.2e-3, sm.DeltaYAtDist(4, 2e8f, 8e7f, 1e-4f, 0.01f, 0.005f), 7); // κL²/2
+            Assert.Equal(0f, sm.AxialAtDist(4));
+            Assert.Equal(0f, sm.MomentAtDist(4));
+        }
+    }
+
+    public class DegreeCoeffsTests
+    {
+        [Fact]
+        public void BandStartsBehindTheEquationInsideTheBand()
+        {
+            DegreeCoeffs inside = new DegreeCoeffs(10, 30, 6);
+            Assert.Equal(5, inside.FirstCoeffDegree);
+            Assert.Equal(11, inside.Coeffs.Length);
+        }
+
+        [Fact]
+        public void BandIsCutAtTheEdgesOfTheSystem()
+        {
+            DegreeCoeffs first = new DegreeCoeffs(2, 30, 6);
+            Assert.Equal(0, first.FirstCoeffDegree);
+            Assert.Equal(8, first.Coeffs.Length);
+
+            DegreeCoeffs last = new DegreeCoeffs(28, 30, 6);
+            Assert.Equal(23, last.FirstCoeffDegree);
+            Assert.Equal(7, last.Coeffs.Length);
+        }
+    }
+}
