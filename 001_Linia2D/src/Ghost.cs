@@ -117,6 +117,7 @@ namespace Linia2D
                 Line mline = Drawer.Line(TheCanvas, TheBrush, 1, gm.SNode.X, gm.SNode.Y, gm.ENode.X, gm.ENode.Y);
                 mline.DataContext = this;
                 mline.StrokeDashArray.Add(3);
+                mline.IsHitTestVisible = false;
                 GhostLines.Add(mline);
             }
         }

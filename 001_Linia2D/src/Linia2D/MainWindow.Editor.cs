@@ -124,14 +124,19 @@ namespace Linia2D
         private static Point FootOnMember(Member mb, Point p, bool onMember)
         {
             double dx = mb.ENode.X - mb.SNode.X, dy = mb.ENode.Y - mb.SNode.Y;
+            if (dx == 0 && dy == 0)
+                return p;
             double t = ((p.X - mb.SNode.X) * dx + (p.Y - mb.SNode.Y) * dy) / (dx * dx + dy * dy);
             if (onMember)
                 t = Math.Max(0, Math.Min(1, t));
             return new Point(mb.SNode.X + t * dx, mb.SNode.Y + t * dy);
         }
 
+        // The node clicked on, else the node at the point, else a new node there.
         private Node NodeAtPoint(Point p)
         {
+            if (CurSnap == SnapKind.None && TheModel.NodeAtCursor != null)
+                return TheModel.NodeAtCursor;
             Node nd = TheModel.Struct.NodeAt((float)p.X, (float)p.Y);
             if (nd == null)
             {
@@ -163,7 +168,9 @@ namespace Linia2D
             Canvas aCanvas = (Canvas)sender;
             Point cp = e.GetPosition(aCanvas);
             ModelDrawer drawer = DrawerOf(aCanvas);
-            if (CurGraphicAction == GraphicActions.Zooming && CurZoom == ZoomKind.Pan)
+            if (CurGraphicAction == GraphicActions.Zooming && e.LeftButton != MouseButtonState.Pressed)
+                Canvas_MouseLeftButtonUp(sender, null);
+            else if (CurGraphicAction == GraphicActions.Zooming && CurZoom == ZoomKind.Pan)
             {
                 drawer.CPX -= (float)((cp.X - DragStart.X) / drawer.Scale);
                 drawer.CPY += (float)((cp.Y - DragStart.Y) / drawer.Scale);
@@ -204,11 +211,10 @@ namespace Linia2D
             if (CurZoom == ZoomKind.Window && ZoomRectangle != null)
             {
                 ModelDrawer drawer = DrawerOf(aCanvas);
-                Point cp = e.GetPosition(aCanvas);
                 if (ZoomRectangle.Width > 2 && ZoomRectangle.Height > 2)
                 {
                     PushZoom(drawer);
-                    drawer.SetCenterPoint(drawer.CanvasToWorld((cp.X + DragStart.X) / 2, (cp.Y + DragStart.Y) / 2));
+                    drawer.SetCenterPoint(drawer.CanvasToWorld(Canvas.GetLeft(ZoomRectangle) + ZoomRectangle.Width / 2, Canvas.GetTop(ZoomRectangle) + ZoomRectangle.Height / 2));
                     drawer.Scale *= (float)Math.Min(aCanvas.ActualWidth / ZoomRectangle.Width, aCanvas.ActualHeight / ZoomRectangle.Height);
                 }
                 ZoomRectangle = null;
@@ -262,6 +268,12 @@ namespace Linia2D
         private void FitBtn_Click(object sender, RoutedEventArgs e)
         {
             PushZoom(DrawerOf(CurCanvas));
+            FitView();
+        }
+
+        // Fits the tab shown to the structure and draws it.
+        private void FitView()
+        {
             TheModel.SetFrontView(CurCanvas);
             MarkSelection();
         }
@@ -313,7 +325,7 @@ namespace Linia2D
                     SelectedMembers.Remove(mb);
                     break;
                 case EditorActions.NewNode:
-                    if (TheModel.Struct.NodeAt((float)p.X, (float)p.Y) != null)
+                    if ((CurSnap == SnapKind.None && nd != null) || TheModel.Struct.NodeAt((float)p.X, (float)p.Y) != null)
                         return;
                     TheModel.Struct.AddNode(new Node((float)p.X, (float)p.Y));
                     break;
@@ -365,6 +377,7 @@ namespace Linia2D
                     {
                         FirstNode = NodeAtPoint(p);
                         PrevPoint = p;
+                        ClearResults();
                         Redraw();
                         return;
                     }
@@ -381,6 +394,8 @@ namespace Linia2D
                     EditMemberWindow emw = new EditMemberWindow(mb);
                     emw.Owner = this;
                     bool? ok = emw.ShowDialog();
+                    if (!TheModel.Struct.Members.Contains(mb))
+                        ok = false;
                     if (ok == true && mb.SNode != oldS)
                     {
                         TheModel.Struct.MembersAtNode[oldS].Remove(mb);
@@ -400,10 +415,12 @@ namespace Linia2D
                         return;
                     SectionSelectInGridWindow ssw = new SectionSelectInGridWindow(true);
                     ssw.Owner = this;
-                    if (ssw.ShowDialog() != true || ssw.SectionSelected == null)
-                        return;
-                    mb.Sec = ssw.SectionSelected;
+                    bool chosen = ssw.ShowDialog() == true && ssw.SectionSelected != null;
                     RefreshSections();
+                    if (chosen)
+                        mb.Sec = ssw.SectionSelected;
+                    else if (!ssw.SectionsChanged)
+                        return;
                     break;
                 case EditorActions.RigidEnds:
                 case EditorActions.PinnedEnds:
@@ -463,6 +480,10 @@ namespace Linia2D
                         Ghost = new StructureGhost(StructurePB, ModelDrawer.Colors.HighlightMemberPen, new List<Node>(SelectedNodes), new List<Member>(SelectedMembers), tt, p);
                         return;
                     }
+                    if (Ghost.Transformation == TransfType.Rotate)
+                        Ghost.Angle = (float)Math.Atan2(p.Y - PrevPoint.Value.Y, p.X - PrevPoint.Value.X);
+                    else
+                        Ghost.EndPoint = p;
                     Ghost.ExecuteTransformation();
                     Ghost.Erase();
                     Ghost = null;

@@ -95,7 +95,7 @@ namespace Linia2D
             RefreshSelectors();
             ResetEditor();
             if (IsLoaded)
-                TheModel.SetFrontView(CurCanvas);
+                FitView();
         }
 
         // Puts the load case and result selectors in step with the model.
@@ -133,6 +133,11 @@ namespace Linia2D
         // the edited model becomes an undo step, and the tab is drawn again.
         private void ModelEdited(string edit)
         {
+            // what the edit took out of the model goes out of the editor too
+            SelectedNodes.RemoveAll(nd => !TheModel.Struct.Nodes.Contains(nd));
+            SelectedMembers.RemoveAll(mb => !TheModel.Struct.Members.Contains(mb));
+            if (!TheModel.Struct.Nodes.Contains(FirstNode)) FirstNode = null;
+            if (!TheModel.Struct.Members.Contains(FirstMember)) FirstMember = null;
             ClearResults();
             PushUndoStep(edit);
             Redraw();
@@ -190,7 +195,7 @@ namespace Linia2D
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            TheModel.SetFrontView(CurCanvas);
+            FitView();
         }
 
         private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
@@ -198,14 +203,14 @@ namespace Linia2D
             if (IsLoaded)
             {
                 UpdateLayout();
-                TheModel.SetFrontView(CurCanvas);
+                FitView();
             }
         }
 
         private void ViewsTC_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (e.Source == ViewsTC && IsLoaded)
-                Dispatcher.BeginInvoke(new Action(() => TheModel.SetFrontView(CurCanvas)), DispatcherPriority.Loaded);
+                Dispatcher.BeginInvoke(new Action(FitView), DispatcherPriority.Loaded);
         }
 
         private void NewMI_Click(object sender, RoutedEventArgs e)

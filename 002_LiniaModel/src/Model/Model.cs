@@ -737,7 +737,7 @@ namespace LiniaModel
             }
             else
             {
-                if (bb1 == 0 & bb2 == 0)
+                if (aa1 * bb2 == aa2 * bb1)
                 {
                     return false;
                 }

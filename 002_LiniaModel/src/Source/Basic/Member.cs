@@ -301,7 +301,7 @@ namespace LiniaModel
 
             if (ModelDrawer.ShowMatLabels)
             {
-                Model.CurModel.Struct._CurDrawer.DrawShuffledLabel(aCanvas, Mat.Name, ModelDrawer.Colors.LabelsPen, LabelsX, LabelsY, 3, 30);
+                Model.CurModel.Struct._CurDrawer.DrawShuffledLabel(aCanvas, Mat == null ? "" : Mat.Name, ModelDrawer.Colors.LabelsPen, LabelsX, LabelsY, 3, 30);
                 //set the datacontext of a label as the member it represents to allow labels to disappear
                 //when their members disappear
                 ((aCanvas.Children[aCanvas.Children.Count - 1]) as FrameworkElement).DataContext = SelectedLine;
