@@ -12,6 +12,7 @@ namespace Linia2D
         {
             Units.Initialize();
             ModelDrawer.Colors = new DrawerColors();
+            new MainWindow().Show();
         }
     }
 }

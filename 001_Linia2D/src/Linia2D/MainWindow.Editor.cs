@@ -537,9 +537,9 @@ namespace Linia2D
                     endw.Owner = this;
                     if (endw.ShowDialog() != true)
                         return;
-                    if (!nd.Restr.HasFlag(RestraintOf(endw.TheNodalDisplacement.Dir)))
+                    if (!CanDisplace(nd, endw.TheNodalDisplacement.Dir))
                     {
-                        MessageBox.Show("The node is not restrained in that direction.", "New nodal displacement", MessageBoxButton.OK, MessageBoxImage.Information);
+                        MessageBox.Show("No support (other than a spring) restrains the node in that direction.", "New nodal displacement", MessageBoxButton.OK, MessageBoxImage.Information);
                         return;
                     }
                     lc.NodalDisplacements.Add(endw.TheNodalDisplacement);
@@ -572,9 +572,11 @@ namespace Linia2D
             ModelEdited(CurAction.ToString());
         }
 
-        private static DOF RestraintOf(LoadDir dir)
+        // A nodal displacement goes on a direction that a support, not a spring, restrains.
+        private bool CanDisplace(Node nd, LoadDir dir)
         {
-            return dir == LoadDir.DirX ? DOF.Dx : dir == LoadDir.DirY ? DOF.Dy : DOF.Gz;
+            DOF restr = dir == LoadDir.DirX ? DOF.Dx : dir == LoadDir.DirY ? DOF.Dy : DOF.Gz;
+            return nd.Restr.HasFlag(restr) && TheModel.Struct.SpringSupportAtNode(nd, restr) == null;
         }
 
         // Opens the load's own dialog; true when it changed the load.
@@ -594,9 +596,9 @@ namespace Linia2D
                 w.Owner = this;
                 if (w.ShowDialog() != true || !w.DisplacementChanged)
                     return false;
-                if (!nd.Node.Restr.HasFlag(RestraintOf(nd.Dir)))
+                if (!CanDisplace(nd.Node, nd.Dir))
                 {
-                    MessageBox.Show("The node is not restrained in that direction.", "Nodal displacement", MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBox.Show("No support (other than a spring) restrains the node in that direction.", "Nodal displacement", MessageBoxButton.OK, MessageBoxImage.Information);
                     nd.Dir = oldDir;
                     nd.IsADisplacement = oldDir != LoadDir.DirZ;
                 }

@@ -82,6 +82,9 @@ namespace Linia2D
         {
             foreach (TabItem ti in ViewsTC.Items)
                 ((Canvas)ti.Content).Background = ModelDrawer.Colors.CanvasBackgroundPen;
+            // the loads' and diagrams' scales are set for the default units
+            ModelDrawer.ResetScales();
+            ModelDrawer.TransformScales(new ModelUnitsC(), TheModel.InputUnits);
             Title = "Linia2D - " + (FileName == null ? "Untitled" : Path.GetFileName(FileName));
             Undo = new UndoManager(TheModel);
             Undo.UndoEnabled_Changed = enabled => UndoMI.IsEnabled = enabled;
@@ -182,7 +185,12 @@ namespace Linia2D
             TheModel.Struct.ResetLimits();
             RefreshSelectors();
             ResetEditor();
-            Redraw();
+            // the drawing scales follow the restored model's units
+            ModelDrawer.TransformScales(old.InputUnits, TheModel.InputUnits);
+            if (old.InputUnits.LengthUnit.ShortName != TheModel.InputUnits.LengthUnit.ShortName)
+                FitView();
+            else
+                Redraw();
         }
 
         private void ClearResults()
@@ -232,8 +240,10 @@ namespace Linia2D
             }
             catch (Exception ex)
             {
+                // the half-read model set the statics: the model shown stays the current one
+                Model.CurModel = TheModel;
+                Structure.CurStructure = TheModel.Struct;
                 MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                NewModel();
                 return;
             }
             ModelLoaded();
@@ -244,7 +254,19 @@ namespace Linia2D
             if (FileName == null)
                 SaveAsMI_Click(sender, e);
             else
+                SaveModel();
+        }
+
+        private void SaveModel()
+        {
+            try
+            {
                 TheModel.GetAsXML().Save(FileName);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Save", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         private void SaveAsMI_Click(object sender, RoutedEventArgs e)
@@ -255,7 +277,7 @@ namespace Linia2D
             if (dlg.ShowDialog(this) != true)
                 return;
             FileName = dlg.FileName;
-            TheModel.GetAsXML().Save(FileName);
+            SaveModel();
             Title = "Linia2D - " + Path.GetFileName(FileName);
         }
 
@@ -267,14 +289,14 @@ namespace Linia2D
         private void PrintMI_Click(object sender, RoutedEventArgs e)
         {
             Canvas aCanvas = CurCanvas;
-            // the canvas drawn through a brush, so that its place in the window does not shift the bitmap
-            DrawingVisual dv = new DrawingVisual();
-            using (DrawingContext dc = dv.RenderOpen())
-                dc.DrawRectangle(new VisualBrush(aCanvas), null, new Rect(0, 0, aCanvas.ActualWidth, aCanvas.ActualHeight));
-            RenderTargetBitmap bmp = new RenderTargetBitmap((int)aCanvas.ActualWidth, (int)aCanvas.ActualHeight, 96, 96, PixelFormats.Pbgra32);
-            bmp.Render(dv);
             try
             {
+                // the canvas drawn through a brush, so that its place in the window does not shift the bitmap
+                DrawingVisual dv = new DrawingVisual();
+                using (DrawingContext dc = dv.RenderOpen())
+                    dc.DrawRectangle(new VisualBrush(aCanvas), null, new Rect(0, 0, aCanvas.ActualWidth, aCanvas.ActualHeight));
+                RenderTargetBitmap bmp = new RenderTargetBitmap((int)aCanvas.ActualWidth, (int)aCanvas.ActualHeight, 96, 96, PixelFormats.Pbgra32);
+                bmp.Render(dv);
                 ViewPrintWindow vpw = new ViewPrintWindow(bmp);
                 vpw.Owner = this;
                 if (vpw.ShowDialog() != true)
@@ -465,6 +487,7 @@ namespace Linia2D
             apw.Owner = this;
             bool cancelled = false;
             apw.button1.Click += (s, a) => cancelled = true;
+            apw.Closing += (s, a) => cancelled = true;
             apw.Show();
             IsEnabled = false;
             try
