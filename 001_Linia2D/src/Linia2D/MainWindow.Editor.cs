@@ -275,6 +275,8 @@ namespace Linia2D
         private void FitView()
         {
             TheModel.SetFrontView(CurCanvas);
+            if (CurCanvas == DisplacementsPB)
+                DrawReactions();
             MarkSelection();
         }
 

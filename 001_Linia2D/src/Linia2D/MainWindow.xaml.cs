@@ -125,11 +125,35 @@ namespace Linia2D
             TheModel.LoadAtCursor = null;
             if (aCanvas == StructurePB) TheModel.DrawStructure(aCanvas);
             else if (aCanvas == LoadsPB) TheModel.DrawLoads(aCanvas);
-            else if (aCanvas == DisplacementsPB) TheModel.DrawDisplacements(aCanvas);
+            else if (aCanvas == DisplacementsPB)
+            {
+                TheModel.DrawDisplacements(aCanvas);
+                DrawReactions();
+            }
             else if (aCanvas == AxialForcesPB) TheModel.DrawAxialForces(aCanvas);
             else if (aCanvas == ShearForcesPB) TheModel.DrawShearForces(aCanvas);
             else TheModel.DrawMoments(aCanvas);
             MarkSelection();
+        }
+
+        // The reactions at the supports, under each node's displacement labels on the Displacements tab.
+        private void DrawReactions()
+        {
+            ResultTarget rt = TheModel.CurResultTarget;
+            if (rt == null || !ModelDrawer.ShowGraphicsValuesLabels)
+                return;
+            List<SupportForce> reactions = rt.IsALoadCase ? rt.TargetLoadCase.SupportForces : rt.TargetCombination.SupportForces;
+            Dictionary<Node, int> shown = new Dictionary<Node, int>();
+            foreach (SupportForce sf in reactions)
+            {
+                int k;
+                shown.TryGetValue(sf.Node, out k);
+                shown[sf.Node] = k + 1;
+                string name = sf.Dir == LoadDir.DirX ? "Rx " : sf.Dir == LoadDir.DirY ? "Ry " : "Mz ";
+                string unit = sf.Dir == LoadDir.DirZ ? Units.MomentUnit.ShortName(TheModel.InputUnits) : TheModel.InputUnits.ForceUnit.ShortName;
+                Point p = TheModel._DisplacementsPBDrawer.WorldToCanvas(sf.Node.X, sf.Node.Y);
+                DisplacementsPB.Children.Add(new TextHost(name + sf.Value.ToString("F3") + "(" + unit + ")", ModelDrawer.Colors.LabelsPen, new Point(p.X + 5, p.Y + 45 + 15 * k)));
+            }
         }
 
         // Every edit that can change the results ends here: the results of the former model go,
