@@ -193,12 +193,17 @@ namespace Linia2D
             }
             else if (Ghost != null && aCanvas == StructurePB)
             {
-                Point p = Snap(drawer.CanvasToWorld(cp));
-                if (Ghost.Transformation == TransfType.Rotate)
-                    Ghost.Angle = (float)Math.Atan2(p.Y - PrevPoint.Value.Y, p.X - PrevPoint.Value.X);
-                else
-                    Ghost.EndPoint = p;
+                MoveGhostTo(Snap(drawer.CanvasToWorld(cp)));
             }
+        }
+
+        // The transformation's ghost follows the point: the angle from the base point for a rotation, else the end point.
+        private void MoveGhostTo(Point p)
+        {
+            if (Ghost.Transformation == TransfType.Rotate)
+                Ghost.Angle = (float)Math.Atan2(p.Y - PrevPoint.Value.Y, p.X - PrevPoint.Value.X);
+            else
+                Ghost.EndPoint = p;
         }
 
         private void Canvas_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
@@ -482,10 +487,7 @@ namespace Linia2D
                         Ghost = new StructureGhost(StructurePB, ModelDrawer.Colors.HighlightMemberPen, new List<Node>(SelectedNodes), new List<Member>(SelectedMembers), tt, p);
                         return;
                     }
-                    if (Ghost.Transformation == TransfType.Rotate)
-                        Ghost.Angle = (float)Math.Atan2(p.Y - PrevPoint.Value.Y, p.X - PrevPoint.Value.X);
-                    else
-                        Ghost.EndPoint = p;
+                    MoveGhostTo(p);
                     Ghost.ExecuteTransformation();
                     Ghost.Erase();
                     Ghost = null;
