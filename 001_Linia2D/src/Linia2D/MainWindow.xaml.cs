@@ -136,7 +136,8 @@ namespace Linia2D
             MarkSelection();
         }
 
-        // The reactions at the supports, under each node's displacement labels on the Displacements tab.
+        // The reactions at the supports, under each node's displacement labels on the Displacements tab:
+        // a SupportForce holds the force of the structure on the support, the reaction is its opposite.
         private void DrawReactions()
         {
             ResultTarget rt = TheModel.CurResultTarget;
@@ -152,7 +153,7 @@ namespace Linia2D
                 string name = sf.Dir == LoadDir.DirX ? "Rx " : sf.Dir == LoadDir.DirY ? "Ry " : "Mz ";
                 string unit = sf.Dir == LoadDir.DirZ ? Units.MomentUnit.ShortName(TheModel.InputUnits) : TheModel.InputUnits.ForceUnit.ShortName;
                 Point p = TheModel._DisplacementsPBDrawer.WorldToCanvas(sf.Node.X, sf.Node.Y);
-                DisplacementsPB.Children.Add(new TextHost(name + sf.Value.ToString("F3") + "(" + unit + ")", ModelDrawer.Colors.LabelsPen, new Point(p.X + 5, p.Y + 45 + 15 * k)));
+                DisplacementsPB.Children.Add(new TextHost(name + (-sf.Value).ToString("F3") + "(" + unit + ")", ModelDrawer.Colors.LabelsPen, new Point(p.X + 5, p.Y + 45 + 15 * k)));
             }
         }
 

@@ -81,6 +81,7 @@ namespace LiniaModel
             if (XMLInputUnits != null)
             {
                 _InputUnits = new ModelUnitsC(XMLInputUnits);
+                AngleConvFactor = Units.AngleUnits["rad"].FactorTo(InputUnits.AngleUnit.ShortName);
             }
             XElement XMLStructure = XMLModel.Element("Structure");
             if (XMLStructure != null)
@@ -505,7 +506,7 @@ namespace LiniaModel
                 }
                 foreach (MemberThermalLoad mtl in lc.MemberThermalLoads.Where(el => el.Member == SourceMember).ToList())
                 {
-                    lc.MemberThermalLoads.Add(new MemberThermalLoad(DestinationMember, mtl.TopValue, mtl.BottomValue));
+                    lc.MemberThermalLoads.Add(new MemberThermalLoad(DestinationMember, mtl.BottomValue, mtl.TopValue));
                 }
             }
         }
@@ -863,11 +864,20 @@ namespace LiniaModel
                         mcl.Dist = TStdis;
                     }
                 }
-                foreach (MemberThermalLoad mtl in lc.MemberThermalLoads)
+                foreach (MemberThermalLoad mtl in lc.MemberThermalLoads.Where(el => el.Member == SourceMember).ToList())
                 {
-                    if (mtl.Member == SourceMember)
+                    // a thermal load acts on the whole member: the destination keeps its own
+                    if (lc.MemberThermalLoads.Any(el => el.Member == DestinationMember))
                     {
-                        mtl.Member = DestinationMember;
+                        lc.MemberThermalLoads.Remove(mtl);
+                        continue;
+                    }
+                    mtl.Member = DestinationMember;
+                    if (work_5 <= 0)
+                    {
+                        float SwapValue = mtl.TopValue;
+                        mtl.TopValue = mtl.BottomValue;
+                        mtl.BottomValue = SwapValue;
                     }
                 }
             }

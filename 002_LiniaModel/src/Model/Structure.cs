@@ -450,7 +450,8 @@ namespace LiniaModel
                                     if (LengthN > NBw)
                                         NBw = LengthN;
                                 }
-                        if (NBw < NBandwidth)
+                        // a part's first trial always renumbers it, so that each part has its own block of numbers
+                        if (i == 0 || NBw < NBandwidth)
                         {
                             for (int k = 0; k < EnsembleFinal.Count; k++)
                                 EnsembleFinal[k].OrdN = ncount + EnsembleFinal.Count - k-1;

@@ -1276,10 +1276,14 @@ namespace LiniaSolver
                     int curEq = ND.Node.OrdN * NDF + (byte)ND.Dir;
                     DegreeCoeffs curDegCoeffs = SupportEquationsCoeffs[curEq];
 
-                    if (ND.Dir == LoadDir.DirZ)
-                        LoadVectors[curLoadCaseNum][curEq] -= curDegCoeffs.Coeffs[curEq - curDegCoeffs.FirstCoeffDegree] * ND.Value * toRadians;
-                    else
-                        LoadVectors[curLoadCaseNum][curEq] -= curDegCoeffs.Coeffs[curEq - curDegCoeffs.FirstCoeffDegree] * ND.Value;
+                    for (int j = curDegCoeffs.FirstCoeffDegree; j < curDegCoeffs.FirstCoeffDegree + curDegCoeffs.Coeffs.Count(); j++)
+                        if (!IESM[j])
+                        {
+                            if (ND.Dir == LoadDir.DirZ)
+                                LoadVectors[curLoadCaseNum][j] -= curDegCoeffs.Coeffs[j - curDegCoeffs.FirstCoeffDegree] * ND.Value * toRadians;
+                            else
+                                LoadVectors[curLoadCaseNum][j] -= curDegCoeffs.Coeffs[j - curDegCoeffs.FirstCoeffDegree] * ND.Value;
+                        }
                 }
 
                 //Calcular los valores de las fuerzas de reacción
