@@ -91,18 +91,22 @@ namespace Linia2D
             return TheModel._MomentsPBDrawer;
         }
 
-        // The clicked world point moved as the current snap says.
+        // The clicked world point moved as the current snap says; a node under the cursor is where a click lands, Origin aside.
         private Point Snap(Point p)
         {
             Member mb = TheModel.MemberAtCursor;
+            if (CurSnap != SnapKind.Origin && TheModel.NodeAtCursor != null)
+                return new Point(TheModel.NodeAtCursor.X, TheModel.NodeAtCursor.Y);
             switch (CurSnap)
             {
                 case SnapKind.Origin:
                     return new Point(0, 0);
-                case SnapKind.Point:
                 case SnapKind.EndPoint:
-                    if (TheModel.NodeAtCursor != null)
-                        return new Point(TheModel.NodeAtCursor.X, TheModel.NodeAtCursor.Y);
+                    if (mb != null)
+                    {
+                        Point sp = new Point(mb.SNode.X, mb.SNode.Y), ep = new Point(mb.ENode.X, mb.ENode.Y);
+                        return (p - sp).Length <= (p - ep).Length ? sp : ep;
+                    }
                     break;
                 case SnapKind.MidPoint:
                     if (mb != null)
@@ -132,11 +136,9 @@ namespace Linia2D
             return new Point(mb.SNode.X + t * dx, mb.SNode.Y + t * dy);
         }
 
-        // The node clicked on, else the node at the point, else a new node there.
+        // The node at the (snapped) point, else a new node there.
         private Node NodeAtPoint(Point p)
         {
-            if (CurSnap == SnapKind.None && TheModel.NodeAtCursor != null)
-                return TheModel.NodeAtCursor;
             Node nd = TheModel.Struct.NodeAt((float)p.X, (float)p.Y);
             if (nd == null)
             {
@@ -332,7 +334,7 @@ namespace Linia2D
                     SelectedMembers.Remove(mb);
                     break;
                 case EditorActions.NewNode:
-                    if ((CurSnap == SnapKind.None && nd != null) || TheModel.Struct.NodeAt((float)p.X, (float)p.Y) != null)
+                    if (TheModel.Struct.NodeAt((float)p.X, (float)p.Y) != null)
                         return;
                     TheModel.Struct.AddNode(new Node((float)p.X, (float)p.Y));
                     break;
@@ -488,6 +490,9 @@ namespace Linia2D
                         return;
                     }
                     MoveGhostTo(p);
+                    // a click on the base point ends no transformation: the ghost waits for the end point
+                    if (Ghost.Transformation != TransfType.Rotate && Math.Abs(p.X - PrevPoint.Value.X) <= 0.01 && Math.Abs(p.Y - PrevPoint.Value.Y) <= 0.01)
+                        return;
                     Ghost.ExecuteTransformation();
                     Ghost.Erase();
                     Ghost = null;
