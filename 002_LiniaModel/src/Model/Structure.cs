@@ -450,8 +450,8 @@ namespace LiniaModel
                                     if (LengthN > NBw)
                                         NBw = LengthN;
                                 }
-                        // a part's first trial always renumbers it, so that each part has its own block of numbers
-                        if (i == 0 || NBw < NBandwidth)
+                        // among independent parts, a part's first trial always renumbers it, so that each part has its own block of numbers
+                        if (NBw < NBandwidth || (i == 0 && EnsembleTemp.Count < Nodes.Count))
                         {
                             for (int k = 0; k < EnsembleFinal.Count; k++)
                                 EnsembleFinal[k].OrdN = ncount + EnsembleFinal.Count - k-1;
