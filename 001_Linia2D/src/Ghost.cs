@@ -180,7 +180,7 @@ namespace Linia2D
                 if (_EndPoint != value)
                 {
                     _EndPoint = value;
-                    if (Math.Abs(_EndPoint.X - BasePoint.X) > 0.01 || Math.Abs(_EndPoint.Y - BasePoint.Y) > 0.01)
+                    if (!EndsOnBasePoint)
                     {
                         Erase();
                         ApplyTransform();
@@ -188,6 +188,12 @@ namespace Linia2D
                     }
                 }
             }
+        }
+
+        // An end point on the base point gives no transformation to draw or carry out.
+        public bool EndsOnBasePoint
+        {
+            get { return Math.Abs(_EndPoint.X - BasePoint.X) <= 0.01 && Math.Abs(_EndPoint.Y - BasePoint.Y) <= 0.01; }
         }
 
         public void ExecuteTransformation()

@@ -491,7 +491,7 @@ namespace Linia2D
                     }
                     MoveGhostTo(p);
                     // a click on the base point ends no transformation: the ghost waits for the end point
-                    if (Ghost.Transformation != TransfType.Rotate && Math.Abs(p.X - PrevPoint.Value.X) <= 0.01 && Math.Abs(p.Y - PrevPoint.Value.Y) <= 0.01)
+                    if (Ghost.Transformation != TransfType.Rotate && Ghost.EndsOnBasePoint)
                         return;
                     Ghost.ExecuteTransformation();
                     Ghost.Erase();
