@@ -341,10 +341,21 @@ namespace Linia2D
                 case EditorActions.EditNode:
                     if (nd == null)
                         return;
+                    // as a node moved on the canvas: its members' loads follow their new lengths, then the clean-up
+                    float nx = nd.X, ny = nd.Y;
+                    List<Tuple<Member, float>> lengths = TheModel.Struct.MembersAtNode[nd].Select(el => new Tuple<Member, float>(el, el.Length)).ToList();
                     EditNodeWindow enw = new EditNodeWindow(nd);
                     enw.Owner = this;
                     if (enw.ShowDialog() != true || !enw.NodeChanged)
                         return;
+                    if (nd.X != nx || nd.Y != ny)
+                    {
+                        foreach (Tuple<Member, float> tup in lengths)
+                            TheModel.AdjustMemberLoads(tup.Item1, tup.Item1.SNode == nd, tup.Item2);
+                        TheModel.DeleteOverlappedNodes();
+                        TheModel.DeleteOverlappedMembers();
+                        TheModel.DeleteLength0Members();
+                    }
                     break;
                 case EditorActions.FixedRestraint:
                 case EditorActions.PinnedRestraint:

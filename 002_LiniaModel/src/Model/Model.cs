@@ -486,7 +486,7 @@ namespace LiniaModel
                 mdls = lc.MemberDistrLoads.Where(el => el.Member == SourceMember);
                 foreach (MemberDistrLoad mdl in mdls)
                 {
-                    aldm = new MemberDistrLoad(DestinationMember, mdl.Dir, mdl.IsGlobal, mdl.IsAForce, mdl.AreDistancesRelative, mdl.EValue, mdl.SValue, mdl.AreDistancesRelative ? 1 - mdl.RelSDist - mdl.RelLength : DestinationMember.Length - mdl.Length - mdl.SDist, mdl.AreDistancesRelative ? mdl.RelLength : mdl.Length);
+                    aldm = new MemberDistrLoad(DestinationMember, mdl.Dir, mdl.IsGlobal, mdl.IsAForce, mdl.AreDistancesRelative, mdl.EValue * mdl.ReversedSign, mdl.SValue * mdl.ReversedSign, mdl.AreDistancesRelative ? 1 - mdl.RelSDist - mdl.RelLength : DestinationMember.Length - mdl.Length - mdl.SDist, mdl.AreDistancesRelative ? mdl.RelLength : mdl.Length);
                     lst.Add(aldm);
                 }
                 foreach (MemberDistrLoad antm in lst)
@@ -497,7 +497,7 @@ namespace LiniaModel
                 mcls = lc.MemberConcLoads.Where(el => el.Member == SourceMember);
                 foreach (MemberConcLoad mcl in mcls)
                 {
-                    amcl = new MemberConcLoad(DestinationMember, mcl.Dir, mcl.IsGlobal, mcl.IsAForce, mcl.AreDistancesRelative, mcl.Value, mcl.AreDistancesRelative ? 1 - mcl.RelDist : DestinationMember.Length - mcl.Dist);
+                    amcl = new MemberConcLoad(DestinationMember, mcl.Dir, mcl.IsGlobal, mcl.IsAForce, mcl.AreDistancesRelative, mcl.Value * mcl.ReversedSign, mcl.AreDistancesRelative ? 1 - mcl.RelDist : DestinationMember.Length - mcl.Dist);
                     lst2.Add(amcl);
                 }
                 foreach (MemberConcLoad antmc in lst2)
@@ -689,6 +689,7 @@ namespace LiniaModel
             newMem = new Member(aMember);
             ml = aMember.Length;
             CloneMemberLoads(aMember, newMem);
+            List<MemberDistrLoad> relative = MakeDistrLoadsAbsolute(aMember, newMem);
             Struct.MembersAtNode[aMember.ENode].Remove(aMember);
             Struct.MembersAtNode[curnd].Add(aMember);
             aMember.ENode = curnd;
@@ -696,7 +697,28 @@ namespace LiniaModel
             Struct.AddMember(newMem);
             AdjustMemberLoads(aMember, false, ml);
             AdjustMemberLoads(newMem, true, ml);
+            SetDistancesRelative(relative, true);
             return newMem;
+        }
+
+        //Break and Merge keep a relative distributed load where it stands, as an absolute one: it is absolute
+        //while its member changes, then relative again to its new member (Move and Rotate stretch it instead)
+        private List<MemberDistrLoad> MakeDistrLoadsAbsolute(params Member[] Members)
+        {
+            List<MemberDistrLoad> lst = LoadCases.SelectMany(lc => lc.MemberDistrLoads).Where(el => el.AreDistancesRelative && Members.Contains(el.Member)).ToList();
+            SetDistancesRelative(lst, false);
+            return lst;
+        }
+
+        private static void SetDistancesRelative(List<MemberDistrLoad> Loads, bool Relative)
+        {
+            foreach (MemberDistrLoad mdl in Loads)
+            {
+                float sDist = mdl.SDist, length = mdl.Length;
+                mdl.AreDistancesRelative = Relative;
+                mdl.SDist = sDist;
+                mdl.Length = length;
+            }
         }
 
         public bool IntersectMembers(Member Member1, Member Member2)
@@ -777,6 +799,7 @@ namespace LiniaModel
             {
                 return false;
             }
+            List<MemberDistrLoad> relative = MakeDistrLoadsAbsolute(member_1);
             if (x_ax1 > aLen + 0.00001)
             {
                 Struct.MembersAtNode[member_1.ENode].Remove(member_1);
@@ -807,6 +830,7 @@ namespace LiniaModel
                 AdjustMemberLoads(member_1, true, aLen);
             }
             TransferMemberLoads(member_2, member_1);
+            SetDistancesRelative(relative, true);
             Struct.RemoveMember(member_2);
             List<Node> or_nd = GetOrphanNodes();
             DeleteNodes(or_nd);
@@ -838,8 +862,8 @@ namespace LiniaModel
                         else
                         {
                             float SwapValue = mdl.SValue;
-                            mdl.SValue = mdl.EValue;
-                            mdl.EValue = SwapValue;
+                            mdl.SValue = mdl.EValue * mdl.ReversedSign;
+                            mdl.EValue = SwapValue * mdl.ReversedSign;
                             TStdis = work_4 - mdl.SDist - Len;
                         }
                         mdl.Member = DestinationMember;
@@ -859,6 +883,7 @@ namespace LiniaModel
                         else
                         {
                             TStdis = work_4 - mcl.Dist;
+                            mcl.Value *= mcl.ReversedSign;
                         }
                         mcl.Member = DestinationMember;
                         mcl.Dist = TStdis;

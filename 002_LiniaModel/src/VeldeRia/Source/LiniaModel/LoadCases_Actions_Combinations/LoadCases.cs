@@ -477,6 +477,12 @@ namespace LiniaModel
         {
             get { if (IsAForce) return "Force"; else return "Moment"; ; }
         }
+
+        //the sign the load's values take on a member that runs the other way: a local force turns round with the member's axes, a moment or a global force does not
+        public float ReversedSign
+        {
+            get { return !IsGlobal && IsAForce ? -1 : 1; }
+        }
     }
 
     [Serializable]
