@@ -30,7 +30,7 @@ namespace Linia2D
         private void XTB_LostFocus(object sender, RoutedEventArgs e)
         {
             float val;
-            if (float.TryParse(XTB.Text, out val))
+            if (XTB.Text != X.ToString() && float.TryParse(XTB.Text, out val)) // untouched text keeps the exact value
                 X = val;
             XTB.Text = X.ToString();
         }
@@ -38,7 +38,7 @@ namespace Linia2D
         private void YTB_LostFocus(object sender, RoutedEventArgs e)
         {
             float val;
-            if (float.TryParse(YTB.Text, out val))
+            if (YTB.Text != Y.ToString() && float.TryParse(YTB.Text, out val)) // untouched text keeps the exact value
                 Y = val;
             YTB.Text = Y.ToString();
         }
