@@ -37,6 +37,16 @@ namespace LiniaTests
             Assert.Equal(0f, sm.AxialAtDist(4));
             Assert.Equal(0f, sm.MomentAtDist(4));
         }
+
+        // An axial load growing from 0 to 3 along 3 m, with EA = 1: N = x²/2, so δ = x³/6 at the end.
+        [Fact]
+        public void LinearAxialLoadGivesTheCubicElongation()
+        {
+            SubMember sm = new SubMember(0, 3) { n1 = 0, n2 = 3 };
+
+            Assert.Equal(4.5f, sm.AxialAtDist(3), 4);
+            Assert.Equal(4.5f, sm.DeltaXAtDist(3, 1, 1), 4);
+        }
     }
 
     public class DegreeCoeffsTests

@@ -176,63 +176,72 @@ namespace LiniaModel
         }
 
         #region Serializing and deserializing
-        // For serializing in binary
+        // For serializing in binary: brushes are not serializable, their colours are kept as text
         public DrawerColors(SerializationInfo info, StreamingContext ctxt)
         {
-            NodesPen = (Brush)info.GetValue("NodesPen", typeof(Brush));
-            NodesFillPen = (Brush)info.GetValue("NodesFillPen", typeof(Brush));
-            HighlightNodePen = (Brush)info.GetValue("HighlightNodePen", typeof(Brush));
-            SupportsPen = (Brush)info.GetValue("SupportsPen", typeof(Brush));
-            SpringsPen = (Brush)info.GetValue("SpringsPen", typeof(Brush));
-            MembersPens = (List<Brush>)info.GetValue("MembersPens", typeof(List<Brush>));
-            HighlightMemberPen = (Brush)info.GetValue("HighlightMemberPen", typeof(Brush));
+            CanvasBackgroundPen = ColorBrush(info.GetString("CanvasBackgroundPen"));
 
-            NodeLoadsPen = (Brush)info.GetValue("NodeLoadsPen", typeof(Brush));
-            HighlightNodeLoadPen = (Brush)info.GetValue("HighlightNodeLoadPen", typeof(Brush));
-            NodalDisplacementsPen = (Brush)info.GetValue("NodalDisplacementsPen", typeof(Brush));
-            HighlightNodalDisplacementPen = (Brush)info.GetValue("HighlightNodalDisplacementPen", typeof(Brush));
+            NodesPen = ColorBrush(info.GetString("NodesPen"));
+            NodesFillPen = ColorBrush(info.GetString("NodesFillPen"));
+            HighlightNodePen = ColorBrush(info.GetString("HighlightNodePen"));
+            SupportsPen = ColorBrush(info.GetString("SupportsPen"));
+            SpringsPen = ColorBrush(info.GetString("SpringsPen"));
+            MembersPens = ((string[])info.GetValue("MembersPens", typeof(string[]))).Select(ColorBrush).ToList();
+            HighlightMemberPen = ColorBrush(info.GetString("HighlightMemberPen"));
 
-            MemberDistrLoadsPen = (Brush)info.GetValue("MemberDistrLoadsPen", typeof(Brush));
-            HighlightMemberDistrLoadPen = (Brush)info.GetValue("HighlightMemberDistrLoadPen", typeof(Brush));
-            MemberConcLoadsPen = (Brush)info.GetValue("MemberConcLoadsPen", typeof(Brush));
-            HighlightMemberConcLoadPen = (Brush)info.GetValue("HighlightMemberConcLoadPen", typeof(Brush));
-            MemberThermalLoadsPen = (Brush)info.GetValue("MemberThermalLoadsPen", typeof(Brush));
-            HighlightMemberThermalLoadPen = (Brush)info.GetValue("HighlightMemberThermalLoadPen", typeof(Brush));
+            NodeLoadsPen = ColorBrush(info.GetString("NodeLoadsPen"));
+            HighlightNodeLoadPen = ColorBrush(info.GetString("HighlightNodeLoadPen"));
+            NodalDisplacementsPen = ColorBrush(info.GetString("NodalDisplacementsPen"));
+            HighlightNodalDisplacementPen = ColorBrush(info.GetString("HighlightNodalDisplacementPen"));
 
-            MemberDisplacementsPen = (Brush)info.GetValue("MemberDisplacementsPen", typeof(Brush));
-            MemberInternalForces1Pen = (Brush)info.GetValue("MemberInternalForces1Pen", typeof(Brush));
-            MemberInternalForces2Pen = (Brush)info.GetValue("MemberInternalForces2Pen", typeof(Brush));
+            MemberDistrLoadsPen = ColorBrush(info.GetString("MemberDistrLoadsPen"));
+            HighlightMemberDistrLoadPen = ColorBrush(info.GetString("HighlightMemberDistrLoadPen"));
+            MemberConcLoadsPen = ColorBrush(info.GetString("MemberConcLoadsPen"));
+            HighlightMemberConcLoadPen = ColorBrush(info.GetString("HighlightMemberConcLoadPen"));
+            MemberThermalLoadsPen = ColorBrush(info.GetString("MemberThermalLoadsPen"));
+            HighlightMemberThermalLoadPen = ColorBrush(info.GetString("HighlightMemberThermalLoadPen"));
 
-            LabelsPen = (Brush)info.GetValue("LabelsPen", typeof(Brush));
+            MemberDisplacementsPen = ColorBrush(info.GetString("MemberDisplacementsPen"));
+            MemberInternalForces1Pen = ColorBrush(info.GetString("MemberInternalForces1Pen"));
+            MemberInternalForces2Pen = ColorBrush(info.GetString("MemberInternalForces2Pen"));
+
+            LabelsPen = ColorBrush(info.GetString("LabelsPen"));
         }
 
         public void GetObjectData(SerializationInfo info, StreamingContext ctxt)
         {
-            info.AddValue("NodesPen", NodesPen);
-            info.AddValue("NodesFillPen", NodesFillPen);
-            info.AddValue("HighlightNodePen", HighlightNodePen);
-            info.AddValue("SupportsPen", SupportsPen);
-            info.AddValue("SpringsPen", SpringsPen);
-            info.AddValue("MembersPens", MembersPens);
-            info.AddValue("HighlightMemberPen", HighlightMemberPen);
+            info.AddValue("CanvasBackgroundPen", CanvasBackgroundPen.ToString());
 
-            info.AddValue("NodeLoadsPen", NodeLoadsPen);
-            info.AddValue("HighlightNodeLoadPen", HighlightNodeLoadPen);
-            info.AddValue("NodalDisplacementsPen", NodalDisplacementsPen);
-            info.AddValue("HighlightNodalDisplacementPen", HighlightNodalDisplacementPen);
+            info.AddValue("NodesPen", NodesPen.ToString());
+            info.AddValue("NodesFillPen", NodesFillPen.ToString());
+            info.AddValue("HighlightNodePen", HighlightNodePen.ToString());
+            info.AddValue("SupportsPen", SupportsPen.ToString());
+            info.AddValue("SpringsPen", SpringsPen.ToString());
+            info.AddValue("MembersPens", MembersPens.Select(b => b.ToString()).ToArray());
+            info.AddValue("HighlightMemberPen", HighlightMemberPen.ToString());
 
-            info.AddValue("MemberDistrLoadsPen", MemberDistrLoadsPen);
-            info.AddValue("HighlightMemberDistrLoadPen", HighlightMemberDistrLoadPen);
-            info.AddValue("MemberConcLoadsPen", MemberConcLoadsPen);
-            info.AddValue("HighlightMemberConcLoadPen", HighlightMemberConcLoadPen);
-            info.AddValue("MemberThermalLoadsPen", MemberThermalLoadsPen);
-            info.AddValue("HighlightMemberThermalLoadPen", HighlightMemberThermalLoadPen);
+            info.AddValue("NodeLoadsPen", NodeLoadsPen.ToString());
+            info.AddValue("HighlightNodeLoadPen", HighlightNodeLoadPen.ToString());
+            info.AddValue("NodalDisplacementsPen", NodalDisplacementsPen.ToString());
+            info.AddValue("HighlightNodalDisplacementPen", HighlightNodalDisplacementPen.ToString());
 
-            info.AddValue("MemberDisplacementsPen", MemberDisplacementsPen);
-            info.AddValue("MemberInternalForces1Pen", MemberInternalForces1Pen);
-            info.AddValue("MemberInternalForces2Pen", MemberInternalForces2Pen);
+            info.AddValue("MemberDistrLoadsPen", MemberDistrLoadsPen.ToString());
+            info.AddValue("HighlightMemberDistrLoadPen", HighlightMemberDistrLoadPen.ToString());
+            info.AddValue("MemberConcLoadsPen", MemberConcLoadsPen.ToString());
+            info.AddValue("HighlightMemberConcLoadPen", HighlightMemberConcLoadPen.ToString());
+            info.AddValue("MemberThermalLoadsPen", MemberThermalLoadsPen.ToString());
+            info.AddValue("HighlightMemberThermalLoadPen", HighlightMemberThermalLoadPen.ToString());
 
-            info.AddValue("LabelsPen", LabelsPen);
+            info.AddValue("MemberDisplacementsPen", MemberDisplacementsPen.ToString());
+            info.AddValue("MemberInternalForces1Pen", MemberInternalForces1Pen.ToString());
+            info.AddValue("MemberInternalForces2Pen", MemberInternalForces2Pen.ToString());
+
+            info.AddValue("LabelsPen", LabelsPen.ToString());
+        }
+
+        private static Brush ColorBrush(string color)
+        {
+            return new SolidColorBrush((Color)ColorConverter.ConvertFromString(color));
         }
         #endregion
     }

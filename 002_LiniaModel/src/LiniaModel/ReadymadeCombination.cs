@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace LiniaModel
@@ -34,23 +35,23 @@ namespace LiniaModel
         {
             Name = XCombination.Attribute("name").Value;
             if (XCombination.Attribute("genericfactor") != null)
-                GenericFactor = float.Parse(XCombination.Attribute("genericfactor").Value);
+                GenericFactor = float.Parse(XCombination.Attribute("genericfactor").Value, CultureInfo.InvariantCulture);
             if (XCombination.Attribute("deadfactor") != null)
-                DeadFactor = float.Parse(XCombination.Attribute("deadfactor").Value);
+                DeadFactor = float.Parse(XCombination.Attribute("deadfactor").Value, CultureInfo.InvariantCulture);
             if (XCombination.Attribute("livefactor") != null)
-                LiveFactor = float.Parse(XCombination.Attribute("livefactor").Value);
+                LiveFactor = float.Parse(XCombination.Attribute("livefactor").Value, CultureInfo.InvariantCulture);
             if (XCombination.Attribute("windfactor") != null)
-                WindFactor = float.Parse(XCombination.Attribute("windfactor").Value);
+                WindFactor = float.Parse(XCombination.Attribute("windfactor").Value, CultureInfo.InvariantCulture);
             if (XCombination.Attribute("seismfactor") != null)
-                SeismFactor = float.Parse(XCombination.Attribute("seismfactor").Value);
+                SeismFactor = float.Parse(XCombination.Attribute("seismfactor").Value, CultureInfo.InvariantCulture);
             if (XCombination.Attribute("earthPressurefactor") != null)
-                EarthPressureFactor = float.Parse(XCombination.Attribute("earthPressurefactor").Value);
+                EarthPressureFactor = float.Parse(XCombination.Attribute("earthPressurefactor").Value, CultureInfo.InvariantCulture);
             if (XCombination.Attribute("liquidPressurefactor") != null)
-                LiquidPressureFactor = float.Parse(XCombination.Attribute("liquidPressurefactor").Value);
+                LiquidPressureFactor = float.Parse(XCombination.Attribute("liquidPressurefactor").Value, CultureInfo.InvariantCulture);
             if (XCombination.Attribute("settlementfactor") != null)
-                SettlementFactor = float.Parse(XCombination.Attribute("settlementfactor").Value);
+                SettlementFactor = float.Parse(XCombination.Attribute("settlementfactor").Value, CultureInfo.InvariantCulture);
             if (XCombination.Attribute("temperaturefactor") != null)
-                TemperatureFactor = float.Parse(XCombination.Attribute("temperaturefactor").Value);
+                TemperatureFactor = float.Parse(XCombination.Attribute("temperaturefactor").Value, CultureInfo.InvariantCulture);
         }
 
         public ReadymadeCombination(ReadymadeCombination aCombination)

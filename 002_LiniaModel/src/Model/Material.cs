@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -25,10 +26,10 @@ namespace LiniaModel
         public Material(XElement XMaterial)
         {
             _Name = XMaterial.Attribute("name").Value;
-            _E = float.Parse(XMaterial.Attribute("elasticitymodulus").Value);
-            _G = float.Parse(XMaterial.Attribute("shearmodulus").Value);
-            _Dens = float.Parse(XMaterial.Attribute("density").Value);
-            _ThermCoeff = float.Parse(XMaterial.Attribute("thermalexpcoeff").Value);
+            _E = float.Parse(XMaterial.Attribute("elasticitymodulus").Value, CultureInfo.InvariantCulture);
+            _G = float.Parse(XMaterial.Attribute("shearmodulus").Value, CultureInfo.InvariantCulture);
+            _Dens = float.Parse(XMaterial.Attribute("density").Value, CultureInfo.InvariantCulture);
+            _ThermCoeff = float.Parse(XMaterial.Attribute("thermalexpcoeff").Value, CultureInfo.InvariantCulture);
         }
         public Material(string name, float e, float g, float dens, float thermCoeff)
         {
@@ -119,10 +120,10 @@ namespace LiniaModel
             XElement XMaterial = new XElement("Material");
             XMaterial.SetAttributeValue("id", Structure.CurStructure != null ? Structure.CurStructure.Materials.IndexOf(this) + 1 : -1);
             XMaterial.SetAttributeValue("name", _Name);
-            XMaterial.SetAttributeValue("elasticitymodulus", _E.ToString());
-            XMaterial.SetAttributeValue("shearmodulus", _G.ToString());
-            XMaterial.SetAttributeValue("density", _Dens.ToString());
-            XMaterial.SetAttributeValue("thermalexpcoeff", _ThermCoeff.ToString());
+            XMaterial.SetAttributeValue("elasticitymodulus", _E.ToString(CultureInfo.InvariantCulture));
+            XMaterial.SetAttributeValue("shearmodulus", _G.ToString(CultureInfo.InvariantCulture));
+            XMaterial.SetAttributeValue("density", _Dens.ToString(CultureInfo.InvariantCulture));
+            XMaterial.SetAttributeValue("thermalexpcoeff", _ThermCoeff.ToString(CultureInfo.InvariantCulture));
             return XMaterial;
         }
     }

@@ -523,9 +523,9 @@ namespace LiniaModel
 
         public SpringSupport SpringSupportAtNode(Node aNode, DOF Dir)
         {           
-            for (int i = 0; i < Structure.CurStructure.SpringSupports.Count; i++)
+            for (int i = 0; i < SpringSupports.Count; i++)
             {
-                SpringSupport aSpring = Structure.CurStructure.SpringSupports[i];
+                SpringSupport aSpring = SpringSupports[i];
                 if (aSpring.Node == aNode && aSpring.RestrDir.HasFlag(Dir))
                     return aSpring;
             }

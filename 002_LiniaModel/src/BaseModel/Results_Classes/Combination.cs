@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -150,30 +151,30 @@ namespace LiniaModel
                 if (IsCategorized)
                 {
                     if (XCombination.Attribute("genericfactor") != null)
-                        GenericFactor = float.Parse(XCombination.Attribute("genericfactor").Value);
+                        GenericFactor = float.Parse(XCombination.Attribute("genericfactor").Value, CultureInfo.InvariantCulture);
                     if (XCombination.Attribute("deadfactor") != null)
-                        DeadFactor = float.Parse(XCombination.Attribute("deadfactor").Value);
+                        DeadFactor = float.Parse(XCombination.Attribute("deadfactor").Value, CultureInfo.InvariantCulture);
 
                     if (XCombination.Attribute("livefactor") != null)
-                        LiveFactor = float.Parse(XCombination.Attribute("livefactor").Value);
+                        LiveFactor = float.Parse(XCombination.Attribute("livefactor").Value, CultureInfo.InvariantCulture);
 
                     if (XCombination.Attribute("windfactor") != null)
-                        WindFactor = float.Parse(XCombination.Attribute("windfactor").Value);
+                        WindFactor = float.Parse(XCombination.Attribute("windfactor").Value, CultureInfo.InvariantCulture);
 
                     if (XCombination.Attribute("seismfactor") != null)
-                        SeismFactor = float.Parse(XCombination.Attribute("seismfactor").Value);
+                        SeismFactor = float.Parse(XCombination.Attribute("seismfactor").Value, CultureInfo.InvariantCulture);
 
                     if (XCombination.Attribute("earthPressurefactor") != null)
-                        EarthPressureFactor = float.Parse(XCombination.Attribute("earthPressurefactor").Value);
+                        EarthPressureFactor = float.Parse(XCombination.Attribute("earthPressurefactor").Value, CultureInfo.InvariantCulture);
 
                     if (XCombination.Attribute("liquidPressurefactor") != null)
-                        LiquidPressureFactor = float.Parse(XCombination.Attribute("liquidPressurefactor").Value);
+                        LiquidPressureFactor = float.Parse(XCombination.Attribute("liquidPressurefactor").Value, CultureInfo.InvariantCulture);
 
                     if (XCombination.Attribute("settlementfactor") != null)
-                        SettlementFactor = float.Parse(XCombination.Attribute("settlementfactor").Value);
+                        SettlementFactor = float.Parse(XCombination.Attribute("settlementfactor").Value, CultureInfo.InvariantCulture);
 
                     if (XCombination.Attribute("temperaturefactor") != null)
-                        TemperatureFactor = float.Parse(XCombination.Attribute("temperaturefactor").Value);
+                        TemperatureFactor = float.Parse(XCombination.Attribute("temperaturefactor").Value, CultureInfo.InvariantCulture);
                 }
                 else if (XCombination.Attribute("loadcases") != null && XCombination.Attribute("loadcasesfactors") != null)
                 {
@@ -192,7 +193,7 @@ namespace LiniaModel
                         for (int i = 0; i < valuesArray.Count<string>(); i++)
                         {
                             iCase = int.Parse(valuesArray[i])-1;
-                            fFactor = float.Parse(factorsArray[i]);
+                            fFactor = float.Parse(factorsArray[i], CultureInfo.InvariantCulture);
 
                             WeightedLoadCases.Add(new WeightedLoadCase(Model.CurModel.LoadCases[iCase], fFactor));
                         }
@@ -367,6 +368,9 @@ namespace LiniaModel
         /// <returns>Indicates wether the computation was succesful.</returns>
         public bool GetResults()
         {
+            if (IsCategorized)
+                ResetWeightedLoadCases();
+
             if (WeightedLoadCases.Count == 0)
                 return false;
 
@@ -379,9 +383,6 @@ namespace LiniaModel
             }
 
             ClearResults();
-
-            if (IsCategorized)
-                ResetWeightedLoadCases();
 
                     // Calculos de los desplazamientos en los Nodos
             for (int i = 0; i < Model.CurModel.Struct.Nodes.Count<Node>(); i++)
@@ -812,35 +813,35 @@ namespace LiniaModel
             if (IsCategorized)
             {
                 if (GenericFactor != 0)
-                    XCombination.SetAttributeValue("genericfactor", GenericFactor.ToString());                
+                    XCombination.SetAttributeValue("genericfactor", GenericFactor.ToString(CultureInfo.InvariantCulture));                
                 if (DeadFactor != 0)
-                    XCombination.SetAttributeValue("deadfactor", DeadFactor.ToString());
+                    XCombination.SetAttributeValue("deadfactor", DeadFactor.ToString(CultureInfo.InvariantCulture));
                 if (LiveFactor != 0)
-                    XCombination.SetAttributeValue("livefactor", LiveFactor.ToString());
+                    XCombination.SetAttributeValue("livefactor", LiveFactor.ToString(CultureInfo.InvariantCulture));
                 if (WindFactor != 0)
-                    XCombination.SetAttributeValue("windfactor", WindFactor.ToString());
+                    XCombination.SetAttributeValue("windfactor", WindFactor.ToString(CultureInfo.InvariantCulture));
                 if (SeismFactor != 0)
-                    XCombination.SetAttributeValue("seismfactor", SeismFactor.ToString());
+                    XCombination.SetAttributeValue("seismfactor", SeismFactor.ToString(CultureInfo.InvariantCulture));
                 if (EarthPressureFactor != 0)
-                    XCombination.SetAttributeValue("earthPressurefactor", EarthPressureFactor.ToString());
+                    XCombination.SetAttributeValue("earthPressurefactor", EarthPressureFactor.ToString(CultureInfo.InvariantCulture));
                 if (LiquidPressureFactor != 0)
-                    XCombination.SetAttributeValue("liquidPressurefactor", LiquidPressureFactor.ToString());
+                    XCombination.SetAttributeValue("liquidPressurefactor", LiquidPressureFactor.ToString(CultureInfo.InvariantCulture));
                 if (SettlementFactor != 0)
-                    XCombination.SetAttributeValue("settlementfactor", SettlementFactor.ToString());
+                    XCombination.SetAttributeValue("settlementfactor", SettlementFactor.ToString(CultureInfo.InvariantCulture));
                 if (TemperatureFactor != 0)
-                    XCombination.SetAttributeValue("temperaturefactor", TemperatureFactor.ToString());
+                    XCombination.SetAttributeValue("temperaturefactor", TemperatureFactor.ToString(CultureInfo.InvariantCulture));
             }
             else
             {
                 if (Model.CurModel != null && WeightedLoadCases.Count > 0)
                 {
                     string sValues = (Model.CurModel.LoadCases.IndexOf(WeightedLoadCases[0].LoadCase) + 1).ToString();
-                    string sFactors = (WeightedLoadCases[0].Factor).ToString();
+                    string sFactors = (WeightedLoadCases[0].Factor).ToString(CultureInfo.InvariantCulture);
 
                     for (int i = 1; i < WeightedLoadCases.Count; i++)
                     {
                         sValues += ";" + (Model.CurModel.LoadCases.IndexOf(WeightedLoadCases[i].LoadCase) + 1).ToString();
-                        sFactors += ";" + (WeightedLoadCases[i].Factor).ToString();
+                        sFactors += ";" + (WeightedLoadCases[i].Factor).ToString(CultureInfo.InvariantCulture);
                     }
 
                     XCombination.SetAttributeValue("loadcases", sValues);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -57,7 +58,7 @@ namespace LiniaModel
 
         public Node(float x, float y) : this(x, y, DOF.None, -1) { }
 
-        public Node(XElement XNode) : this(float.Parse(XNode.Attribute("x").Value), float.Parse(XNode.Attribute("y").Value))
+        public Node(XElement XNode) : this(float.Parse(XNode.Attribute("x").Value, CultureInfo.InvariantCulture), float.Parse(XNode.Attribute("y").Value, CultureInfo.InvariantCulture))
         {
             if (bool.Parse(XNode.Attribute("txconstraint").Value)) _restr |= DOF.Dx;
             if (bool.Parse(XNode.Attribute("tyconstraint").Value)) _restr |= DOF.Dy;
@@ -409,7 +410,7 @@ namespace LiniaModel
         public void NodeLeave(object sender, MouseEventArgs e)
         {
             if (IsFixed) (sender as Ellipse).Fill = ModelDrawer.Colors.NodesPen;
-            else (sender as Ellipse).Fill = NodeFillBrushWhenMouseEnter;
+            else if (Model.CurModel.HighlightNodeWhenMouseEnter) (sender as Ellipse).Fill = NodeFillBrushWhenMouseEnter;
 
             Model.CurModel.NodeAtCursor = null;
             Model.CurModel.ShapeAtCursor = null;
@@ -432,8 +433,8 @@ namespace LiniaModel
             XElement aNode = new XElement("Node");
             aNode.SetAttributeValue("id", Structure.CurStructure != null ? NodeNumber : -1);
             {
-                aNode.SetAttributeValue("x", this._X.ToString());
-                aNode.SetAttributeValue("y", this._Y.ToString());
+                aNode.SetAttributeValue("x", this._X.ToString(CultureInfo.InvariantCulture));
+                aNode.SetAttributeValue("y", this._Y.ToString(CultureInfo.InvariantCulture));
                 aNode.SetAttributeValue("txconstraint", this.RDx ? "true" : "false");
                 aNode.SetAttributeValue("tyconstraint", this.RDy ? "true" : "false");
                 aNode.SetAttributeValue("gzconstraint", this.RGz ? "true" : "false");

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -45,12 +46,14 @@ namespace LiniaModel
         public Section(XElement XSection)
         {
             _Name = XSection.Attribute("name").Value;
-            _A = float.Parse(XSection.Attribute("area").Value);
-            _Ay = float.Parse(XSection.Attribute("sheararea").Value);
-            _I = float.Parse(XSection.Attribute("inertia").Value);
-            _H = float.Parse(XSection.Attribute("height").Value);
+            _A = float.Parse(XSection.Attribute("area").Value, CultureInfo.InvariantCulture);
+            _Ay = float.Parse(XSection.Attribute("sheararea").Value, CultureInfo.InvariantCulture);
+            _I = float.Parse(XSection.Attribute("inertia").Value, CultureInfo.InvariantCulture);
+            _H = float.Parse(XSection.Attribute("height").Value, CultureInfo.InvariantCulture);
 
-            _Material = Structure.CurStructure.Materials[int.Parse(XSection.Attribute("material").Value) - 1];
+            int iMaterial = int.Parse(XSection.Attribute("material").Value);
+            if (iMaterial > 0)
+                _Material = Structure.CurStructure.Materials[iMaterial - 1];
         }
 
         public Section(string name, float a, float ay, float i,float h)
@@ -168,10 +171,10 @@ namespace LiniaModel
             aSection.SetAttributeValue("id", Structure.CurStructure != null ?
                 Structure.CurStructure.Sections.IndexOf(this) + 1 : -1);
             aSection.SetAttributeValue("name", this._Name);
-            aSection.SetAttributeValue("area", this._A.ToString());
-            aSection.SetAttributeValue("sheararea", this._Ay.ToString());
-            aSection.SetAttributeValue("inertia", this._I.ToString());
-            aSection.SetAttributeValue("height", this._H.ToString());
+            aSection.SetAttributeValue("area", this._A.ToString(CultureInfo.InvariantCulture));
+            aSection.SetAttributeValue("sheararea", this._Ay.ToString(CultureInfo.InvariantCulture));
+            aSection.SetAttributeValue("inertia", this._I.ToString(CultureInfo.InvariantCulture));
+            aSection.SetAttributeValue("height", this._H.ToString(CultureInfo.InvariantCulture));
             aSection.SetAttributeValue("material", Structure.CurStructure != null ?
                 Structure.CurStructure.Materials.IndexOf(_Material) + 1 : -1);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -44,7 +45,7 @@ namespace LiniaModel
                      break;
              }
 
-             _Stiffness = float.Parse(XSpringSupport.Attribute("stiffness").Value);
+             _Stiffness = float.Parse(XSpringSupport.Attribute("stiffness").Value, CultureInfo.InvariantCulture);
 
              if (Structure.CurStructure.Supports.IndexOf(this.Node) == -1) Structure.CurStructure.Supports.Add(this.Node);
              SpringSupport ss = Model.CurModel.Struct.SpringSupportAtNode(_node, _restrDir);
@@ -174,7 +175,7 @@ namespace LiniaModel
                     break;
             }
             aSpringSupport.SetAttributeValue("dir", value);
-            aSpringSupport.SetAttributeValue("stiffness", this._Stiffness.ToString());
+            aSpringSupport.SetAttributeValue("stiffness", this._Stiffness.ToString(CultureInfo.InvariantCulture));
             return aSpringSupport;
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -40,11 +41,11 @@ namespace LiniaModel
             IsGlobal = Boolean.Parse(XMemberDistrLoad.Attribute("isglobal").Value);
             IsAForce = Boolean.Parse(XMemberDistrLoad.Attribute("isaforce").Value);
             AreDistancesRelative = Boolean.Parse(XMemberDistrLoad.Attribute("aredistancesrelative").Value);
-            _Value = float.Parse(XMemberDistrLoad.Attribute("value").Value);
+            _Value = float.Parse(XMemberDistrLoad.Attribute("value").Value, CultureInfo.InvariantCulture);
             if (this.AreDistancesRelative)
-                this.RelDist = float.Parse(XMemberDistrLoad.Attribute("startdistance").Value);
+                this.RelDist = float.Parse(XMemberDistrLoad.Attribute("startdistance").Value, CultureInfo.InvariantCulture);
             else
-                this.Dist = float.Parse(XMemberDistrLoad.Attribute("startdistance").Value);
+                this.Dist = float.Parse(XMemberDistrLoad.Attribute("startdistance").Value, CultureInfo.InvariantCulture);
         }
 
         public MemberConcLoad(MemberConcLoad memberConcLoad)
@@ -224,11 +225,11 @@ namespace LiniaModel
             XMemberConcLoad.SetAttributeValue("isglobal", IsGlobal ? true : false);
             XMemberConcLoad.SetAttributeValue("isaforce", IsAForce ? true : false);
             XMemberConcLoad.SetAttributeValue("aredistancesrelative", AreDistancesRelative ? true : false);
-            XMemberConcLoad.SetAttributeValue("value", _Value.ToString());
+            XMemberConcLoad.SetAttributeValue("value", _Value.ToString(CultureInfo.InvariantCulture));
             if (AreDistancesRelative)
-                XMemberConcLoad.SetAttributeValue("startdistance", RelDist.ToString());
+                XMemberConcLoad.SetAttributeValue("startdistance", RelDist.ToString(CultureInfo.InvariantCulture));
             else
-                XMemberConcLoad.SetAttributeValue("startdistance", Dist.ToString());
+                XMemberConcLoad.SetAttributeValue("startdistance", Dist.ToString(CultureInfo.InvariantCulture));
             return XMemberConcLoad;
         }
     }

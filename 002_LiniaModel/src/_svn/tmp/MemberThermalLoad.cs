@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -24,8 +25,8 @@ namespace LiniaModel
         public MemberThermalLoad(XElement XMemberThermalLoad)
         {
             _Member = Structure.CurStructure.Members[int.Parse(XMemberThermalLoad.Attribute("member").Value) - 1];
-            _TopValue = float.Parse(XMemberThermalLoad.Attribute("topvalue").Value);
-            _BottomValue = float.Parse(XMemberThermalLoad.Attribute("bottomvalue").Value);
+            _TopValue = float.Parse(XMemberThermalLoad.Attribute("topvalue").Value, CultureInfo.InvariantCulture);
+            _BottomValue = float.Parse(XMemberThermalLoad.Attribute("bottomvalue").Value, CultureInfo.InvariantCulture);
         }
 
         public Member Member { get { return _Member; } set { _Member = value; } }
@@ -99,8 +100,8 @@ namespace LiniaModel
         {
             XElement XMemberThermalLoad = new XElement("MemberThermalLoad");
             XMemberThermalLoad.SetAttributeValue("member", (Structure.CurStructure != null ? _Member.MemberNumber : -1));
-            XMemberThermalLoad.SetAttributeValue("topvalue", _TopValue.ToString());
-            XMemberThermalLoad.SetAttributeValue("bottomvalue", _BottomValue.ToString());
+            XMemberThermalLoad.SetAttributeValue("topvalue", _TopValue.ToString(CultureInfo.InvariantCulture));
+            XMemberThermalLoad.SetAttributeValue("bottomvalue", _BottomValue.ToString(CultureInfo.InvariantCulture));
             return XMemberThermalLoad;
         }
     }

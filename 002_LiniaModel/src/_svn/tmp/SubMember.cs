@@ -117,8 +117,9 @@ namespace LiniaModel
                 NewLoad.Length = this.EDist - aLoad.SDist;
                 float VAtEDistForLoad = aLoad.SValue + (aLoad.EValue - aLoad.SValue) * NewLoad.Length / aLoad.Length;
                 NewLoad.EValue = VAtEDistForLoad;
+                float eDist = this.EDist; //this may be split where the load starts
                 this.InsertDistrLoad(NewLoad);
-                NewLoad.SDist = this.EDist;
+                NewLoad.SDist = eDist;
                 NewLoad.Length = aLoad.Length - NewLoad.Length;
                 NewLoad.SValue = VAtEDistForLoad;
                 NewLoad.EValue = aLoad.EValue;
@@ -232,7 +233,7 @@ namespace LiniaModel
             float x = dist - this.SDist;
             float x2 = x * x;
             float n_in_dist = this.n1 + (this.n2 - this.n1) * x / (this.EDist - this.SDist);
-            return ((float)this.SAxial * x + (this.n1 + n_in_dist) * x2 / 4) / E / A + (float)this.SDeltaX + _ThermStrain * x;
+            return ((float)this.SAxial * x + (2 * this.n1 + n_in_dist) * x2 / 6) / E / A + (float)this.SDeltaX + _ThermStrain * x;
         }
 
         public float DeltaYAtDist(float dist, float E, float G, float I, float A, float Ay)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -96,7 +97,7 @@ namespace LiniaModel
                     break;
             }
             _IsAForce = bool.Parse(XNodeLoad.Attribute("isaforce").Value);
-            _Value = float.Parse(XNodeLoad.Attribute("value").Value);
+            _Value = float.Parse(XNodeLoad.Attribute("value").Value, CultureInfo.InvariantCulture);
         }
         
         //properties and getters and setters
@@ -166,7 +167,7 @@ namespace LiniaModel
                 //determine its angle
                 theta = 270 * Math.Sign(Value);
                 //draw the moment
-                LoadPath = Model.CurModel._LoadsPBDrawer.Arc(aCanvas, ModelDrawer.Colors.MemberConcLoadsPen, Model.CurModel._LoadsPBDrawer.MemberConcLoadsStrokeWidth, (float)this.Node.X, (float)this.Node.Y, Model.CurModel._LoadsPBDrawer.MomentSize, 270 - 135 * Math.Sign(Value), 270 * Math.Sign(Value), true);
+                LoadPath = Model.CurModel._LoadsPBDrawer.Arc(aCanvas, ModelDrawer.Colors.NodeLoadsPen, Model.CurModel._LoadsPBDrawer.MemberConcLoadsStrokeWidth, (float)this.Node.X, (float)this.Node.Y, Model.CurModel._LoadsPBDrawer.MomentSize, 270 - 135 * Math.Sign(Value), 270 * Math.Sign(Value), true);
                 //adding the values in the label
                 if (ModelDrawer.ShowGraphicsValuesLabels)
                 {
@@ -244,7 +245,7 @@ namespace LiniaModel
             }
             NodeLoad.SetAttributeValue("direction", dirString);
             NodeLoad.SetAttributeValue("isaforce", _IsAForce);
-            NodeLoad.SetAttributeValue("value", _Value.ToString());
+            NodeLoad.SetAttributeValue("value", _Value.ToString(CultureInfo.InvariantCulture));
             return NodeLoad;
         }
     }
@@ -295,7 +296,7 @@ namespace LiniaModel
                     break;
             }
             _IsADisplacement = bool.Parse(XNodalDisplacement.Attribute("isadisplacement").Value);
-            _Value = float.Parse(XNodalDisplacement.Attribute("value").Value);
+            _Value = float.Parse(XNodalDisplacement.Attribute("value").Value, CultureInfo.InvariantCulture);
         }
 
         public Node Node
@@ -423,7 +424,7 @@ namespace LiniaModel
             }
             NodalDisplacement.SetAttributeValue("direction", dirString);
             NodalDisplacement.SetAttributeValue("isadisplacement", _IsADisplacement);
-            NodalDisplacement.SetAttributeValue("value", _Value.ToString());
+            NodalDisplacement.SetAttributeValue("value", _Value.ToString(CultureInfo.InvariantCulture));
             return NodalDisplacement;
         }
     }
@@ -537,17 +538,17 @@ namespace LiniaModel
             IsGlobal = bool.Parse(XMemberDistrLoad.Attribute("isglobal").Value);
             IsAForce = bool.Parse(XMemberDistrLoad.Attribute("isaforce").Value);
             AreDistancesRelative = bool.Parse(XMemberDistrLoad.Attribute("aredistancesrelative").Value);
-            _SValue = float.Parse(XMemberDistrLoad.Attribute("startvalue").Value);
-            _EValue = float.Parse(XMemberDistrLoad.Attribute("endvalue").Value);
+            _SValue = float.Parse(XMemberDistrLoad.Attribute("startvalue").Value, CultureInfo.InvariantCulture);
+            _EValue = float.Parse(XMemberDistrLoad.Attribute("endvalue").Value, CultureInfo.InvariantCulture);
             if (AreDistancesRelative)
             {
-                RelSDist = float.Parse(XMemberDistrLoad.Attribute("startdistance").Value);
-                RelLength = float.Parse(XMemberDistrLoad.Attribute("length").Value);
+                RelSDist = float.Parse(XMemberDistrLoad.Attribute("startdistance").Value, CultureInfo.InvariantCulture);
+                RelLength = float.Parse(XMemberDistrLoad.Attribute("length").Value, CultureInfo.InvariantCulture);
             }
             else
             {
-                SDist = float.Parse(XMemberDistrLoad.Attribute("startdistance").Value);
-                Length = float.Parse(XMemberDistrLoad.Attribute("length").Value);
+                SDist = float.Parse(XMemberDistrLoad.Attribute("startdistance").Value, CultureInfo.InvariantCulture);
+                Length = float.Parse(XMemberDistrLoad.Attribute("length").Value, CultureInfo.InvariantCulture);
             }
         }
         
@@ -813,10 +814,10 @@ namespace LiniaModel
             MemberDistrLoad.SetAttributeValue("isglobal", IsGlobal);
             MemberDistrLoad.SetAttributeValue("isaforce", IsAForce);
             MemberDistrLoad.SetAttributeValue("aredistancesrelative", AreDistancesRelative);
-            MemberDistrLoad.SetAttributeValue("startvalue", _SValue.ToString());
-            MemberDistrLoad.SetAttributeValue("endvalue", _EValue.ToString());
-            MemberDistrLoad.SetAttributeValue("startdistance", AreDistancesRelative ? RelSDist.ToString() : SDist.ToString());
-            MemberDistrLoad.SetAttributeValue("length", AreDistancesRelative ? RelLength.ToString() : Length.ToString());
+            MemberDistrLoad.SetAttributeValue("startvalue", _SValue.ToString(CultureInfo.InvariantCulture));
+            MemberDistrLoad.SetAttributeValue("endvalue", _EValue.ToString(CultureInfo.InvariantCulture));
+            MemberDistrLoad.SetAttributeValue("startdistance", AreDistancesRelative ? RelSDist.ToString(CultureInfo.InvariantCulture) : SDist.ToString(CultureInfo.InvariantCulture));
+            MemberDistrLoad.SetAttributeValue("length", AreDistancesRelative ? RelLength.ToString(CultureInfo.InvariantCulture) : Length.ToString(CultureInfo.InvariantCulture));
             return MemberDistrLoad;
         }
     }
