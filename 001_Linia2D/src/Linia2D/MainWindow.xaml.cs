@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -45,13 +43,11 @@ namespace Linia2D
             NewModel();
         }
 
-        // The readymade combinations ship with the program; the file's numbers are written invariantly.
+        // The readymade combinations ship with the program; ReadymadeCombination reads their numbers invariantly.
         private void LoadReadymadeCombinations()
         {
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             try
             {
-                Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
                 XElement XCombinations = XElement.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ReadymadeCombinations.xml"));
                 foreach (XElement XCombination in XCombinations.Elements("ReadymadeCombination"))
                     ReadymadeCombinations.Add(new ReadymadeCombination(XCombination));
@@ -59,10 +55,6 @@ namespace Linia2D
             catch (Exception ex)
             {
                 MessageBox.Show("The readymade combinations could not be read: " + ex.Message, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
 
