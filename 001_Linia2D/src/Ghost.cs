@@ -180,9 +180,9 @@ namespace Linia2D
                 if (_EndPoint != value)
                 {
                     _EndPoint = value;
+                    Erase();
                     if (!EndsOnBasePoint)
                     {
-                        Erase();
                         ApplyTransform();
                         Draw();
                     }

@@ -89,6 +89,7 @@ namespace Linia2D {
       else {
         SNodeNumberTB.Text = "";
         SNodeXTB.Text = "";
+        SNodeYTB.Text = "";
         SNodeRestrTB.Text = "";
       }
     }
@@ -105,6 +106,7 @@ namespace Linia2D {
       else {
         ENodeNumberTB.Text = "";
         ENodeXTB.Text = "";
+        ENodeYTB.Text = "";
         ENodeRestrTB.Text = "";
       }
     }
@@ -148,12 +150,12 @@ namespace Linia2D {
       NodeSelectWindow.Owner = this;
       if (NodeSelectWindow.ShowDialog() == true) {
         if (NodeSelectWindow.NodeSelected != _Member.ENode) {
-          if (NodeSelectWindow.NodesChanged) {
-            NodesChanged = true;
-          }
           _Member.SNode = NodeSelectWindow.NodeSelected;
           SetSNode(_Member.SNode);
         }
+      }
+      if (NodeSelectWindow.NodesChanged) {
+        NodesChanged = true;
       }
     }
 
@@ -162,12 +164,12 @@ namespace Linia2D {
       NodeSelectWindow.Owner = this;
       if (NodeSelectWindow.ShowDialog() == true) {
         if (NodeSelectWindow.NodeSelected != _Member.SNode) {
-          if (NodeSelectWindow.NodesChanged) {
-            NodesChanged = true;
-          }
           _Member.ENode = NodeSelectWindow.NodeSelected;
           SetENode(_Member.ENode);
         }
+      }
+      if (NodeSelectWindow.NodesChanged) {
+        NodesChanged = true;
       }
     }
 

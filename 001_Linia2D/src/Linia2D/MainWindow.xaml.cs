@@ -274,15 +274,17 @@ namespace Linia2D
                 SaveModel();
         }
 
-        private void SaveModel()
+        private bool SaveModel()
         {
             try
             {
                 TheModel.GetAsXML().Save(FileName);
+                return true;
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "Save", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
             }
         }
 
@@ -293,8 +295,13 @@ namespace Linia2D
             dlg.DefaultExt = ".xml";
             if (dlg.ShowDialog(this) != true)
                 return;
+            string formerFileName = FileName;
             FileName = dlg.FileName;
-            SaveModel();
+            if (!SaveModel())
+            {
+                FileName = formerFileName;
+                return;
+            }
             Title = "Linia2D - " + Path.GetFileName(FileName);
         }
 
@@ -321,7 +328,7 @@ namespace Linia2D
                 PrintDialog pd = new PrintDialog();
                 pd.PrintQueue = vpw.CurrentPrinter;
                 pd.PrintTicket = vpw.CurrentPrinter.UserPrintTicket;
-                pd.PrintVisual(vpw.PrinterViewPort, "Linia2D - " + Title);
+                pd.PrintVisual(vpw.PrinterViewPort, Title);
             }
             catch (Exception ex)
             {

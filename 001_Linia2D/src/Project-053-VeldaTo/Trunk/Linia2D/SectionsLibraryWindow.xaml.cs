@@ -53,10 +53,17 @@ namespace Linia2D
                     stream.Close();
                 }
             }
-            catch (Exception)
+            catch (Exception ex) when (ex is FileNotFoundException || ex is DirectoryNotFoundException)
             {
                 TheSectionsLibrary = new SectionsLibrary();
                 SaveSectionsLibrary();
+            }
+            catch (Exception ex)
+            {
+                // the saved library stays as it is: it is not replaced by a new one
+                MessageBox.Show("The sections library could not be read: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                Close();
+                return;
             }
 
             RootItem.ItemsSource = TheSectionsLibrary.SectionsStandards;
@@ -137,7 +144,11 @@ namespace Linia2D
         private void sectionDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (sectionDataGrid.SelectedItem == null)
+            {
+                if (_ForSelection)
+                    OkBtn.IsEnabled = false;
                 return;
+            }
 
             Selected = sectionDataGrid.SelectedItem;
             SetSectionValues(Selected as Sections.Section);

@@ -50,17 +50,26 @@ namespace Linia2D
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            Printers = localPrintServer.GetPrintQueues();
+            Printers = localPrintServer.GetPrintQueues(new[] { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections });
             printQueueViewSource = ((CollectionViewSource)(this.FindResource("printQueueViewSource")));
             paperSizeViewSource = ((CollectionViewSource)(this.FindResource("paperSizeViewSource")));
 
+            string defaultQueueName = null;
+            try
+            {
+                defaultQueueName = localPrintServer.DefaultPrintQueue?.FullName;
+            }
+            catch (PrintSystemException)
+            {
+                // there is no default printer: none is selected
+            }
             IEnumerable<PrintQueue> queue = from el in Printers
-                                            where el.Name == localPrintServer.DefaultPrintQueue.Name
+                                            where el.FullName == defaultQueueName
                                             select el;
 
 
             printQueueViewSource.Source = Printers;
-            PrinterCB.SelectedItem = queue.First();
+            PrinterCB.SelectedItem = queue.FirstOrDefault();
 
 
         }
@@ -68,7 +77,7 @@ namespace Linia2D
         public IList<HibridPaperSize> GetPaperSizes(PrintQueue currentPrinter)
         {
             List<HibridPaperSize> LiniaPaperSizes = new List<HibridPaperSize>();
-            PrinterSettings.PaperSizeCollection PrinterPapers = GetPrinterSettings(currentPrinter.Name).PaperSizes;
+            PrinterSettings.PaperSizeCollection PrinterPapers = GetPrinterSettings(currentPrinter.FullName).PaperSizes;
             ReadOnlyCollection<PageMediaSize> pageMediaSizes = CurrentPrinter.GetPrintCapabilities().PageMediaSizeCapability;
             PageMediaSize WPFPaperSize;
 
@@ -77,7 +86,7 @@ namespace Linia2D
                 WPFPaperSize = null;
                 foreach(PageMediaSize PWF in pageMediaSizes)
                 {
-                    if (paper.Width == (PWF.Width / 96) * 100 && paper.Height == ((PWF.Height / 96) *100 ))
+                    if (paper.Width == Math.Round(PWF.Width.GetValueOrDefault() / 96 * 100) && paper.Height == Math.Round(PWF.Height.GetValueOrDefault() / 96 * 100))
                     {
                         WPFPaperSize = PWF;
                         break;
@@ -85,7 +94,7 @@ namespace Linia2D
                 }
                 if (WPFPaperSize == null)
                 {
-                     WPFPaperSize = new PageMediaSize((paper.Width * 96) / 100, (paper.Height * 96) / 100);
+                     WPFPaperSize = new PageMediaSize(paper.Width * 96 / 100.0, paper.Height * 96 / 100.0);
                 }
                 LiniaPaperSizes.Add(new HibridPaperSize(paper, WPFPaperSize));
                
@@ -138,23 +147,25 @@ namespace Linia2D
             {
 
                 CurrentPrinter = (PrintQueue)PrinterCB.SelectedItem;
-                PrintTicketConverter ticketConvert = new PrintTicketConverter(CurrentPrinter.FullName, CurrentPrinter.ClientPrintSchemaVersion);
-                IntPtr windowHandle = new WindowInteropHelper(this).Handle;
-                byte[] devMode = ticketConvert.ConvertPrintTicketToDevMode(CurrentPrinter.UserPrintTicket, BaseDevModeType.UserDefault);
-                GCHandle hDevMode = GCHandle.Alloc(devMode, GCHandleType.Pinned);
-                IntPtr ptr = hDevMode.AddrOfPinnedObject();
-                int RetVal = DocumentProperties(windowHandle, IntPtr.Zero, CurrentPrinter.FullName, ptr, ptr, 14);
-                if (RetVal == 1)
+                using (PrintTicketConverter ticketConvert = new PrintTicketConverter(CurrentPrinter.FullName, CurrentPrinter.ClientPrintSchemaVersion))
                 {
-                    CurrentPrinter.UserPrintTicket = ticketConvert.ConvertDevModeToPrintTicket(devMode);
-                    hDevMode.Free();
+                    IntPtr windowHandle = new WindowInteropHelper(this).Handle;
+                    byte[] devMode = ticketConvert.ConvertPrintTicketToDevMode(CurrentPrinter.UserPrintTicket, BaseDevModeType.UserDefault);
+                    GCHandle hDevMode = GCHandle.Alloc(devMode, GCHandleType.Pinned);
+                    IntPtr ptr = hDevMode.AddrOfPinnedObject();
+                    int RetVal = DocumentProperties(windowHandle, IntPtr.Zero, CurrentPrinter.FullName, ptr, ptr, 14);
+                    if (RetVal == 1)
+                    {
+                        CurrentPrinter.UserPrintTicket = ticketConvert.ConvertDevModeToPrintTicket(devMode);
+                        hDevMode.Free();
 
-                    SetPageOrientation(CurrentPrinter.UserPrintTicket.PageOrientation);
-                    SetCurrentPaper(CurrentPrinter.UserPrintTicket.PageMediaSize);
-                }
-                else
-                {
-                    hDevMode.Free();
+                        SetPageOrientation(CurrentPrinter.UserPrintTicket.PageOrientation);
+                        SetCurrentPaper(CurrentPrinter.UserPrintTicket.PageMediaSize);
+                    }
+                    else
+                    {
+                        hDevMode.Free();
+                    }
                 }
             }
             catch (Exception)
@@ -175,7 +186,8 @@ namespace Linia2D
 
         private void SetCurrentPaper(PageMediaSize pageMediaSize)
         {
-
+            if (pageMediaSize.Width == null || pageMediaSize.Height == null)
+                return;
             double width = Math.Round((double)pageMediaSize.Width.Value / 96 * 100);
             double height = Math.Round((double)pageMediaSize.Height.Value / 96 * 100);
 
@@ -192,6 +204,8 @@ namespace Linia2D
         private void PrinterPaperSizeCB_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             CurrentPaper = (HibridPaperSize)PrinterPaperSizeCB.SelectedItem;
+            if (CurrentPaper == null)
+                return;
             CurrentPrinter.UserPrintTicket.PageMediaSize = (PageMediaSize)PrinterPaperSizeCB.SelectedValue;
             AdjustView();
          
@@ -199,11 +213,13 @@ namespace Linia2D
 
         private void AdjustView()
         {
+            if (CurrentPaper == null)
+                return;
             float PagewidthPerHeight = 480f / 260f;
             float PageScale = 0;
             double PrintableAreaX = 0, PrintableAreaY = 0, PrintableAreaWidth = 0, PrintableAreaHeight = 0, PageHeight = 0;
 
-            System.Drawing.Printing.PrinterSettings RealPrinter = GetPrinterSettings(CurrentPrinter.Name);
+            System.Drawing.Printing.PrinterSettings RealPrinter = GetPrinterSettings(CurrentPrinter.FullName);
             RealPrinter.DefaultPageSettings.PaperSize = CurrentPaper.APISize; ;
             System.Drawing.RectangleF PrintableArea = RealPrinter.DefaultPageSettings.PrintableArea;
 

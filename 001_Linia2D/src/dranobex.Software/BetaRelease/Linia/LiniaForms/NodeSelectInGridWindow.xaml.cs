@@ -28,7 +28,7 @@ namespace Linia2D
 
             if (aNode != null)
             {
-                NodesDataGrid.SelectedItem = aNode;
+                NodeSelected = aNode; // selected once the grid holds the nodes
             }
             else
             {
@@ -53,6 +53,7 @@ namespace Linia2D
         {
             nodeViewSource = ((System.Windows.Data.CollectionViewSource)(this.FindResource("nodeViewSource")));
             nodeViewSource.Source = Model.CurModel.Struct.Nodes;
+            NodesDataGrid.SelectedItem = NodeSelected;
         }
 
         private void OkBtn_Click(object sender, RoutedEventArgs e)
