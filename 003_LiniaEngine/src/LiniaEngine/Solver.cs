@@ -95,7 +95,7 @@ namespace LiniaSolver
                 else
                     DegGl = 2; //Ux=0 , Uy = 1 y M = 2
 
-                LoadVectors[_Model.LoadCases.IndexOf(LC)][myNodeLoad.Node.OrdN * NDF + DegGl] += myNodeLoad.Value;
+                LoadVectors[_Model.LoadCasesToSolve.IndexOf(LC)][myNodeLoad.Node.OrdN * NDF + DegGl] += myNodeLoad.Value;
             }
         }
 
@@ -767,7 +767,7 @@ namespace LiniaSolver
                 AllLocalFEMs.Add(new List<LocalFEM>());
 
                 LoadCase curLoadCase = _Model.LoadCasesToSolve[k];
-                CurLoadCaseNumber = _Model.LoadCases.IndexOf(curLoadCase);
+                CurLoadCaseNumber = _Model.LoadCasesToSolve.IndexOf(curLoadCase);
 
                 AsembleNodeLoads(curLoadCase);
                 if (curLoadCase.SelfWeight != SlfWDir.None)
@@ -791,7 +791,7 @@ namespace LiniaSolver
                 {
                     GlobalEquilibrium[LCN][i] += LoadVectors[LCN][aNode.OrdN * NDF + i];
                 }
-                GlobalEquilibrium[LCN][NDF - 1] += -LoadVectors[LCN][aNode.OrdN * NDF] * aNode.X + LoadVectors[LCN][aNode.OrdN * NDF + 1] * aNode.Y;
+                GlobalEquilibrium[LCN][NDF - 1] += -LoadVectors[LCN][aNode.OrdN * NDF] * aNode.Y + LoadVectors[LCN][aNode.OrdN * NDF + 1] * aNode.X;
             }
         }
 
@@ -1171,7 +1171,7 @@ namespace LiniaSolver
             for (int i = 0; i < _Model.LoadCasesToSolve.Count; i++)
             {
                 LoadCase myLoadCase = _Model.LoadCasesToSolve[i];
-                int curLoadCaseNum = _Model.LoadCases.IndexOf(myLoadCase);
+                int curLoadCaseNum = _Model.LoadCasesToSolve.IndexOf(myLoadCase);
 
                 foreach (NodalDisplacement myDispl in _Model.LoadCasesToSolve[i].NodalDisplacements)
                 {
@@ -1204,7 +1204,7 @@ namespace LiniaSolver
             for (int i = 0; i < _Model.LoadCasesToSolve.Count; i++)
             {
                 LoadCase curLoadCase = _Model.LoadCasesToSolve[i];
-                int curLoadCaseNum = _Model.LoadCases.IndexOf(curLoadCase);
+                int curLoadCaseNum = _Model.LoadCasesToSolve.IndexOf(curLoadCase);
 
                 double[] LP = LoadVectors[curLoadCaseNum];
                 //Baja
@@ -1268,7 +1268,7 @@ namespace LiniaSolver
             {
                 float toRadians = _Model.InputUnits.AngleUnit.FactorTo("rad");
                 LoadCase myLoadCase = _Model.LoadCasesToSolve[i];
-                int curLoadCaseNum = _Model.LoadCases.IndexOf(myLoadCase);
+                int curLoadCaseNum = _Model.LoadCasesToSolve.IndexOf(myLoadCase);
 
                 //Quitar de los vectores de carga las fuerzas impuestas por los nodos con desplazamientos definidos
                 foreach (NodalDisplacement ND in _Model.LoadCasesToSolve[i].NodalDisplacements)
@@ -1329,7 +1329,7 @@ namespace LiniaSolver
 
         private void ComputeGlobalEquilibrium(int LoadCaseIndex)
         {
-            foreach (var reaction in _Model.LoadCases[LoadCaseIndex].SupportForces)
+            foreach (var reaction in _Model.LoadCasesToSolve[LoadCaseIndex].SupportForces)
             {
                 GlobalEquilibrium[LoadCaseIndex][(int)reaction.Dir] -= reaction.Value;
                 switch (reaction.Dir)
@@ -1351,7 +1351,7 @@ namespace LiniaSolver
             {
 
                 LoadCase myLoadCase = _Model.LoadCasesToSolve[i];
-                CurLoadCaseNumber = _Model.LoadCases.IndexOf(myLoadCase);
+                CurLoadCaseNumber = _Model.LoadCasesToSolve.IndexOf(myLoadCase);
 
                 foreach (Member aMember in _Model.Struct.Members)
                 {
@@ -1416,7 +1416,7 @@ namespace LiniaSolver
             {
                 _Model.LoadCaseInProcess = _Model.LoadCasesToSolve[indexCaso];
                 LoadCase curLoadCase = _Model.LoadCaseInProcess;
-                CurLoadCaseNumber = _Model.LoadCases.IndexOf(curLoadCase);
+                CurLoadCaseNumber = _Model.LoadCasesToSolve.IndexOf(curLoadCase);
                
                 //Limpia los resultados previos de las combinaciones que incluyan a curLoadCase
                 foreach (var Comb in _Model.Combinations)
