@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 using System.Windows.Media.Imaging;
 using System.Windows.Interop;
@@ -10,20 +11,31 @@ namespace Sections
     public class ResourceResolver
     {
 
-        // Load a named bitmap resource as a BitmapSource
+        // Load a named bitmap resource as a BitmapSource; the bitmap and its GDI handle are released once copied
         public static BitmapSource getBitmapSourceResource(string name)
         {
+            using (System.Drawing.Bitmap bitmap = (System.Drawing.Bitmap)(Properties.Resources.ResourceManager.GetObject(name, Properties.Resources.Culture)))
+            {
+                IntPtr hBitmap = bitmap.GetHbitmap();
+                try
+                {
+                    BitmapSource source = Imaging.CreateBitmapSourceFromHBitmap(
+                       hBitmap,
+                       IntPtr.Zero,
+                       Int32Rect.Empty,
+                       BitmapSizeOptions.FromEmptyOptions());
 
-            BitmapSource source = Imaging.CreateBitmapSourceFromHBitmap(
-               ((System.Drawing.Bitmap)(Properties.Resources.ResourceManager.GetObject(name, Properties.Resources.Culture))).GetHbitmap(),
-               IntPtr.Zero,
-               Int32Rect.Empty,
-               BitmapSizeOptions.FromEmptyOptions());
-
-            return source;
-
-
+                    return source;
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                }
+            }
         }
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
 
     }
