@@ -38,6 +38,17 @@ namespace LiniaTests
             Assert.Equal(0f, sm.MomentAtDist(4));
         }
 
+        // A span of 2 m whose distributed moment m = 1 is carried by end shears of 1: no bending, so no slope or deflection either.
+        [Fact]
+        public void DistributedMomentBalancedByTheShearsBendsNothing()
+        {
+            SubMember sm = new SubMember(0, 2) { SShear = 1, m1 = 1, m2 = 1 };
+
+            Assert.Equal(0f, sm.MomentAtDist(2), 4);
+            Assert.Equal(0f, sm.SlopeAtDist(2, 1, 0, 1, 0), 4);
+            Assert.Equal(0f, sm.DeltaYAtDist(2, 1, 0, 1, 1, 0), 4);
+        }
+
         // An axial load growing from 0 to 3 along 3 m, with EA = 1: N = x²/2, so δ = x³/6 at the end.
         [Fact]
         public void LinearAxialLoadGivesTheCubicElongation()

@@ -111,7 +111,8 @@ namespace LiniaModel
             List<SubMember> MemberList = Model.CurModel.LoadCaseInProcess.MembersInternalForcesData[aLoad.Member];
             List<float> SignificantsPoints = Model.CurModel.LoadCaseInProcess.MembersSignificantPoints[aLoad.Member];
             float memberLength = this.EDist - this.SDist;
-            if (aLoad.SDist + aLoad.Length - this.EDist > 0.00001) //aLoad starts in this and ends after this
+            float tolerance = 0.00001f * aLoad.Member.Length; //distances that differ by no more are the same point: float rounding grows with them
+            if (aLoad.SDist + aLoad.Length - this.EDist > tolerance) //aLoad starts in this and ends after this
             {
                 MemberDistrLoad NewLoad = new MemberDistrLoad(aLoad);
                 NewLoad.Length = this.EDist - aLoad.SDist;
@@ -124,11 +125,11 @@ namespace LiniaModel
                 NewLoad.SValue = VAtEDistForLoad;
                 NewLoad.EValue = aLoad.EValue;
                 IEnumerable<SubMember> Mems;
-                Mems = from SubMember el in MemberList where NewLoad.SDist < el.EDist select el;
+                Mems = from SubMember el in MemberList where NewLoad.SDist < el.EDist - tolerance select el;
                 SubMember anotherSubMem = Mems.First();
                 anotherSubMem.InsertDistrLoad(NewLoad);
             }
-            else if (aLoad.SDist - this.SDist > 0.00001)  //aLoad starts after this
+            else if (aLoad.SDist - this.SDist > tolerance)  //aLoad starts after this
             {
                 SubMember newSubMember = new SubMember(aLoad.SDist, this.EDist);
                 //n for newSubMember
@@ -150,7 +151,7 @@ namespace LiniaModel
                 SignificantsPoints.Insert(target, newSubMember.SDist);
                 MemberList[target].InsertDistrLoad(aLoad);
             }
-            else if (memberLength - aLoad.Length > 0.00001)  //aLoad ends before this
+            else if (memberLength - aLoad.Length > tolerance)  //aLoad ends before this
             {
                 SubMember newSubMember = new SubMember(aLoad.SDist + aLoad.Length, this.EDist);
                 float n_for_snewSubMember = this.n1 + (this.n2 - this.n1) * aLoad.Length / memberLength;
@@ -244,7 +245,7 @@ namespace LiniaModel
             float x3 = x2 * x;
             float x4 = x3 * x;
             float x5 = x4 * x;
-            float deltaY = (this.SMoment / 2 * x2 + this.SShear / 6 * x3 + this.q1 / 24 * x4 + (this.q2 - this.q1) / 120 / memberLength * x5) / E / I + (float)this.SSlope * x + (float)this.SDeltaY + _ThermCurv * x2 / 2;
+            float deltaY = (this.SMoment / 2 * x2 + this.SShear / 6 * x3 + this.q1 / 24 * x4 + (this.q2 - this.q1) / 120 / memberLength * x5 - this.m1 / 6 * x3 - (this.m2 - this.m1) / 24 / memberLength * x4) / E / I + (float)this.SSlope * x + (float)this.SDeltaY + _ThermCurv * x2 / 2;
             //Deformation produced by shear:
             if (G > 0 && Ay > 0)
                 deltaY -= (this.SShear * x + this.q1 / 2 * x2 + (this.q2 - this.q1) / 6 / memberLength * x3) / G / Ay;
@@ -258,7 +259,7 @@ namespace LiniaModel
             float x2 = x * x;
             float x3 = x2 * x;
             float x4 = x3 * x;
-            float slope = (float)this.SSlope + (this.SMoment * x + this.SShear / 2 * x2 + this.q1 / 6 * x3 + (this.q2 - this.q1) / 24 / memberLength * x4) / E / I + _ThermCurv * x;
+            float slope = (float)this.SSlope + (this.SMoment * x + this.SShear / 2 * x2 + this.q1 / 6 * x3 + (this.q2 - this.q1) / 24 / memberLength * x4 - this.m1 / 2 * x2 - (this.m2 - this.m1) / 6 / memberLength * x3) / E / I + _ThermCurv * x;
             //Deformation produced by shear:
             if (G > 0 && Ay > 0)
                 slope -= (this.SShear + this.q1 * x + (this.q2 - this.q1) / 2 / memberLength * x2) / G / Ay;
