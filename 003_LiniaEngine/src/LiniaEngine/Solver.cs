@@ -293,11 +293,7 @@ namespace LiniaSolver
                 double Dnc = Dn * Dn * Dn, Dnd = Dnc * Dn, Dnf = Dnd * Dn, DnDc = DnD * DnD * DnD, DnDd = DnDc * DnD, DnDf = DnDd * DnD;
                 double LargC = Length * Length;
 
-                double factor4 = (MDL.SValue + MDL.EValue) / 4;
-
                 double A = MDL.SDist, B = MDL.Length, C = Length - A - B;
-                double Paso1 = (B * B) * A + ((2 * B * B * B) / 3) + 2 * B * C * A + 2 * B * B * C + B * C * C;
-                double Paso2 = 2 * B * (B + C);
 
                 if (MDL.Member.SReleases.HasFlag(DOF.Gz) && MDL.Member.EReleases.HasFlag(DOF.Gz))
                 {
@@ -321,10 +317,13 @@ namespace LiniaSolver
                     }
                     else
                     {
+                        //Momento distribuido: los del momento concentrado, integrados sobre la carga (Simpson es exacto, el integrando es cúbico)
+                        Func<double, double> Gi = x => 1 - 4 * x / Length + 3 * x * x / LargC;
+                        Func<double, double> Gj = x => (3 * x - 2 * Length) * x / LargC;
                         //Mij
-                        fix[mi] = -factor4 * (6 * (Paso1) / Length / Length - 4 * (Paso2) / Length);
+                        fix[mi] = B / 6 * (MDL.SValue * Gi(A) + 2 * (MDL.SValue + MDL.EValue) * Gi(A + B / 2) + MDL.EValue * Gi(A + B));
                         //Mji
-                        fix[mj] = factor4 * (18 * (Paso1) / Length / Length - 10 * (Paso2) / Length + 2 * B);
+                        fix[mj] = B / 6 * (MDL.SValue * Gj(A) + 2 * (MDL.SValue + MDL.EValue) * Gj(A + B / 2) + MDL.EValue * Gj(A + B));
                     }
 
                     if (MDL.Member.SReleases.HasFlag(DOF.Gz))
@@ -354,8 +353,8 @@ namespace LiniaSolver
                 }
                 else
                 {
-                    //Viy
-                    fix[ni] = 6 * factor4 / Length / Length * (2 * (Paso1) / Length - (Paso2));
+                    //Viy: el momento total de la carga y los de los extremos, como en el momento concentrado
+                    fix[ni] = (-(MDL.SValue + MDL.EValue) / 2 * B + fix[mi] + fix[mj]) / Length;
 
                     //Vjy
                     fix[nj] = -fix[ni];
@@ -1609,7 +1608,7 @@ namespace LiniaSolver
 
                         Bexi[i].SDeltaX = (double)Spv.DeltaXAtDist(Spv.EDist, aMember.Mat.E, aMember.Sec.A);
                         Bexi[i].SDeltaY = (double)Spv.DeltaYAtDist(Spv.EDist, aMember.Mat.E, aMember.Mat.G, aMember.Sec.I, aMember.Sec.A, aMember.Sec.Ay);
-                        Bexi[i].SSlope = (double)Spv.SlopeAtDist(Spv.EDist, aMember.Mat.E, aMember.Mat.G, aMember.Sec.I, aMember.Sec.Ay);
+                        Bexi[i].SSlope = (double)Spv.SlopeAtDist(Spv.EDist, aMember.Mat.E, 0, aMember.Sec.I, aMember.Sec.Ay); //el giro de la sección, sin la distorsión por cortante (G = 0)
                     }
 
                     //Desplazamientos de los extremos incluyendo nconds
@@ -1630,7 +1629,7 @@ namespace LiniaSolver
                     {
                         if (aMember.SReleases.HasFlag(DOF.Gz))
                         {
-                            FSurp[2] = FSurp[5] - Bexi.Last().SlopeAtDist(aMember.Length,aMember.Mat.E,aMember.Mat.G,aMember.Sec.I,aMember.Sec.Ay);
+                            FSurp[2] = FSurp[5] - Bexi.Last().SlopeAtDist(aMember.Length,aMember.Mat.E,0,aMember.Sec.I,aMember.Sec.Ay); //giro de la sección, sin cortante
                             for (int i = 0; i < Bexi.Count; i++)
                             {
                                 Bexi[i].SSlope += FSurp[2];
@@ -1651,7 +1650,9 @@ namespace LiniaSolver
 
                         FSurp[0] = FSurp[3] - Bexi.Last().DeltaXAtDist(aMember.Length,aMember.Mat.E,aMember.Sec.A);
 
-                        //Viga Biarticulada. No Desplaza lineal. No hace nada
+                        //Desliza en el inicio: la barra sigue al nodo final
+                        for (int i = 0; i < Bexi.Count; i++)
+                            Bexi[i].SDeltaX += FSurp[0];
                     }
 
                     //Suma para cada Bexi su Desplazamiento Lineal y Angular
