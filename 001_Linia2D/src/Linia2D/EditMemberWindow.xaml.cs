@@ -112,6 +112,8 @@ namespace Linia2D {
     }
   #region events
     private void OkBtn_Click(object sender, RoutedEventArgs e) {
+      SNodeNumberTB_LostFocus(sender, e);
+      ENodeNumberTB_LostFocus(sender, e);
       if (SectionCB.SelectedItem == null || _Member.SNode == null || 
           _Member.ENode == null) {
         MessageBox.Show("Section, Start Node and End Node must be defined\r\n" +

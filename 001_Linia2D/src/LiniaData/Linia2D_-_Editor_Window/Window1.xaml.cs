@@ -142,6 +142,13 @@ namespace Linia2D
 
       private void OkBtn_Click(object sender, RoutedEventArgs e)
       {
+         ATB_LostFocus(sender, e);
+         IxTB_LostFocus(sender, e);
+         IyTB_LostFocus(sender, e);
+         AyTB_LostFocus(sender, e);
+         AxTB_LostFocus(sender, e);
+         HTB_LostFocus(sender, e);
+         WTB_LostFocus(sender, e);
          if (OriginalSection.Name != NameTB.Text)
          {
             SectionModified = true;

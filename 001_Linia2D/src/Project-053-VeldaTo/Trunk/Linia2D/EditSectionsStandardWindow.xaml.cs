@@ -60,6 +60,9 @@ namespace Linia2D
 
         private void OkBtn_Click(object sender, RoutedEventArgs e)
         {
+            LFactorExpTB_LostFocus(sender, e);
+            AFactorExpTB_LostFocus(sender, e);
+            IFactorExpTB_LostFocus(sender, e);
             if (OriginalStandard.Name != NameTB.Text)
             {
                 StandardModified = true;

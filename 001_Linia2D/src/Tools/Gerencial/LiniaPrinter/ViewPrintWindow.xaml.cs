@@ -124,8 +124,10 @@ namespace Linia2D
             {
                 CurrentPrinter = (PrintQueue)PrinterCB.SelectedItem;
 
+                // the printer's paper is read first: the new list selects its first paper, which goes into the ticket
+                PageMediaSize printerPaper = CurrentPrinter.UserPrintTicket.PageMediaSize;
                 paperSizeViewSource.Source = GetPaperSizes(CurrentPrinter);
-                SetCurrentPaper(CurrentPrinter.UserPrintTicket.PageMediaSize);
+                SetCurrentPaper(printerPaper);
             }
 
             ReadOnlyCollection<PageOrientation> PrinterOrientations = CurrentPrinter.GetPrintCapabilities().PageOrientationCapability;
