@@ -36,6 +36,12 @@ namespace LiniaTests
             Assert.Equal(2.1e8f, mat.E);
             Assert.Equal(78.5f, mat.Dens);
             Assert.Equal(1.2e-5f, mat.ThermCoeff);
+
+            // a file that an earlier build wrote on this machine, with its decimal commas, reads as it was written
+            XElement earlier = XElement.Parse("<Material name=\"Steel\" elasticitymodulus=\"2,1E+08\" shearmodulus=\"80769230\" density=\"78,5\" thermalexpcoeff=\"1,2E-05\" />");
+            Material read = ReadWithDecimalComma(() => new Material(earlier));
+            Assert.Equal(2.1e8f, read.E);
+            Assert.Equal(78.5f, read.Dens);
         }
 
         [Fact]

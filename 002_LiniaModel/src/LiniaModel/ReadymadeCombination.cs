@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Xml.Linq;
 
 namespace LiniaModel
@@ -35,23 +34,23 @@ namespace LiniaModel
         {
             Name = XCombination.Attribute("name").Value;
             if (XCombination.Attribute("genericfactor") != null)
-                GenericFactor = float.Parse(XCombination.Attribute("genericfactor").Value, CultureInfo.InvariantCulture);
+                GenericFactor = XmlNumber.Parse(XCombination.Attribute("genericfactor").Value);
             if (XCombination.Attribute("deadfactor") != null)
-                DeadFactor = float.Parse(XCombination.Attribute("deadfactor").Value, CultureInfo.InvariantCulture);
+                DeadFactor = XmlNumber.Parse(XCombination.Attribute("deadfactor").Value);
             if (XCombination.Attribute("livefactor") != null)
-                LiveFactor = float.Parse(XCombination.Attribute("livefactor").Value, CultureInfo.InvariantCulture);
+                LiveFactor = XmlNumber.Parse(XCombination.Attribute("livefactor").Value);
             if (XCombination.Attribute("windfactor") != null)
-                WindFactor = float.Parse(XCombination.Attribute("windfactor").Value, CultureInfo.InvariantCulture);
+                WindFactor = XmlNumber.Parse(XCombination.Attribute("windfactor").Value);
             if (XCombination.Attribute("seismfactor") != null)
-                SeismFactor = float.Parse(XCombination.Attribute("seismfactor").Value, CultureInfo.InvariantCulture);
+                SeismFactor = XmlNumber.Parse(XCombination.Attribute("seismfactor").Value);
             if (XCombination.Attribute("earthPressurefactor") != null)
-                EarthPressureFactor = float.Parse(XCombination.Attribute("earthPressurefactor").Value, CultureInfo.InvariantCulture);
+                EarthPressureFactor = XmlNumber.Parse(XCombination.Attribute("earthPressurefactor").Value);
             if (XCombination.Attribute("liquidPressurefactor") != null)
-                LiquidPressureFactor = float.Parse(XCombination.Attribute("liquidPressurefactor").Value, CultureInfo.InvariantCulture);
+                LiquidPressureFactor = XmlNumber.Parse(XCombination.Attribute("liquidPressurefactor").Value);
             if (XCombination.Attribute("settlementfactor") != null)
-                SettlementFactor = float.Parse(XCombination.Attribute("settlementfactor").Value, CultureInfo.InvariantCulture);
+                SettlementFactor = XmlNumber.Parse(XCombination.Attribute("settlementfactor").Value);
             if (XCombination.Attribute("temperaturefactor") != null)
-                TemperatureFactor = float.Parse(XCombination.Attribute("temperaturefactor").Value, CultureInfo.InvariantCulture);
+                TemperatureFactor = XmlNumber.Parse(XCombination.Attribute("temperaturefactor").Value);
         }
 
         public ReadymadeCombination(ReadymadeCombination aCombination)

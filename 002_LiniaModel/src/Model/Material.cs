@@ -26,10 +26,10 @@ namespace LiniaModel
         public Material(XElement XMaterial)
         {
             _Name = XMaterial.Attribute("name").Value;
-            _E = float.Parse(XMaterial.Attribute("elasticitymodulus").Value, CultureInfo.InvariantCulture);
-            _G = float.Parse(XMaterial.Attribute("shearmodulus").Value, CultureInfo.InvariantCulture);
-            _Dens = float.Parse(XMaterial.Attribute("density").Value, CultureInfo.InvariantCulture);
-            _ThermCoeff = float.Parse(XMaterial.Attribute("thermalexpcoeff").Value, CultureInfo.InvariantCulture);
+            _E = XmlNumber.Parse(XMaterial.Attribute("elasticitymodulus").Value);
+            _G = XmlNumber.Parse(XMaterial.Attribute("shearmodulus").Value);
+            _Dens = XmlNumber.Parse(XMaterial.Attribute("density").Value);
+            _ThermCoeff = XmlNumber.Parse(XMaterial.Attribute("thermalexpcoeff").Value);
         }
         public Material(string name, float e, float g, float dens, float thermCoeff)
         {

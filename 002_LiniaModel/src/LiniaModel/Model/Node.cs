@@ -58,7 +58,7 @@ namespace LiniaModel
 
         public Node(float x, float y) : this(x, y, DOF.None, -1) { }
 
-        public Node(XElement XNode) : this(float.Parse(XNode.Attribute("x").Value, CultureInfo.InvariantCulture), float.Parse(XNode.Attribute("y").Value, CultureInfo.InvariantCulture))
+        public Node(XElement XNode) : this(XmlNumber.Parse(XNode.Attribute("x").Value), XmlNumber.Parse(XNode.Attribute("y").Value))
         {
             if (bool.Parse(XNode.Attribute("txconstraint").Value)) _restr |= DOF.Dx;
             if (bool.Parse(XNode.Attribute("tyconstraint").Value)) _restr |= DOF.Dy;

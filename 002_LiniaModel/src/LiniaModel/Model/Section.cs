@@ -46,10 +46,10 @@ namespace LiniaModel
         public Section(XElement XSection)
         {
             _Name = XSection.Attribute("name").Value;
-            _A = float.Parse(XSection.Attribute("area").Value, CultureInfo.InvariantCulture);
-            _Ay = float.Parse(XSection.Attribute("sheararea").Value, CultureInfo.InvariantCulture);
-            _I = float.Parse(XSection.Attribute("inertia").Value, CultureInfo.InvariantCulture);
-            _H = float.Parse(XSection.Attribute("height").Value, CultureInfo.InvariantCulture);
+            _A = XmlNumber.Parse(XSection.Attribute("area").Value);
+            _Ay = XmlNumber.Parse(XSection.Attribute("sheararea").Value);
+            _I = XmlNumber.Parse(XSection.Attribute("inertia").Value);
+            _H = XmlNumber.Parse(XSection.Attribute("height").Value);
 
             int iMaterial = int.Parse(XSection.Attribute("material").Value);
             if (iMaterial > 0)

@@ -45,7 +45,7 @@ namespace LiniaModel
                      break;
              }
 
-             _Stiffness = float.Parse(XSpringSupport.Attribute("stiffness").Value, CultureInfo.InvariantCulture);
+             _Stiffness = XmlNumber.Parse(XSpringSupport.Attribute("stiffness").Value);
 
              if (Structure.CurStructure.Supports.IndexOf(this.Node) == -1) Structure.CurStructure.Supports.Add(this.Node);
              SpringSupport ss = Model.CurModel.Struct.SpringSupportAtNode(_node, _restrDir);

@@ -41,11 +41,11 @@ namespace LiniaModel
             IsGlobal = Boolean.Parse(XMemberDistrLoad.Attribute("isglobal").Value);
             IsAForce = Boolean.Parse(XMemberDistrLoad.Attribute("isaforce").Value);
             AreDistancesRelative = Boolean.Parse(XMemberDistrLoad.Attribute("aredistancesrelative").Value);
-            _Value = float.Parse(XMemberDistrLoad.Attribute("value").Value, CultureInfo.InvariantCulture);
+            _Value = XmlNumber.Parse(XMemberDistrLoad.Attribute("value").Value);
             if (this.AreDistancesRelative)
-                this.RelDist = float.Parse(XMemberDistrLoad.Attribute("startdistance").Value, CultureInfo.InvariantCulture);
+                this.RelDist = XmlNumber.Parse(XMemberDistrLoad.Attribute("startdistance").Value);
             else
-                this.Dist = float.Parse(XMemberDistrLoad.Attribute("startdistance").Value, CultureInfo.InvariantCulture);
+                this.Dist = XmlNumber.Parse(XMemberDistrLoad.Attribute("startdistance").Value);
         }
 
         public MemberConcLoad(MemberConcLoad memberConcLoad)

@@ -25,8 +25,8 @@ namespace LiniaModel
         public MemberThermalLoad(XElement XMemberThermalLoad)
         {
             _Member = Structure.CurStructure.Members[int.Parse(XMemberThermalLoad.Attribute("member").Value) - 1];
-            _TopValue = float.Parse(XMemberThermalLoad.Attribute("topvalue").Value, CultureInfo.InvariantCulture);
-            _BottomValue = float.Parse(XMemberThermalLoad.Attribute("bottomvalue").Value, CultureInfo.InvariantCulture);
+            _TopValue = XmlNumber.Parse(XMemberThermalLoad.Attribute("topvalue").Value);
+            _BottomValue = XmlNumber.Parse(XMemberThermalLoad.Attribute("bottomvalue").Value);
         }
 
         public Member Member { get { return _Member; } set { _Member = value; } }

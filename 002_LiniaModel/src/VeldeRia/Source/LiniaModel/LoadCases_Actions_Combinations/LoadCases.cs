@@ -97,7 +97,7 @@ namespace LiniaModel
                     break;
             }
             _IsAForce = bool.Parse(XNodeLoad.Attribute("isaforce").Value);
-            _Value = float.Parse(XNodeLoad.Attribute("value").Value, CultureInfo.InvariantCulture);
+            _Value = XmlNumber.Parse(XNodeLoad.Attribute("value").Value);
         }
         
         //properties and getters and setters
@@ -296,7 +296,7 @@ namespace LiniaModel
                     break;
             }
             _IsADisplacement = bool.Parse(XNodalDisplacement.Attribute("isadisplacement").Value);
-            _Value = float.Parse(XNodalDisplacement.Attribute("value").Value, CultureInfo.InvariantCulture);
+            _Value = XmlNumber.Parse(XNodalDisplacement.Attribute("value").Value);
         }
 
         public Node Node
@@ -538,17 +538,17 @@ namespace LiniaModel
             IsGlobal = bool.Parse(XMemberDistrLoad.Attribute("isglobal").Value);
             IsAForce = bool.Parse(XMemberDistrLoad.Attribute("isaforce").Value);
             AreDistancesRelative = bool.Parse(XMemberDistrLoad.Attribute("aredistancesrelative").Value);
-            _SValue = float.Parse(XMemberDistrLoad.Attribute("startvalue").Value, CultureInfo.InvariantCulture);
-            _EValue = float.Parse(XMemberDistrLoad.Attribute("endvalue").Value, CultureInfo.InvariantCulture);
+            _SValue = XmlNumber.Parse(XMemberDistrLoad.Attribute("startvalue").Value);
+            _EValue = XmlNumber.Parse(XMemberDistrLoad.Attribute("endvalue").Value);
             if (AreDistancesRelative)
             {
-                RelSDist = float.Parse(XMemberDistrLoad.Attribute("startdistance").Value, CultureInfo.InvariantCulture);
-                RelLength = float.Parse(XMemberDistrLoad.Attribute("length").Value, CultureInfo.InvariantCulture);
+                RelSDist = XmlNumber.Parse(XMemberDistrLoad.Attribute("startdistance").Value);
+                RelLength = XmlNumber.Parse(XMemberDistrLoad.Attribute("length").Value);
             }
             else
             {
-                SDist = float.Parse(XMemberDistrLoad.Attribute("startdistance").Value, CultureInfo.InvariantCulture);
-                Length = float.Parse(XMemberDistrLoad.Attribute("length").Value, CultureInfo.InvariantCulture);
+                SDist = XmlNumber.Parse(XMemberDistrLoad.Attribute("startdistance").Value);
+                Length = XmlNumber.Parse(XMemberDistrLoad.Attribute("length").Value);
             }
         }
         
