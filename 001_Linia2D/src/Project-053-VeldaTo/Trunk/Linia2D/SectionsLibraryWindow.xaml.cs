@@ -60,10 +60,10 @@ namespace Linia2D
             }
             catch (Exception ex)
             {
-                // the saved library stays as it is: it is not replaced by a new one
-                MessageBox.Show("The sections library could not be read: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                Close();
-                return;
+                // the saved library stays as it is: a new one is shown, and saved over it only once it is changed
+                MessageBox.Show("The sections library could not be read: " + ex.Message + "\r\nThe built-in sections are shown; the file is replaced only if the library is changed.",
+                                "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                TheSectionsLibrary = new SectionsLibrary();
             }
 
             RootItem.ItemsSource = TheSectionsLibrary.SectionsStandards;

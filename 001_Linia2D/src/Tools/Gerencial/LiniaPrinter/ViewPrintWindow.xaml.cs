@@ -50,7 +50,15 @@ namespace Linia2D
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            Printers = localPrintServer.GetPrintQueues(new[] { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections });
+            try
+            {
+                Printers = localPrintServer.GetPrintQueues(new[] { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections });
+            }
+            catch (PrintSystemException)
+            {
+                // a network connection that can't be reached: the local printers are offered
+                Printers = localPrintServer.GetPrintQueues();
+            }
             printQueueViewSource = ((CollectionViewSource)(this.FindResource("printQueueViewSource")));
             paperSizeViewSource = ((CollectionViewSource)(this.FindResource("paperSizeViewSource")));
 
@@ -61,7 +69,7 @@ namespace Linia2D
             }
             catch (PrintSystemException)
             {
-                // there is no default printer: none is selected
+                // there is no default printer
             }
             IEnumerable<PrintQueue> queue = from el in Printers
                                             where el.FullName == defaultQueueName
@@ -69,7 +77,9 @@ namespace Linia2D
 
 
             printQueueViewSource.Source = Printers;
-            PrinterCB.SelectedItem = queue.FirstOrDefault();
+            PrintQueue defaultQueue = queue.FirstOrDefault();
+            if (defaultQueue != null) // else the list's first printer stays selected
+                PrinterCB.SelectedItem = defaultQueue;
 
 
         }
@@ -188,7 +198,7 @@ namespace Linia2D
 
         private void SetCurrentPaper(PageMediaSize pageMediaSize)
         {
-            if (pageMediaSize.Width == null || pageMediaSize.Height == null)
+            if (pageMediaSize == null || pageMediaSize.Width == null || pageMediaSize.Height == null)
                 return;
             double width = Math.Round((double)pageMediaSize.Width.Value / 96 * 100);
             double height = Math.Round((double)pageMediaSize.Height.Value / 96 * 100);
