@@ -293,7 +293,7 @@ namespace LiniaSolver
                 double Dnc = Dn * Dn * Dn, Dnd = Dnc * Dn, Dnf = Dnd * Dn, DnDc = DnD * DnD * DnD, DnDd = DnDc * DnD, DnDf = DnDd * DnD;
                 double LargC = Length * Length;
 
-                double A = MDL.SDist, B = MDL.Length, C = Length - A - B;
+                double A = MDL.SDist, B = MDL.Length;
 
                 if (MDL.Member.SReleases.HasFlag(DOF.Gz) && MDL.Member.EReleases.HasFlag(DOF.Gz))
                 {
