@@ -93,7 +93,7 @@ namespace LiniaSolver
                 if (myNodeLoad.IsAForce)
                     DegGl = (byte)myNodeLoad.Dir;
                 else
-                    DegGl = 2; //Ux=0 , Uy = 1 y M = 2
+                    DegGl = (byte)LoadDir.DirZ;
 
                 LoadVectors[_Model.LoadCasesToSolve.IndexOf(LC)][myNodeLoad.Node.OrdN * NDF + DegGl] += myNodeLoad.Value;
             }
@@ -433,10 +433,8 @@ namespace LiniaSolver
                             };
                             double[] fem = GetDistrFixedEndsMoments(curDistrLoad);
 
-                            LocalFEM localFEM = new LocalFEM(curMember.Ord, fem);
-
                             if (fem != null)
-                                AllLocalFEMs[CurLoadCaseNumber].Add(localFEM);
+                                AllLocalFEMs[CurLoadCaseNumber].Add(new LocalFEM(curMember.Ord, fem));
 
                             AsembleFEM(fem, curMember);
 
@@ -877,10 +875,8 @@ namespace LiniaSolver
         {
             for (int i = 0; i < _Model.Struct.Members.Count; i++)
             {
-                double[][] curMatrix;
                 Member curMember = _Model.Struct.Members[i];
-                curMatrix = GetGlobalStiffMatrix(curMember);
-                AsembleMemberMatrix(curMember.SNode.OrdN, curMember.ENode.OrdN, curMatrix);
+                AsembleMemberMatrix(curMember.SNode.OrdN, curMember.ENode.OrdN, GetGlobalStiffMatrix(curMember));
             }
             //Inicializar el valor máximo de MinAllowedInMainDiag.  
             MinAllowedInMainDiag = double.NegativeInfinity;
@@ -892,7 +888,7 @@ namespace LiniaSolver
             //Convertir la matriz que entra ya rotada, aMatriz, de coordenadas locales a globales como una matriz dispersa
             //aMatrix[i][j], va en Rk[sNode][j-i]  if(i<=j) ó Rk[eNode][j-i] if(i>j)
 
-            int[] EstreNodo = new int[2];
+            int[] endNodes = new int[2];
             int MayorNodo, MenorNodo;
 
             if (sNode < eNode)
@@ -906,14 +902,14 @@ namespace LiniaSolver
                 MayorNodo = sNode;
             }
 
-            EstreNodo[0] = sNode;
-            EstreNodo[1] = eNode;
+            endNodes[0] = sNode;
+            endNodes[1] = eNode;
 
             //Secciones en la diagonal de rigideces del sistema
             for (int k = 0; k < 2; k++)
                 for (int i = 0; i < NDF; i++)
                     for (int j = i; j < NDF; j++)
-                        Rk[EstreNodo[k] * NDF + i][j - i] += aMatrix[k * NDF + i][k * NDF + j];
+                        Rk[endNodes[k] * NDF + i][j - i] += aMatrix[k * NDF + i][k * NDF + j];
 
             for (int i = 0; i < NDF; i++)
                 for (int j = 0; j < NDF; j++)
@@ -1236,8 +1232,7 @@ namespace LiniaSolver
 
                 foreach (Node theNode in _Model.Struct.Nodes)
                 {
-                    NodeDisplacements curDisp;
-                    curDisp = new NodeDisplacements(theNode, (float)LP[theNode.OrdN * NDF], (float)LP[theNode.OrdN * NDF + 1], (float)LP[theNode.OrdN * NDF + 2]);
+                    NodeDisplacements curDisp = new NodeDisplacements(theNode, (float)LP[theNode.OrdN * NDF], (float)LP[theNode.OrdN * NDF + 1], (float)LP[theNode.OrdN * NDF + 2]);
                     for (int j = 0; j < NDF; j++)
                         if (!IESM[theNode.OrdN * NDF + j])
                             curDisp.Values[j] = 0.0F;
@@ -1305,7 +1300,7 @@ namespace LiniaSolver
                 //Calcular los valores de las fuerzas y reacciones en los apoyos con rigidez
                 foreach (SpringSupport aSupport in _Model.Struct.SpringSupports)
                 {
-                    LoadDir aDir = 0;
+                    LoadDir aDir = LoadDir.DirX;
                     switch (aSupport.RestrDir)
                     {
                         case DOF.Dy:
@@ -1357,7 +1352,6 @@ namespace LiniaSolver
 
                     double[] nodeDisp = new double[2 * NDF];//Desplazamientos de los nodos en Posición Global
                     double[] membDisp = new double[2 * NDF];//Desplazamientos de los nodos en Posición Local
-                    int NoBarra = _Model.Struct.Members.IndexOf(aMember);
 
                     //PASO 1 Halla los desplazamientos de la barra en posicion local en base a los desplazamientos en posición global
                     for (int j = 0; j < NDF; j++)
@@ -1408,7 +1402,7 @@ namespace LiniaSolver
         public bool ComputeInternalForcesData()
         {
 
-            double[] val;
+            double[] SW;
 
             float toRadians = _Model.InputUnits.AngleUnit.FactorTo("rad");
             for (int indexCaso = 0; indexCaso < _Model.LoadCasesToSolve.Count(); indexCaso++)
@@ -1437,12 +1431,12 @@ namespace LiniaSolver
                     if (curLoadCase.SelfWeight != SlfWDir.None)
                     {
                         //La barra tiene SelfWeight => Halla la rotacion y los desplazamientos
-                        val = new double[2];
-                        GetRotatedSelfWeight(curLoadCase.SelfWeight, aMember, val);
-                        fSection.n1 = (float)(-val[0]);
-                        fSection.n2 = (float)(-val[0]);
-                        fSection.q1 = (float)val[1];
-                        fSection.q2 = (float)val[1];
+                        SW = new double[2];
+                        GetRotatedSelfWeight(curLoadCase.SelfWeight, aMember, SW);
+                        fSection.n1 = (float)(-SW[0]);
+                        fSection.n2 = (float)(-SW[0]);
+                        fSection.q1 = (float)SW[1];
+                        fSection.q2 = (float)SW[1];
                     }
 
                     curLoadCase.MembersInternalForcesData[aMember].Add(fSection);
@@ -1456,10 +1450,10 @@ namespace LiniaSolver
                 foreach (MemberDistrLoad aLoad in curLoadCase.MemberDistrLoads)
                 {
                     List<SubMember> memberIF = curLoadCase.MembersInternalForcesData[aLoad.Member];
-                    var memberIFDataAux1 = from el in memberIF
-                                      where aLoad.SDist < el.EDist
-                                      select el;
-                    SubMember memberSubMembers = memberIFDataAux1.First();
+                    var fromLoadStart = from el in memberIF
+                                        where aLoad.SDist < el.EDist
+                                        select el;
+                    SubMember subMember = fromLoadStart.First();
                     if (aLoad.IsGlobal)
                     {
                         //Si es global obtengo los valores rotados y aplico esos
@@ -1477,20 +1471,15 @@ namespace LiniaSolver
                                     EValue = (float)rotatedEValues[i]
                                 };
 
-                                List<SubMember> memberSubMembersAux2 = memberIF;
-                                var memberIFDataAux2 = from el in memberSubMembersAux2
-                                                       where aLoad.SDist < el.EDist
-                                                       select el;
-                                
-                                memberSubMembers = memberIFDataAux2.First();
+                                subMember = fromLoadStart.First(); //la consulta se evalúa de nuevo sobre las sub-barras ya divididas
 
-                                memberSubMembers.InsertDistrLoad(curDistrLoad);
+                                subMember.InsertDistrLoad(curDistrLoad);
                             }
                         }
                     }
                     else
                     {
-                        memberSubMembers.InsertDistrLoad(aLoad);
+                        subMember.InsertDistrLoad(aLoad);
                     }
                 }
 
@@ -1498,45 +1487,41 @@ namespace LiniaSolver
                 foreach (MemberConcLoad aLoad in curLoadCase.MemberConcLoads)
                 {
                     List<SubMember> memberIF = curLoadCase.MembersInternalForcesData[aLoad.Member];
-                    var memberIFDataAux1 = from subMembers in memberIF
-                                      where aLoad.Dist < subMembers.EDist
-                                      select subMembers;
-                    if (memberIFDataAux1 != null && memberIFDataAux1.Count() != 0)
+                    var fromLoadStart = from sm in memberIF
+                                        where aLoad.Dist < sm.EDist
+                                        select sm;
+                    if (fromLoadStart != null && fromLoadStart.Count() != 0)
                     {
-                        SubMember memberSubMembers = memberIFDataAux1.First();
+                        SubMember subMember = fromLoadStart.First();
                         if (aLoad.IsGlobal)
                         {
                             //Si es global obtengo los valores rotados y aplico esos
                             double[] rotatedValues = GetRotatedLoadValues(aLoad.Value, aLoad.Member, aLoad.Dir);
-                            bool first = false;
+                            bool afterFirst = false;
                             for (int i = 0; i < NDF; i++)
                             {
-                                if (Math.Abs(rotatedValues[i]) > 0.00001F || Math.Abs(rotatedValues[i]) > 0.00001F)
+                                if (Math.Abs(rotatedValues[i]) > 0.00001F)
                                 {
-                                    MemberConcLoad curDistrLoad = new MemberConcLoad(aLoad)
+                                    MemberConcLoad curConcLoad = new MemberConcLoad(aLoad)
                                     {
                                         IsGlobal = false,
                                         Dir = (LoadDir)i,
                                         Value = (float)rotatedValues[i],
                                     };
 
-                                    if (first)
+                                    if (afterFirst)
                                     {
-                                        List<SubMember> memberSubMembersAux2 = memberIF;
-                                        var memberIFDataAux2 = from subMembers in memberSubMembersAux2
-                                                               where aLoad.Dist < subMembers.EDist
-                                                               select subMembers;
-                                        memberSubMembers = memberIFDataAux2.First();
+                                        subMember = fromLoadStart.First(); //la consulta se evalúa de nuevo sobre las sub-barras ya divididas
                                     }
-                                    memberSubMembers.InsertConcLoad(curDistrLoad);
-                                    first = true;
+                                    subMember.InsertConcLoad(curConcLoad);
+                                    afterFirst = true;
                                 }
                             }
 
                         }
                         else
                         {
-                            memberSubMembers.InsertConcLoad(aLoad);
+                            subMember.InsertConcLoad(aLoad);
                         }
                     }
                 }
@@ -1556,17 +1541,17 @@ namespace LiniaSolver
                 {
 
 
-                    List<SubMember> Bexi = curLoadCase.MembersInternalForcesData[aMember];
+                    List<SubMember> subMembers = curLoadCase.MembersInternalForcesData[aMember];
                     GetRotMatrix(aMember);
-                    double[] FSurp = new double[2 * NDF];
-                    double[] val2 = new double[2 * NDF];
+                    double[] membDisp = new double[2 * NDF];
+                    double[] nodeDisp = new double[2 * NDF];
 
-                    val2[0] = curLoadCase.NodesDisplacements[aMember.SNode.Ord].Values[0];
-                    val2[1] = curLoadCase.NodesDisplacements[aMember.SNode.Ord].Values[1];
-                    val2[2] = curLoadCase.NodesDisplacements[aMember.SNode.Ord].Values[2];
-                    val2[3] = curLoadCase.NodesDisplacements[aMember.ENode.Ord].Values[0];
-                    val2[4] = curLoadCase.NodesDisplacements[aMember.ENode.Ord].Values[1];
-                    val2[5] = curLoadCase.NodesDisplacements[aMember.ENode.Ord].Values[2];
+                    nodeDisp[0] = curLoadCase.NodesDisplacements[aMember.SNode.Ord].Values[0];
+                    nodeDisp[1] = curLoadCase.NodesDisplacements[aMember.SNode.Ord].Values[1];
+                    nodeDisp[2] = curLoadCase.NodesDisplacements[aMember.SNode.Ord].Values[2];
+                    nodeDisp[3] = curLoadCase.NodesDisplacements[aMember.ENode.Ord].Values[0];
+                    nodeDisp[4] = curLoadCase.NodesDisplacements[aMember.ENode.Ord].Values[1];
+                    nodeDisp[5] = curLoadCase.NodesDisplacements[aMember.ENode.Ord].Values[2];
 
                     for (int i = 0; i < 2; i++)
                     {
@@ -1574,7 +1559,7 @@ namespace LiniaSolver
                         {
                             for (int r = 0; r < NDF; r++)
                             {
-                                FSurp[i * NDF + j] += RotMatrix[r][j] * val2[i * NDF + r];
+                                membDisp[i * NDF + j] += RotMatrix[r][j] * nodeDisp[i * NDF + r];
                             }
                         }
                     }
@@ -1582,33 +1567,33 @@ namespace LiniaSolver
                     int NoBarra = _Model.Struct.Members.IndexOf(aMember);
                     //Suma Fuerzas Nodales [-(Fuerza Nodal)] [Efectos sobre la porcion que inicia]
 
-                    Bexi[0].SAxial += -curLoadCase.MembersEndsForces[NoBarra].Values[0];  //Axial
-                    Bexi[0].SShear += curLoadCase.MembersEndsForces[NoBarra].Values[1];  //Portante
-                    Bexi[0].SMoment += -curLoadCase.MembersEndsForces[NoBarra].Values[2];  //Momento
+                    subMembers[0].SAxial += -curLoadCase.MembersEndsForces[NoBarra].Values[0];  //Axial
+                    subMembers[0].SShear += curLoadCase.MembersEndsForces[NoBarra].Values[1];  //Portante
+                    subMembers[0].SMoment += -curLoadCase.MembersEndsForces[NoBarra].Values[2];  //Momento
 
                     //Cálculo las deformaciones de la Sección
 
                     if (!aMember.SReleases.HasFlag(DOF.Dx))
-                        Bexi[0].SDeltaX = FSurp[0];
+                        subMembers[0].SDeltaX = membDisp[0];
 
                     if (!aMember.SReleases.HasFlag(DOF.Dy))
-                        Bexi[0].SDeltaY = FSurp[1];
+                        subMembers[0].SDeltaY = membDisp[1];
 
                     if (!aMember.SReleases.HasFlag(DOF.Gz))
-                        Bexi[0].SSlope = (double)FSurp[2];
+                        subMembers[0].SSlope = membDisp[2];
 
 
                     //Suma para las otras subsecciones los esfuerzos hasta la porcion que esta analizando
-                    for (int i = 1; i < Bexi.Count; i++)
+                    for (int i = 1; i < subMembers.Count; i++)
                     {
-                        SubMember Spv = Bexi[i - 1];
-                        Bexi[i].SAxial += Spv.AxialAtDist(Spv.EDist);
-                        Bexi[i].SShear += Spv.ShearAtDist(Spv.EDist);
-                        Bexi[i].SMoment += Spv.MomentAtDist(Spv.EDist);
+                        SubMember prevSubMember = subMembers[i - 1];
+                        subMembers[i].SAxial += prevSubMember.AxialAtDist(prevSubMember.EDist);
+                        subMembers[i].SShear += prevSubMember.ShearAtDist(prevSubMember.EDist);
+                        subMembers[i].SMoment += prevSubMember.MomentAtDist(prevSubMember.EDist);
 
-                        Bexi[i].SDeltaX = (double)Spv.DeltaXAtDist(Spv.EDist, aMember.Mat.E, aMember.Sec.A);
-                        Bexi[i].SDeltaY = (double)Spv.DeltaYAtDist(Spv.EDist, aMember.Mat.E, aMember.Mat.G, aMember.Sec.I, aMember.Sec.A, aMember.Sec.Ay);
-                        Bexi[i].SSlope = (double)Spv.SlopeAtDist(Spv.EDist, aMember.Mat.E, 0, aMember.Sec.I, aMember.Sec.Ay); //el giro de la sección, sin la distorsión por cortante (G = 0)
+                        subMembers[i].SDeltaX = prevSubMember.DeltaXAtDist(prevSubMember.EDist, aMember.Mat.E, aMember.Sec.A);
+                        subMembers[i].SDeltaY = prevSubMember.DeltaYAtDist(prevSubMember.EDist, aMember.Mat.E, aMember.Mat.G, aMember.Sec.I, aMember.Sec.A, aMember.Sec.Ay);
+                        subMembers[i].SSlope = prevSubMember.SlopeAtDist(prevSubMember.EDist, aMember.Mat.E, 0, aMember.Sec.I, aMember.Sec.Ay); //el giro de la sección, sin la distorsión por cortante (G = 0)
                     }
 
                     //Desplazamientos de los extremos incluyendo nconds
@@ -1616,55 +1601,55 @@ namespace LiniaSolver
                     if (aMember.SReleases.HasFlag(DOF.Gz) && aMember.EReleases.HasFlag(DOF.Gz))
                     {
                         //Viga biarticulada
-                        FSurp[2] = ( FSurp[4]  - Bexi.Last().DeltaYAtDist(aMember.Length,aMember.Mat.E,aMember.Mat.G,aMember.Sec.I,aMember.Sec.A,aMember.Sec.Ay))
+                        membDisp[2] = ( membDisp[4]  - subMembers.Last().DeltaYAtDist(aMember.Length,aMember.Mat.E,aMember.Mat.G,aMember.Sec.I,aMember.Sec.A,aMember.Sec.Ay))
                                         / aMember.Length;
 
-                        for (int i = 0; i < Bexi.Count; i++)
+                        for (int i = 0; i < subMembers.Count; i++)
                         {
-                            Bexi[i].SSlope += FSurp[2];
-                            Bexi[i].SDeltaY += FSurp[2] * Bexi[i].SDist;
+                            subMembers[i].SSlope += membDisp[2];
+                            subMembers[i].SDeltaY += membDisp[2] * subMembers[i].SDist;
                         }
                     }
                     else
                     {
                         if (aMember.SReleases.HasFlag(DOF.Gz))
                         {
-                            FSurp[2] = FSurp[5] - Bexi.Last().SlopeAtDist(aMember.Length,aMember.Mat.E,0,aMember.Sec.I,aMember.Sec.Ay); //giro de la sección, sin cortante
-                            for (int i = 0; i < Bexi.Count; i++)
+                            membDisp[2] = membDisp[5] - subMembers.Last().SlopeAtDist(aMember.Length,aMember.Mat.E,0,aMember.Sec.I,aMember.Sec.Ay); //giro de la sección, sin cortante
+                            for (int i = 0; i < subMembers.Count; i++)
                             {
-                                Bexi[i].SSlope += FSurp[2];
-                                Bexi[i].SDeltaY += FSurp[2] * Bexi[i].SDist;
+                                subMembers[i].SSlope += membDisp[2];
+                                subMembers[i].SDeltaY += membDisp[2] * subMembers[i].SDist;
                             }
                         }
 
                         if (aMember.SReleases.HasFlag(DOF.Dy))
                         {
-                            FSurp[1] = FSurp[4] - Bexi.Last().DeltaYAtDist(aMember.Length,aMember.Mat.E,aMember.Mat.G,aMember.Sec.I,aMember.Sec.A,aMember.Sec.Ay);
-                            for (int i = 0; i < Bexi.Count; i++)
-                                Bexi[i].SDeltaY += FSurp[1];
+                            membDisp[1] = membDisp[4] - subMembers.Last().DeltaYAtDist(aMember.Length,aMember.Mat.E,aMember.Mat.G,aMember.Sec.I,aMember.Sec.A,aMember.Sec.Ay);
+                            for (int i = 0; i < subMembers.Count; i++)
+                                subMembers[i].SDeltaY += membDisp[1];
                         }
                     }
 
                     if (aMember.SReleases.HasFlag(DOF.Dx))
                     {
 
-                        FSurp[0] = FSurp[3] - Bexi.Last().DeltaXAtDist(aMember.Length,aMember.Mat.E,aMember.Sec.A);
+                        membDisp[0] = membDisp[3] - subMembers.Last().DeltaXAtDist(aMember.Length,aMember.Mat.E,aMember.Sec.A);
 
                         //Desliza en el inicio: la barra sigue al nodo final
-                        for (int i = 0; i < Bexi.Count; i++)
-                            Bexi[i].SDeltaX += FSurp[0];
+                        for (int i = 0; i < subMembers.Count; i++)
+                            subMembers[i].SDeltaX += membDisp[0];
                     }
 
-                    //Suma para cada Bexi su Desplazamiento Lineal y Angular
+                    //Suma para cada sub-barra su Desplazamiento Lineal y Angular
                     curLoadCase.MembersResults.Add(aMember, new List<MemberPointResults>());
                     var PasT = aMember.Length / 10;
                     //Saco los significativos de barra
                     int ContSigni = 1;
 
-                    foreach (SubMember sm in Bexi)
+                    foreach (SubMember sm in subMembers)
                     {
 
-                        float ls = sm.SDist, Lf = sm.EDist; //Extremos de la subMemberiente
+                        float ls = sm.SDist, Lf = sm.EDist; //Extremos de la sub-barra
 
                         MemberPointResults a_MPR = new MemberPointResults(aMember, ls);
                         a_MPR.AxialForce = sm.AxialAtDist(ls);
@@ -1676,7 +1661,7 @@ namespace LiniaSolver
 
                         curLoadCase.MembersResults[aMember].Add(a_MPR);
 
-                        while(PasT < Lf) //Saco todos los valores hasta llegar al extremo final de la subMemberiente
+                        while(PasT < Lf) //Saco todos los valores hasta llegar al extremo final de la sub-barra
                         {
                             a_MPR = new MemberPointResults(aMember, PasT);
                             a_MPR.AxialForce = sm.AxialAtDist(PasT);
@@ -1707,7 +1692,7 @@ namespace LiniaSolver
                         a_MPR.Slope = sm.SlopeAtDist(Lf, aMember.Mat.E, aMember.Mat.G, aMember.Sec.I, aMember.Sec.Ay);
 
                         curLoadCase.MembersResults[aMember].Add(a_MPR);
-                    }// Fin de la iteración de las subMemberientes en la barra
+                    }// Fin de la iteración de las sub-barras en la barra
                     // Elimina valores duplicados
                     for (int i = 0; i < curLoadCase.MembersResults[aMember].Count - 1; i++)
                     {
