@@ -19,13 +19,11 @@ namespace Sections
                 IntPtr hBitmap = bitmap.GetHbitmap();
                 try
                 {
-                    BitmapSource source = Imaging.CreateBitmapSourceFromHBitmap(
+                    return Imaging.CreateBitmapSourceFromHBitmap(
                        hBitmap,
                        IntPtr.Zero,
                        Int32Rect.Empty,
                        BitmapSizeOptions.FromEmptyOptions());
-
-                    return source;
                 }
                 finally
                 {
