@@ -27,7 +27,7 @@ namespace Linia2D {
 
         private void GzRB_Checked(object sender, RoutedEventArgs e) {
             Dir = DOF.Gz;
-            labelValueUnit.Content = Units.RotationalSiffness.ShortName(Model.CurModel.InputUnits);
+            labelValueUnit.Content = Units.RotationalStiffness.ShortName(Model.CurModel.InputUnits);
         }
 
         private void ValueTB_LostFocus(object sender, RoutedEventArgs e) {

@@ -454,15 +454,13 @@ namespace LiniaModel
                 foreach (float aDist in mPoints)
                 {
                     // Calculando los esfuerzos internos en el punto
-                    float mP = (float)aDist;
-
-                    MemberPointResults[] mpRArray = new MemberPointResults[]{new MemberPointResults(aMember, mP)
-                                                                            ,new MemberPointResults(aMember, mP)};
+                    MemberPointResults[] mpRArray = new MemberPointResults[]{new MemberPointResults(aMember, aDist)
+                                                                            ,new MemberPointResults(aMember, aDist)};
                     
                     //Aplicando las combinaciones de las cargas
                     foreach (WeightedLoadCase wLCase in WeightedLoadCases)
                     {
-                        MemberPointResults[] lCaseResultsArray = wLCase.LoadCase.ResultsAtMemberPoint(aMember, mP);
+                        MemberPointResults[] lCaseResultsArray = wLCase.LoadCase.ResultsAtMemberPoint(aMember, aDist);
                         mpRArray[0].AxialForce += lCaseResultsArray[0].AxialForce * wLCase.Factor;
                         mpRArray[0].ShearForce += lCaseResultsArray[0].ShearForce * wLCase.Factor;
                         mpRArray[0].Moment += lCaseResultsArray[0].Moment * wLCase.Factor;
@@ -556,25 +554,25 @@ namespace LiniaModel
                 {
                     float angleRot = 270 - (float)(Math.Atan2(aMember.ENode.Y - aMember.SNode.Y, aMember.ENode.X - aMember.SNode.X) * 180 / Math.PI);
 
-                    float prevXPointToLine = 0, prevYPointToLine = 0, realXPointReal, realYPointReal, scaledValueReal;
+                    float prevXPointToLine = 0, prevYPointToLine = 0, xOrig, yOrig, scaledValue;
 
                     #region Diagrama
                     int KSP = 0;
                     for (int i = 0; i < MembersResults[aMember].Count; i++)
                     {
-                        realXPointReal = aMember.SNode.X + (aMember.ENode.X - aMember.SNode.X) * MembersResults[aMember][i].Dist / aMember.Length;
-                        realYPointReal = aMember.SNode.Y + (aMember.ENode.Y - aMember.SNode.Y) * MembersResults[aMember][i].Dist / aMember.Length;
-                        scaledValueReal = (float)MembersResults[aMember][i].AxialForce * Model.CurModel._AxialForcesPBDrawer.AxialsScale;
+                        xOrig = aMember.SNode.X + (aMember.ENode.X - aMember.SNode.X) * MembersResults[aMember][i].Dist / aMember.Length;
+                        yOrig = aMember.SNode.Y + (aMember.ENode.Y - aMember.SNode.Y) * MembersResults[aMember][i].Dist / aMember.Length;
+                        scaledValue = MembersResults[aMember][i].AxialForce * Model.CurModel._AxialForcesPBDrawer.AxialsScale;
 
                         if (i == 0)
                         {
-                            prevXPointToLine = (float)(realXPointReal + scaledValueReal * Math.Cos((double)angleRot / 180 * Math.PI));
-                            prevYPointToLine = (float)(realYPointReal - scaledValueReal * Math.Sin((double)angleRot / 180 * Math.PI));
+                            prevXPointToLine = (float)(xOrig + scaledValue * Math.Cos((double)angleRot / 180 * Math.PI));
+                            prevYPointToLine = (float)(yOrig - scaledValue * Math.Sin((double)angleRot / 180 * Math.PI));
                         }
                         else
                         {
-                            float auxPrevX = (float)(realXPointReal + scaledValueReal * Math.Cos((double)angleRot / 180 * Math.PI));
-                            float auxPrevY = (float)(realYPointReal - scaledValueReal * Math.Sin((double)angleRot / 180 * Math.PI));
+                            float auxPrevX = (float)(xOrig + scaledValue * Math.Cos((double)angleRot / 180 * Math.PI));
+                            float auxPrevY = (float)(yOrig - scaledValue * Math.Sin((double)angleRot / 180 * Math.PI));
 
                             Model.CurModel._AxialForcesPBDrawer.Line(aCanvas
                                                                     , ModelDrawer.Colors.MemberInternalForces1Pen
@@ -592,9 +590,9 @@ namespace LiniaModel
                         Model.CurModel._AxialForcesPBDrawer.LineRel(aCanvas
                                                                     , ModelDrawer.Colors.MemberInternalForces2Pen
                                                                     , Model.CurModel._AxialForcesPBDrawer.MemberInternalForces2StrokeWidth
-                                                                    , realXPointReal
-                                                                    , realYPointReal
-                                                                    , scaledValueReal
+                                                                    , xOrig
+                                                                    , yOrig
+                                                                    , scaledValue
                                                                     , angleRot);
                         (aCanvas.Children[aCanvas.Children.Count - 1] as Line).DataContext = aMember;
 
@@ -634,25 +632,25 @@ namespace LiniaModel
                 {
                     float angleRot = 270 - (float)(Math.Atan2(aMember.ENode.Y - aMember.SNode.Y, aMember.ENode.X - aMember.SNode.X) * 180 / Math.PI);
 
-                    float prevXPointToLine = 0, prevYPointToLine = 0, realXPointReal, realYPointReal, scaledValueReal;
+                    float prevXPointToLine = 0, prevYPointToLine = 0, xOrig, yOrig, scaledValue;
 
                     #region Diagrama
                     int KSP = 0;
                     for (int i = 0; i < MembersResults[aMember].Count; i++)
                     {
-                        realXPointReal = aMember.SNode.X + (aMember.ENode.X - aMember.SNode.X) * MembersResults[aMember][i].Dist / aMember.Length;
-                        realYPointReal = aMember.SNode.Y + (aMember.ENode.Y - aMember.SNode.Y) * MembersResults[aMember][i].Dist / aMember.Length;
-                        scaledValueReal = (float)MembersResults[aMember][i].ShearForce * Model.CurModel._ShearForcesPBDrawer.ShearsScale;
+                        xOrig = aMember.SNode.X + (aMember.ENode.X - aMember.SNode.X) * MembersResults[aMember][i].Dist / aMember.Length;
+                        yOrig = aMember.SNode.Y + (aMember.ENode.Y - aMember.SNode.Y) * MembersResults[aMember][i].Dist / aMember.Length;
+                        scaledValue = MembersResults[aMember][i].ShearForce * Model.CurModel._ShearForcesPBDrawer.ShearsScale;
 
                         if (i == 0)
                         {
-                            prevXPointToLine = (float)(realXPointReal + scaledValueReal * Math.Cos((double)angleRot / 180 * Math.PI));
-                            prevYPointToLine = (float)(realYPointReal - scaledValueReal * Math.Sin((double)angleRot / 180 * Math.PI));
+                            prevXPointToLine = (float)(xOrig + scaledValue * Math.Cos((double)angleRot / 180 * Math.PI));
+                            prevYPointToLine = (float)(yOrig - scaledValue * Math.Sin((double)angleRot / 180 * Math.PI));
                         }
                         else
                         {
-                            float auxPrevX = (float)(realXPointReal + scaledValueReal * Math.Cos((double)angleRot / 180 * Math.PI));
-                            float auxPrevY = (float)(realYPointReal - scaledValueReal * Math.Sin((double)angleRot / 180 * Math.PI));
+                            float auxPrevX = (float)(xOrig + scaledValue * Math.Cos((double)angleRot / 180 * Math.PI));
+                            float auxPrevY = (float)(yOrig - scaledValue * Math.Sin((double)angleRot / 180 * Math.PI));
 
                             Model.CurModel._ShearForcesPBDrawer.Line(aCanvas
                                                                     , ModelDrawer.Colors.MemberInternalForces1Pen
@@ -669,9 +667,9 @@ namespace LiniaModel
                         Model.CurModel._ShearForcesPBDrawer.LineRel(aCanvas
                                                                     , ModelDrawer.Colors.MemberInternalForces2Pen
                                                                     , Model.CurModel._AxialForcesPBDrawer.MemberInternalForces2StrokeWidth
-                                                                    , realXPointReal
-                                                                    , realYPointReal
-                                                                    , scaledValueReal
+                                                                    , xOrig
+                                                                    , yOrig
+                                                                    , scaledValue
                                                                     , angleRot);
                         (aCanvas.Children[aCanvas.Children.Count - 1] as Line).DataContext = aMember;
 
@@ -711,25 +709,25 @@ namespace LiniaModel
                 {
                     float angleRot = 90 - (float)(Math.Atan2(aMember.ENode.Y - aMember.SNode.Y, aMember.ENode.X - aMember.SNode.X) * 180 / Math.PI);
 
-                    float prevXPointToLine = 0, prevYPointToLine = 0, realXPointReal, realYPointReal, scaledValueReal;
+                    float prevXPointToLine = 0, prevYPointToLine = 0, xOrig, yOrig, scaledValue;
 
                     #region Diagrama
                     int KSP = 0;
                     for (int i = 0; i < MembersResults[aMember].Count; i++)
                     {
-                        realXPointReal = aMember.SNode.X + (aMember.ENode.X - aMember.SNode.X) * MembersResults[aMember][i].Dist / aMember.Length;
-                        realYPointReal = aMember.SNode.Y + (aMember.ENode.Y - aMember.SNode.Y) * MembersResults[aMember][i].Dist / aMember.Length;
-                        scaledValueReal = (float)MembersResults[aMember][i].Moment * Model.CurModel._MomentsPBDrawer.MomentsScale;
+                        xOrig = aMember.SNode.X + (aMember.ENode.X - aMember.SNode.X) * MembersResults[aMember][i].Dist / aMember.Length;
+                        yOrig = aMember.SNode.Y + (aMember.ENode.Y - aMember.SNode.Y) * MembersResults[aMember][i].Dist / aMember.Length;
+                        scaledValue = MembersResults[aMember][i].Moment * Model.CurModel._MomentsPBDrawer.MomentsScale;
 
                         if (i == 0)
                         {
-                            prevXPointToLine = (float)(realXPointReal + scaledValueReal * Math.Cos((double)angleRot / 180 * Math.PI));
-                            prevYPointToLine = (float)(realYPointReal - scaledValueReal * Math.Sin((double)angleRot / 180 * Math.PI));
+                            prevXPointToLine = (float)(xOrig + scaledValue * Math.Cos((double)angleRot / 180 * Math.PI));
+                            prevYPointToLine = (float)(yOrig - scaledValue * Math.Sin((double)angleRot / 180 * Math.PI));
                         }
                         else
                         {
-                            float auxPrevX = (float)(realXPointReal + scaledValueReal * Math.Cos((double)angleRot / 180 * Math.PI));
-                            float auxPrevY = (float)(realYPointReal - scaledValueReal * Math.Sin((double)angleRot / 180 * Math.PI));
+                            float auxPrevX = (float)(xOrig + scaledValue * Math.Cos((double)angleRot / 180 * Math.PI));
+                            float auxPrevY = (float)(yOrig - scaledValue * Math.Sin((double)angleRot / 180 * Math.PI));
 
                             Model.CurModel._MomentsPBDrawer.Line(aCanvas
                                                                 , ModelDrawer.Colors.MemberInternalForces1Pen
@@ -746,9 +744,9 @@ namespace LiniaModel
                         Model.CurModel._MomentsPBDrawer.LineRel(aCanvas
                                                                 , ModelDrawer.Colors.MemberInternalForces2Pen
                                                                 , Model.CurModel._AxialForcesPBDrawer.MemberInternalForces2StrokeWidth
-                                                                , realXPointReal
-                                                                , realYPointReal
-                                                                , scaledValueReal
+                                                                , xOrig
+                                                                , yOrig
+                                                                , scaledValue
                                                                 , angleRot);
                         (aCanvas.Children[aCanvas.Children.Count - 1] as Line).DataContext = aMember;
 

@@ -77,7 +77,7 @@ namespace LiniaModel {
         static CombinedUnit _ThermalStrainUnit;
         static CombinedUnit _MomentUnit;
         static CombinedUnit _DistributedForceUnit;
-        static CombinedUnit _RotationalSiffness;
+        static CombinedUnit _RotationalStiffness;
         public static void Initialize() {
 
             _LengthUnits = new Dictionary<string, BasicUnit>() {
@@ -121,7 +121,7 @@ namespace LiniaModel {
             _ThermalStrainUnit = new CombinedUnit(0, 0, -1, 0, 0);
             _MomentUnit = new CombinedUnit(1, 1, 0, 0, 0);
             _DistributedForceUnit = new CombinedUnit(-1, 1, 0, 0, 0);
-            _RotationalSiffness = new CombinedUnit(1, 1, 0, -1, 0);
+            _RotationalStiffness = new CombinedUnit(1, 1, 0, -1, 0);
         }
 
         public static Dictionary<string, BasicUnit> LengthUnits {
@@ -172,9 +172,9 @@ namespace LiniaModel {
             get { return _DistributedForceUnit; }
             set { _DistributedForceUnit = value; }
         }
-        public static CombinedUnit RotationalSiffness {
-            get { return _RotationalSiffness; }
-            set { _RotationalSiffness = value; }
+        public static CombinedUnit RotationalStiffness {
+            get { return _RotationalStiffness; }
+            set { _RotationalStiffness = value; }
         }
         public static BasicUnitKind KindOf(string shortName) {
             if (LengthUnits.ContainsKey(shortName)) {

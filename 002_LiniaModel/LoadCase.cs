@@ -339,8 +339,8 @@ namespace LiniaModel
                         (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = nd;
                         Model.CurModel._DisplacementsPBDrawer.DrawShuffledLabel(aCanvas, "∆Y " + NodesDisplacements[nd.Ord].Values[1].ToString("F4") + Ld_U, ModelDrawer.Colors.LabelsPen, nd.X, nd.Y, 5, 15); //Draw Y label
                         (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = nd;
-                        float relt = NodesDisplacements[nd.Ord].Values[2] * Model.CurModel.AngleConvFactor;
-                        Model.CurModel._DisplacementsPBDrawer.DrawShuffledLabel(aCanvas, "Ѳ " + relt.ToString("F4") + Ang_U, ModelDrawer.Colors.LabelsPen, nd.X, nd.Y, 5, 30); //Draw Z lab
+                        float rotation = NodesDisplacements[nd.Ord].Values[2] * Model.CurModel.AngleConvFactor;
+                        Model.CurModel._DisplacementsPBDrawer.DrawShuffledLabel(aCanvas, "Ѳ " + rotation.ToString("F4") + Ang_U, ModelDrawer.Colors.LabelsPen, nd.X, nd.Y, 5, 30); //Draw Z lab
                         (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = nd;
                     }
                 }
@@ -586,15 +586,15 @@ namespace LiniaModel
         public void DischargeNodes(List<Node> NodesToDischarge)
         {
             //Nodal Loads
-            List<NodeLoad> NFDToRemove = new List<NodeLoad>();
+            List<NodeLoad> NLToRemove = new List<NodeLoad>();
             foreach (NodeLoad nLoad in NodeLoads)
                 foreach (Node nod in NodesToDischarge)
                     if (nLoad.Node == nod)
                     {
-                        NFDToRemove.Add(nLoad);
+                        NLToRemove.Add(nLoad);
                         break;
                     }
-            foreach (NodeLoad nLoad in NFDToRemove)
+            foreach (NodeLoad nLoad in NLToRemove)
                 NodeLoads.Remove(nLoad);
 
             //Nodal Displacements
@@ -625,15 +625,15 @@ namespace LiniaModel
                 pLoad.ConvertTo(NewUnits);
             foreach (MemberDistrLoad eLoad in MemberDistrLoads)
                 eLoad.ConvertTo(NewUnits);
-            foreach (MemberThermalLoad eLoad in MemberThermalLoads)
-                eLoad.ConvertTo(NewUnits);
+            foreach (MemberThermalLoad tLoad in MemberThermalLoads)
+                tLoad.ConvertTo(NewUnits);
 
             if (HaveResults)
             {
                 foreach (NodeDisplacements nodeD in NodesDisplacements)
                     nodeD.ConvertTo(NewUnits);
-                foreach (SupportForce nodeD in SupportForces)
-                    nodeD.ConvertTo(NewUnits);
+                foreach (SupportForce sF in SupportForces)
+                    sF.ConvertTo(NewUnits);
                 foreach (MemberEndsForces mF in MembersEndsForces)
                     mF.ConvertTo(NewUnits);
                 foreach (Member mbr in Model.CurModel.Struct.Members)
@@ -687,10 +687,10 @@ namespace LiniaModel
                 else //Else return that result
                 {
                     //Convert IEnumerable<MemberPointResults> to an array
-                    MemberPointResults[] List = new MemberPointResults[mpr.Count()];
+                    MemberPointResults[] results = new MemberPointResults[mpr.Count()];
                     for (int i = 0; i < mpr.Count(); i++)
-                        List[i] = mpr.ElementAt(i);
-                    return List;
+                        results[i] = mpr.ElementAt(i);
+                    return results;
                 }
             }
 

@@ -139,7 +139,7 @@ namespace LiniaModel
             if (IsAForce)
             {
                 //calculating the length of the force arrow on the graph
-                float scale = (float)Value * Model.CurModel._LoadsPBDrawer.ConcLoadScale;
+                float arrowLength = Value * Model.CurModel._LoadsPBDrawer.ConcLoadScale;
                 //calculating the angle
                 switch (Dir)
                 {
@@ -151,13 +151,13 @@ namespace LiniaModel
                         break;
                 }
                 //drawing the force
-                LoadPath = Model.CurModel._LoadsPBDrawer.DrawConcForce(aCanvas, ModelDrawer.Colors.NodeLoadsPen, Model.CurModel._LoadsPBDrawer.NodeLoadsStrokeWidth, (float)this.Node.X, (float)this.Node.Y, (float)Math.Abs(scale), Model.CurModel._LoadsPBDrawer.ConcLoadArrowSize, theta);
+                LoadPath = Model.CurModel._LoadsPBDrawer.DrawConcForce(aCanvas, ModelDrawer.Colors.NodeLoadsPen, Model.CurModel._LoadsPBDrawer.NodeLoadsStrokeWidth, this.Node.X, this.Node.Y, Math.Abs(arrowLength), Model.CurModel._LoadsPBDrawer.ConcLoadArrowSize, theta);
                 //adding the values in the label
                 if (ModelDrawer.ShowGraphicsValuesLabels)
                 {
-                    float LabelX = (float)(this.Node.X + Math.Abs(scale) * Math.Cos(theta * Math.PI / 180));
-                    float LabelY = (float)(this.Node.Y - Math.Abs(scale) * Math.Sin(theta * Math.PI / 180));
-                    Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.Value.ToString("F3"), ModelDrawer.Colors.LabelsPen, (float)LabelX, (float)LabelY, 3, -16);
+                    float LabelX = (float)(this.Node.X + Math.Abs(arrowLength) * Math.Cos(theta * Math.PI / 180));
+                    float LabelY = (float)(this.Node.Y - Math.Abs(arrowLength) * Math.Sin(theta * Math.PI / 180));
+                    Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.Value.ToString("F3"), ModelDrawer.Colors.LabelsPen, LabelX, LabelY, 3, -16);
                     (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = this;
                 }
             }
@@ -167,11 +167,11 @@ namespace LiniaModel
                 //determine its angle
                 theta = 270 * Math.Sign(Value);
                 //draw the moment
-                LoadPath = Model.CurModel._LoadsPBDrawer.Arc(aCanvas, ModelDrawer.Colors.NodeLoadsPen, Model.CurModel._LoadsPBDrawer.MemberConcLoadsStrokeWidth, (float)this.Node.X, (float)this.Node.Y, Model.CurModel._LoadsPBDrawer.MomentSize, 270 - 135 * Math.Sign(Value), 270 * Math.Sign(Value), true);
+                LoadPath = Model.CurModel._LoadsPBDrawer.Arc(aCanvas, ModelDrawer.Colors.NodeLoadsPen, Model.CurModel._LoadsPBDrawer.MemberConcLoadsStrokeWidth, this.Node.X, this.Node.Y, Model.CurModel._LoadsPBDrawer.MomentSize, 270 - 135 * Math.Sign(Value), 270 * Math.Sign(Value), true);
                 //adding the values in the label
                 if (ModelDrawer.ShowGraphicsValuesLabels)
                 {
-                    Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.Value.ToString("F3"), ModelDrawer.Colors.LabelsPen, (float)this.Node.X, (float)this.Node.Y, 3, -Model.CurModel._LoadsPBDrawer.MomentSize - 3);
+                    Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.Value.ToString("F3"), ModelDrawer.Colors.LabelsPen, this.Node.X, this.Node.Y, 3, -Model.CurModel._LoadsPBDrawer.MomentSize - 3);
                     (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = this;
                 }
             }
@@ -228,8 +228,8 @@ namespace LiniaModel
         //geting the load data in an xml format for storage
         internal XElement GetAsXml()
         {
-            XElement NodeLoad = new XElement("NodeLoad");
-            NodeLoad.SetAttributeValue("node", (Structure.CurStructure != null ? _Node.NodeNumber : -1));
+            XElement XNodeLoad = new XElement("NodeLoad");
+            XNodeLoad.SetAttributeValue("node", (Structure.CurStructure != null ? _Node.NodeNumber : -1));
             string dirString = "";
             switch (Dir)
             {
@@ -243,10 +243,10 @@ namespace LiniaModel
                     dirString = "z";
                     break;
             }
-            NodeLoad.SetAttributeValue("direction", dirString);
-            NodeLoad.SetAttributeValue("isaforce", _IsAForce);
-            NodeLoad.SetAttributeValue("value", _Value.ToString(CultureInfo.InvariantCulture));
-            return NodeLoad;
+            XNodeLoad.SetAttributeValue("direction", dirString);
+            XNodeLoad.SetAttributeValue("isaforce", _IsAForce);
+            XNodeLoad.SetAttributeValue("value", _Value.ToString(CultureInfo.InvariantCulture));
+            return XNodeLoad;
         }
     }
     //nodal displacement class contains mostly the same code as the nodal load class
@@ -333,7 +333,7 @@ namespace LiniaModel
             Shape LoadPath;
             if (IsADisplacement)
             {
-                float scale = Math.Abs((float)Value * Model.CurModel._LoadsPBDrawer.NodalDisplacementsScale);
+                float arrowLength = Math.Abs(Value * Model.CurModel._LoadsPBDrawer.NodalDisplacementsScale);
                 switch (Dir)
                 {
                     case LoadDir.DirX:
@@ -343,21 +343,21 @@ namespace LiniaModel
                         theta = -90 * Math.Sign(Value);
                         break;
                 }
-                LoadPath = Model.CurModel._LoadsPBDrawer.LineRel(aCanvas, ModelDrawer.Colors.NodalDisplacementsPen, Model.CurModel._LoadsPBDrawer.NodalDisplacementsStrokeWidth, (float)this.Node.X, (float)this.Node.Y, scale, theta);
+                LoadPath = Model.CurModel._LoadsPBDrawer.LineRel(aCanvas, ModelDrawer.Colors.NodalDisplacementsPen, Model.CurModel._LoadsPBDrawer.NodalDisplacementsStrokeWidth, this.Node.X, this.Node.Y, arrowLength, theta);
                 if (ModelDrawer.ShowGraphicsValuesLabels)
                 {
-                    float LabelX = (float)(this.Node.X + scale * Math.Cos(theta * Math.PI / 180));
-                    float LabelY = (float)(this.Node.Y - scale * Math.Sin(theta * Math.PI / 180));
-                    Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.Value.ToString("F3"), ModelDrawer.Colors.LabelsPen, (float)LabelX, (float)LabelY, 3, -16);
+                    float LabelX = (float)(this.Node.X + arrowLength * Math.Cos(theta * Math.PI / 180));
+                    float LabelY = (float)(this.Node.Y - arrowLength * Math.Sin(theta * Math.PI / 180));
+                    Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.Value.ToString("F3"), ModelDrawer.Colors.LabelsPen, LabelX, LabelY, 3, -16);
                     (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = this;
                 }
             }
             else
             {
-                LoadPath = Model.CurModel._LoadsPBDrawer.Arc(aCanvas, ModelDrawer.Colors.NodalDisplacementsPen, Model.CurModel._LoadsPBDrawer.NodalDisplacementsStrokeWidth, (float)this.Node.X, (float)this.Node.Y, Model.CurModel._LoadsPBDrawer.NodalDisplacementsSize, 270 - 135 * Math.Sign(Value), 270 * Math.Sign(Value), true);
+                LoadPath = Model.CurModel._LoadsPBDrawer.Arc(aCanvas, ModelDrawer.Colors.NodalDisplacementsPen, Model.CurModel._LoadsPBDrawer.NodalDisplacementsStrokeWidth, this.Node.X, this.Node.Y, Model.CurModel._LoadsPBDrawer.NodalDisplacementsSize, 270 - 135 * Math.Sign(Value), 270 * Math.Sign(Value), true);
                 if (ModelDrawer.ShowGraphicsValuesLabels)
                 {
-                    Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.Value.ToString("F3"), ModelDrawer.Colors.LabelsPen, (float)this.Node.X, (float)this.Node.Y, 3, -Model.CurModel._LoadsPBDrawer.NodalDisplacementsSize - 3);
+                    Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.Value.ToString("F3"), ModelDrawer.Colors.LabelsPen, this.Node.X, this.Node.Y, 3, -Model.CurModel._LoadsPBDrawer.NodalDisplacementsSize - 3);
                     (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = this;
                 }
             }
@@ -407,8 +407,8 @@ namespace LiniaModel
         }
         internal XElement GetAsXml()
         {
-            XElement NodalDisplacement = new XElement("NodalDisplacement");
-            NodalDisplacement.SetAttributeValue("node", (Structure.CurStructure != null ? _Node.NodeNumber : -1));
+            XElement XNodalDisplacement = new XElement("NodalDisplacement");
+            XNodalDisplacement.SetAttributeValue("node", (Structure.CurStructure != null ? _Node.NodeNumber : -1));
             string dirString = "";
             switch (Dir)
             {
@@ -422,10 +422,10 @@ namespace LiniaModel
                     dirString = "z";
                     break;
             }
-            NodalDisplacement.SetAttributeValue("direction", dirString);
-            NodalDisplacement.SetAttributeValue("isadisplacement", _IsADisplacement);
-            NodalDisplacement.SetAttributeValue("value", _Value.ToString(CultureInfo.InvariantCulture));
-            return NodalDisplacement;
+            XNodalDisplacement.SetAttributeValue("direction", dirString);
+            XNodalDisplacement.SetAttributeValue("isadisplacement", _IsADisplacement);
+            XNodalDisplacement.SetAttributeValue("value", _Value.ToString(CultureInfo.InvariantCulture));
+            return XNodalDisplacement;
         }
     }
     //another base class for the member loads class
@@ -730,11 +730,11 @@ namespace LiniaModel
             {
                 float LabelX = (float)(this.Member.SNode.X + SDist * ratioX + SValue * Model.CurModel._LoadsPBDrawer.DistrLoadScale * Math.Cos(theta * Math.PI / 180));
                 float LabelY = (float)(this.Member.SNode.Y + SDist * ratioY - SValue * Model.CurModel._LoadsPBDrawer.DistrLoadScale * Math.Sin(theta * Math.PI / 180));
-                Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.SValue.ToString("F3"), ModelDrawer.Colors.LabelsPen, (float)LabelX, (float)LabelY, 3, -16);
+                Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.SValue.ToString("F3"), ModelDrawer.Colors.LabelsPen, LabelX, LabelY, 3, -16);
                 (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = this;
                 LabelX = (float)(this.Member.SNode.X + (SDist + Length) * ratioX + EValue * Model.CurModel._LoadsPBDrawer.DistrLoadScale * Math.Cos(theta * Math.PI / 180));
                 LabelY = (float)(this.Member.SNode.Y + (SDist + Length) * ratioY - EValue * Model.CurModel._LoadsPBDrawer.DistrLoadScale * Math.Sin(theta * Math.PI / 180));
-                Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.EValue.ToString("F3"), ModelDrawer.Colors.LabelsPen, (float)LabelX, (float)LabelY, 3, -16);
+                Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.EValue.ToString("F3"), ModelDrawer.Colors.LabelsPen, LabelX, LabelY, 3, -16);
                 (aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement).DataContext = this;
             }
             //applying the mouse event handlers
@@ -795,8 +795,8 @@ namespace LiniaModel
 
         internal XElement GetAsXml()
         {
-            XElement MemberDistrLoad = new XElement("MemberDistrLoad");
-            MemberDistrLoad.SetAttributeValue("member", (Structure.CurStructure != null ? Member.MemberNumber : -1));
+            XElement XMemberDistrLoad = new XElement("MemberDistrLoad");
+            XMemberDistrLoad.SetAttributeValue("member", (Structure.CurStructure != null ? Member.MemberNumber : -1));
             string dirString = "";
             switch (Dir)
             {
@@ -810,15 +810,15 @@ namespace LiniaModel
                     dirString = "z";
                     break;
             }
-            MemberDistrLoad.SetAttributeValue("direction", dirString);
-            MemberDistrLoad.SetAttributeValue("isglobal", IsGlobal);
-            MemberDistrLoad.SetAttributeValue("isaforce", IsAForce);
-            MemberDistrLoad.SetAttributeValue("aredistancesrelative", AreDistancesRelative);
-            MemberDistrLoad.SetAttributeValue("startvalue", _SValue.ToString(CultureInfo.InvariantCulture));
-            MemberDistrLoad.SetAttributeValue("endvalue", _EValue.ToString(CultureInfo.InvariantCulture));
-            MemberDistrLoad.SetAttributeValue("startdistance", AreDistancesRelative ? RelSDist.ToString(CultureInfo.InvariantCulture) : SDist.ToString(CultureInfo.InvariantCulture));
-            MemberDistrLoad.SetAttributeValue("length", AreDistancesRelative ? RelLength.ToString(CultureInfo.InvariantCulture) : Length.ToString(CultureInfo.InvariantCulture));
-            return MemberDistrLoad;
+            XMemberDistrLoad.SetAttributeValue("direction", dirString);
+            XMemberDistrLoad.SetAttributeValue("isglobal", IsGlobal);
+            XMemberDistrLoad.SetAttributeValue("isaforce", IsAForce);
+            XMemberDistrLoad.SetAttributeValue("aredistancesrelative", AreDistancesRelative);
+            XMemberDistrLoad.SetAttributeValue("startvalue", _SValue.ToString(CultureInfo.InvariantCulture));
+            XMemberDistrLoad.SetAttributeValue("endvalue", _EValue.ToString(CultureInfo.InvariantCulture));
+            XMemberDistrLoad.SetAttributeValue("startdistance", AreDistancesRelative ? RelSDist.ToString(CultureInfo.InvariantCulture) : SDist.ToString(CultureInfo.InvariantCulture));
+            XMemberDistrLoad.SetAttributeValue("length", AreDistancesRelative ? RelLength.ToString(CultureInfo.InvariantCulture) : Length.ToString(CultureInfo.InvariantCulture));
+            return XMemberDistrLoad;
         }
     }
 }

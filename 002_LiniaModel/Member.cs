@@ -366,24 +366,24 @@ namespace LiniaModel
             float X1, Y1, X2, Y2;
             float Angle = (float)Math.Atan2(ENode.Y - SNode.Y, ENode.X - SNode.X);
 
-            for (int x1 = 0; x1 < ResultsList.Count - 1; x1++)
+            for (int i = 0; i < ResultsList.Count - 1; i++)
             {
                 //calculate X1,Y1,X2,Y2
-                X1 = (ENode.X - SNode.X) * ResultsList[x1].Dist / Length + SNode.X -
-                    ResultsList[x1].DeltaY * (float)Math.Sin(Angle) * ScaleFactor + 
-                    ResultsList[x1].DeltaX * (float)Math.Cos(Angle) * ScaleFactor;
+                X1 = (ENode.X - SNode.X) * ResultsList[i].Dist / Length + SNode.X -
+                    ResultsList[i].DeltaY * (float)Math.Sin(Angle) * ScaleFactor + 
+                    ResultsList[i].DeltaX * (float)Math.Cos(Angle) * ScaleFactor;
 
-                Y1 = (ENode.Y - SNode.Y) * ResultsList[x1].Dist / Length + SNode.Y + 
-                    ResultsList[x1].DeltaY * (float)Math.Cos(Angle) * ScaleFactor +
-                    ResultsList[x1].DeltaX * (float)Math.Sin(Angle) * ScaleFactor;
+                Y1 = (ENode.Y - SNode.Y) * ResultsList[i].Dist / Length + SNode.Y + 
+                    ResultsList[i].DeltaY * (float)Math.Cos(Angle) * ScaleFactor +
+                    ResultsList[i].DeltaX * (float)Math.Sin(Angle) * ScaleFactor;
 
-                X2 = (ENode.X - SNode.X) * ResultsList[x1 + 1].Dist / Length + SNode.X - 
-                    ResultsList[x1 + 1].DeltaY * (float)Math.Sin(Angle) * ScaleFactor +
-                    ResultsList[x1 + 1].DeltaX * (float)Math.Cos(Angle) * ScaleFactor;
+                X2 = (ENode.X - SNode.X) * ResultsList[i + 1].Dist / Length + SNode.X - 
+                    ResultsList[i + 1].DeltaY * (float)Math.Sin(Angle) * ScaleFactor +
+                    ResultsList[i + 1].DeltaX * (float)Math.Cos(Angle) * ScaleFactor;
 
-                Y2 = (ENode.Y - SNode.Y) * ResultsList[x1 + 1].Dist / Length + SNode.Y + 
-                    ResultsList[x1 + 1].DeltaY * (float)Math.Cos(Angle) * ScaleFactor +
-                    ResultsList[x1 + 1].DeltaX * (float)Math.Sin(Angle) * ScaleFactor;
+                Y2 = (ENode.Y - SNode.Y) * ResultsList[i + 1].Dist / Length + SNode.Y + 
+                    ResultsList[i + 1].DeltaY * (float)Math.Cos(Angle) * ScaleFactor +
+                    ResultsList[i + 1].DeltaX * (float)Math.Sin(Angle) * ScaleFactor;
 
                 //draw the member.
                 Model.CurModel._DisplacementsPBDrawer.Line(aCanvas, ModelDrawer.Colors.MemberDisplacementsPen,

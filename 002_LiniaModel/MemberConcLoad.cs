@@ -29,23 +29,23 @@ namespace LiniaModel
                 this.Dist = dist;
         }
 
-        public MemberConcLoad(XElement XMemberDistrLoad)
+        public MemberConcLoad(XElement XMemberConcLoad)
         {
-            Member = Structure.CurStructure.Members[int.Parse(XMemberDistrLoad.Attribute("member").Value) - 1];
-            switch (XMemberDistrLoad.Attribute("direction").Value)
+            Member = Structure.CurStructure.Members[int.Parse(XMemberConcLoad.Attribute("member").Value) - 1];
+            switch (XMemberConcLoad.Attribute("direction").Value)
             {
                 case "x": Dir = LoadDir.DirX; break;
                 case "y": Dir = LoadDir.DirY; break;
                 case "z": Dir = LoadDir.DirZ; break;
             }
-            IsGlobal = Boolean.Parse(XMemberDistrLoad.Attribute("isglobal").Value);
-            IsAForce = Boolean.Parse(XMemberDistrLoad.Attribute("isaforce").Value);
-            AreDistancesRelative = Boolean.Parse(XMemberDistrLoad.Attribute("aredistancesrelative").Value);
-            _Value = XmlNumber.Parse(XMemberDistrLoad.Attribute("value").Value);
+            IsGlobal = Boolean.Parse(XMemberConcLoad.Attribute("isglobal").Value);
+            IsAForce = Boolean.Parse(XMemberConcLoad.Attribute("isaforce").Value);
+            AreDistancesRelative = Boolean.Parse(XMemberConcLoad.Attribute("aredistancesrelative").Value);
+            _Value = XmlNumber.Parse(XMemberConcLoad.Attribute("value").Value);
             if (this.AreDistancesRelative)
-                this.RelDist = XmlNumber.Parse(XMemberDistrLoad.Attribute("startdistance").Value);
+                this.RelDist = XmlNumber.Parse(XMemberConcLoad.Attribute("startdistance").Value);
             else
-                this.Dist = XmlNumber.Parse(XMemberDistrLoad.Attribute("startdistance").Value);
+                this.Dist = XmlNumber.Parse(XMemberConcLoad.Attribute("startdistance").Value);
         }
 
         public MemberConcLoad(MemberConcLoad memberConcLoad)
@@ -122,14 +122,14 @@ namespace LiniaModel
 
        public Path Draw(Canvas aCanvas)
        {
-           float angle2 = 0;
+           float angle = 0;
            if ((this.Dir == LoadDir.DirY)||(!IsAForce))
-               angle2 = 90;
+               angle = 90;
            else
-               angle2 = 180;
+               angle = 180;
 
            if ((!IsGlobal)||(!IsAForce))
-                angle2 -= (float)(Math.Atan2(Member.ENode.Y - Member.SNode.Y, Member.ENode.X - Member.SNode.X) * 180 / Math.PI); //Local referential of the member.
+                angle -= (float)(Math.Atan2(Member.ENode.Y - Member.SNode.Y, Member.ENode.X - Member.SNode.X) * 180 / Math.PI); //Local referential of the member.
 
            float x = this.Member.SNode.X + this.Member.DeltaX * this.Dist / this.Member.Length;
            float y = this.Member.SNode.Y + this.Member.DeltaY * this.Dist / this.Member.Length;
@@ -137,10 +137,10 @@ namespace LiniaModel
 
            if (IsAForce)
            {
-               anArrow = Model.CurModel._LoadsPBDrawer.DrawConcForce(aCanvas, ModelDrawer.Colors.MemberConcLoadsPen, Model.CurModel._LoadsPBDrawer.MemberConcLoadsStrokeWidth, x, y, this.Value * Model.CurModel._LoadsPBDrawer.ConcLoadScale, Model.CurModel._LoadsPBDrawer.ConcLoadArrowSize, angle2);
+               anArrow = Model.CurModel._LoadsPBDrawer.DrawConcForce(aCanvas, ModelDrawer.Colors.MemberConcLoadsPen, Model.CurModel._LoadsPBDrawer.MemberConcLoadsStrokeWidth, x, y, this.Value * Model.CurModel._LoadsPBDrawer.ConcLoadScale, Model.CurModel._LoadsPBDrawer.ConcLoadArrowSize, angle);
                if (ModelDrawer.ShowGraphicsValuesLabels)
                {
-                   Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.Value.ToString("F3"), ModelDrawer.Colors.LabelsPen, (float)(x + this.Value * Model.CurModel._LoadsPBDrawer.ConcLoadScale * Math.Cos(angle2 * Math.PI / 180)), (float)(y - this.Value * Model.CurModel._LoadsPBDrawer.ConcLoadScale * Math.Sin(angle2 * Math.PI / 180)), 3, -16);
+                   Model.CurModel._LoadsPBDrawer.DrawShuffledLabel(aCanvas, this.Value.ToString("F3"), ModelDrawer.Colors.LabelsPen, (float)(x + this.Value * Model.CurModel._LoadsPBDrawer.ConcLoadScale * Math.Cos(angle * Math.PI / 180)), (float)(y - this.Value * Model.CurModel._LoadsPBDrawer.ConcLoadScale * Math.Sin(angle * Math.PI / 180)), 3, -16);
                    ((aCanvas.Children[aCanvas.Children.Count - 1] as FrameworkElement)).DataContext = this;
                }
            }
@@ -222,9 +222,9 @@ namespace LiniaModel
                 case LoadDir.DirZ: direction = "z"; break;
             }
             XMemberConcLoad.SetAttributeValue("direction", direction);
-            XMemberConcLoad.SetAttributeValue("isglobal", IsGlobal ? true : false);
-            XMemberConcLoad.SetAttributeValue("isaforce", IsAForce ? true : false);
-            XMemberConcLoad.SetAttributeValue("aredistancesrelative", AreDistancesRelative ? true : false);
+            XMemberConcLoad.SetAttributeValue("isglobal", IsGlobal);
+            XMemberConcLoad.SetAttributeValue("isaforce", IsAForce);
+            XMemberConcLoad.SetAttributeValue("aredistancesrelative", AreDistancesRelative);
             XMemberConcLoad.SetAttributeValue("value", _Value.ToString(CultureInfo.InvariantCulture));
             if (AreDistancesRelative)
                 XMemberConcLoad.SetAttributeValue("startdistance", RelDist.ToString(CultureInfo.InvariantCulture));

@@ -30,7 +30,7 @@ namespace LiniaModel
         public float DeltaY { get { return _DeltaY; } set { _DeltaY = value; } }
         public float Slope { get { return _Slope; } set { _Slope = value; } }
 
-        public static int CompareMemberPoitResultByDist(MemberPointResults x, MemberPointResults y)
+        public static int CompareMemberPointResultByDist(MemberPointResults x, MemberPointResults y)
         {
             if (x.Dist != y.Dist) return ((x.Dist > y.Dist) ? 1 : -1);
             return 0;

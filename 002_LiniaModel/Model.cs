@@ -433,7 +433,7 @@ namespace LiniaModel
         {
             List<MemberDistrLoad> lst;
             IEnumerable<MemberDistrLoad> mdls;
-            MemberDistrLoad aldm;
+            MemberDistrLoad amdl;
             List<MemberConcLoad> lmcl;
             IEnumerable<MemberConcLoad> mcls;
             MemberConcLoad amcl;
@@ -444,13 +444,13 @@ namespace LiniaModel
                 mdls = lc.MemberDistrLoads.Where(el => el.Member == SourceMember);
                 foreach (MemberDistrLoad mdl in mdls)
                 {
-                    aldm = new MemberDistrLoad(mdl);
-                    aldm.Member = DestinationMember;
-                    lst.Add(aldm);
+                    amdl = new MemberDistrLoad(mdl);
+                    amdl.Member = DestinationMember;
+                    lst.Add(amdl);
                 }
-                foreach (MemberDistrLoad antm in lst)
+                foreach (MemberDistrLoad newLoad in lst)
                 {
-                    lc.MemberDistrLoads.Add(antm);
+                    lc.MemberDistrLoads.Add(newLoad);
                 }
                 lmcl = new List<MemberConcLoad>();
                 mcls = lc.MemberConcLoads.Where(el => el.Member == SourceMember);
@@ -460,9 +460,9 @@ namespace LiniaModel
                     amcl.Member = DestinationMember;
                     lmcl.Add(amcl);
                 }
-                foreach (MemberConcLoad antmc in lmcl)
+                foreach (MemberConcLoad newLoad in lmcl)
                 {
-                    lc.MemberConcLoads.Add(antmc);
+                    lc.MemberConcLoads.Add(newLoad);
                 }
                 foreach (MemberThermalLoad mtl in lc.MemberThermalLoads.Where(el => el.Member == SourceMember).ToList())
                 {
@@ -475,7 +475,7 @@ namespace LiniaModel
         {
             List<MemberDistrLoad> lst;
             IEnumerable<MemberDistrLoad> mdls;
-            MemberDistrLoad aldm;
+            MemberDistrLoad amdl;
             List<MemberConcLoad> lst2;
             IEnumerable<MemberConcLoad> mcls;
             MemberConcLoad amcl;
@@ -486,12 +486,12 @@ namespace LiniaModel
                 mdls = lc.MemberDistrLoads.Where(el => el.Member == SourceMember);
                 foreach (MemberDistrLoad mdl in mdls)
                 {
-                    aldm = new MemberDistrLoad(DestinationMember, mdl.Dir, mdl.IsGlobal, mdl.IsAForce, mdl.AreDistancesRelative, mdl.EValue * mdl.ReversedSign, mdl.SValue * mdl.ReversedSign, mdl.AreDistancesRelative ? 1 - mdl.RelSDist - mdl.RelLength : DestinationMember.Length - mdl.Length - mdl.SDist, mdl.AreDistancesRelative ? mdl.RelLength : mdl.Length);
-                    lst.Add(aldm);
+                    amdl = new MemberDistrLoad(DestinationMember, mdl.Dir, mdl.IsGlobal, mdl.IsAForce, mdl.AreDistancesRelative, mdl.EValue * mdl.ReversedSign, mdl.SValue * mdl.ReversedSign, mdl.AreDistancesRelative ? 1 - mdl.RelSDist - mdl.RelLength : DestinationMember.Length - mdl.Length - mdl.SDist, mdl.AreDistancesRelative ? mdl.RelLength : mdl.Length);
+                    lst.Add(amdl);
                 }
-                foreach (MemberDistrLoad antm in lst)
+                foreach (MemberDistrLoad newLoad in lst)
                 {
-                    lc.MemberDistrLoads.Add(antm);
+                    lc.MemberDistrLoads.Add(newLoad);
                 }
                 lst2 = new List<MemberConcLoad>();
                 mcls = lc.MemberConcLoads.Where(el => el.Member == SourceMember);
@@ -500,9 +500,9 @@ namespace LiniaModel
                     amcl = new MemberConcLoad(DestinationMember, mcl.Dir, mcl.IsGlobal, mcl.IsAForce, mcl.AreDistancesRelative, mcl.Value * mcl.ReversedSign, mcl.AreDistancesRelative ? 1 - mcl.RelDist : DestinationMember.Length - mcl.Dist);
                     lst2.Add(amcl);
                 }
-                foreach (MemberConcLoad antmc in lst2)
+                foreach (MemberConcLoad newLoad in lst2)
                 {
-                    lc.MemberConcLoads.Add(antmc);
+                    lc.MemberConcLoads.Add(newLoad);
                 }
                 foreach (MemberThermalLoad mtl in lc.MemberThermalLoads.Where(el => el.Member == SourceMember).ToList())
                 {
@@ -530,9 +530,9 @@ namespace LiniaModel
                     anl.Node = DestinationNode;
                     lst.Add(anl);
                 }
-                foreach (NodeLoad antm in lst)
+                foreach (NodeLoad newLoad in lst)
                 {
-                    lc.NodeLoads.Add(antm);
+                    lc.NodeLoads.Add(newLoad);
                 }
                 lst2 = new List<NodalDisplacement>();
                 nds = lc.NodalDisplacements.Where(el => el.Node == SourceNode);
@@ -542,9 +542,9 @@ namespace LiniaModel
                     anodd.Node = DestinationNode;
                     lst2.Add(anodd);
                 }
-                foreach (NodalDisplacement antnd in lst2)
+                foreach (NodalDisplacement newDispl in lst2)
                 {
-                    lc.NodalDisplacements.Add(antnd);
+                    lc.NodalDisplacements.Add(newDispl);
                 }
             }
         }
@@ -604,7 +604,7 @@ namespace LiniaModel
         public void DeleteNode(Node aNode)
         {
             List<NodeLoad> RemNlList;
-            List<NodalDisplacement> RemNodeList;
+            List<NodalDisplacement> RemNdList;
 
             foreach (LoadCase lc in LoadCases)
             {
@@ -621,15 +621,15 @@ namespace LiniaModel
                     lc.NodeLoads.Remove(nl);
                 }
 
-                RemNodeList = new List<NodalDisplacement>();
+                RemNdList = new List<NodalDisplacement>();
                 foreach (NodalDisplacement nd in lc.NodalDisplacements)
                 {
                     if (nd.Node == aNode)
                     {
-                        RemNodeList.Add(nd);
+                        RemNdList.Add(nd);
                     }
                 }
-                foreach (NodalDisplacement nd in RemNodeList)
+                foreach (NodalDisplacement nd in RemNdList)
                 {
                     lc.NodalDisplacements.Remove(nd);
                 }
@@ -832,20 +832,19 @@ namespace LiniaModel
             TransferMemberLoads(member_2, member_1);
             SetDistancesRelative(relative, true);
             Struct.RemoveMember(member_2);
-            List<Node> or_nd = GetOrphanNodes();
-            DeleteNodes(or_nd);
+            DeleteNodes(GetOrphanNodes());
             return true;
         }
 
         //Move all the member loads of a given member to another member (used in MergeMembers)
         public void TransferMemberLoads(Member SourceMember, Member DestinationMember)
         {
-            float work_1 = (float)-DestinationMember.DeltaY / DestinationMember.Length;
-            float work_2 = (float)DestinationMember.DeltaX / DestinationMember.Length;
-            float work_3 = (float)(-DestinationMember.SNode.X * work_2 + DestinationMember.SNode.Y * work_1);
+            float cosa = (float)-DestinationMember.DeltaY / DestinationMember.Length;
+            float sina = (float)DestinationMember.DeltaX / DestinationMember.Length;
+            float x_ax = (float)(-DestinationMember.SNode.X * sina + DestinationMember.SNode.Y * cosa);
 
-            float work_4 = (float)(SourceMember.SNode.X * work_2 - SourceMember.SNode.Y * work_1 + work_3);
-            float work_5 = (float)(SourceMember.ENode.X * work_2 - SourceMember.ENode.Y * work_1 + work_3 - work_4);
+            float sourceStart = (float)(SourceMember.SNode.X * sina - SourceMember.SNode.Y * cosa + x_ax);
+            float sourceSpan = (float)(SourceMember.ENode.X * sina - SourceMember.ENode.Y * cosa + x_ax - sourceStart);
 
             foreach (LoadCase lc in LoadCases)
             {
@@ -854,20 +853,20 @@ namespace LiniaModel
                     if (mdl.Member == SourceMember)
                     {
                         float Len = mdl.Length;
-                        float TStdis;
-                        if (work_5 > 0)
+                        float newDist;
+                        if (sourceSpan > 0)
                         {
-                            TStdis = work_4 + mdl.SDist;
+                            newDist = sourceStart + mdl.SDist;
                         }
                         else
                         {
                             float SwapValue = mdl.SValue;
                             mdl.SValue = mdl.EValue * mdl.ReversedSign;
                             mdl.EValue = SwapValue * mdl.ReversedSign;
-                            TStdis = work_4 - mdl.SDist - Len;
+                            newDist = sourceStart - mdl.SDist - Len;
                         }
                         mdl.Member = DestinationMember;
-                        mdl.SDist = TStdis;
+                        mdl.SDist = newDist;
                         mdl.Length = Len;
                     }
                 }
@@ -875,18 +874,18 @@ namespace LiniaModel
                 {
                     if (mcl.Member == SourceMember)
                     {
-                        float TStdis;
-                        if (work_5 > 0)
+                        float newDist;
+                        if (sourceSpan > 0)
                         {
-                            TStdis = work_4 + mcl.Dist;
+                            newDist = sourceStart + mcl.Dist;
                         }
                         else
                         {
-                            TStdis = work_4 - mcl.Dist;
+                            newDist = sourceStart - mcl.Dist;
                             mcl.Value *= mcl.ReversedSign;
                         }
                         mcl.Member = DestinationMember;
-                        mcl.Dist = TStdis;
+                        mcl.Dist = newDist;
                     }
                 }
                 foreach (MemberThermalLoad mtl in lc.MemberThermalLoads.Where(el => el.Member == SourceMember).ToList())
@@ -898,7 +897,7 @@ namespace LiniaModel
                         continue;
                     }
                     mtl.Member = DestinationMember;
-                    if (work_5 <= 0)
+                    if (sourceSpan <= 0)
                     {
                         float SwapValue = mtl.TopValue;
                         mtl.TopValue = mtl.BottomValue;

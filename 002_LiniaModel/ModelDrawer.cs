@@ -192,18 +192,18 @@ namespace LiniaModel
         /// <summary>
         /// Transforms the scales of the graphics from a set of units to another, changing the scale bases.
         /// </summary>
-        /// <param name="CurrenUnits">Current ModelUnitsC.</param>
+        /// <param name="CurrentUnits">Current ModelUnitsC.</param>
         /// <param name="NewUnits">New ModelUnitsC.</param>
-        public static void TransformScales(ModelUnitsC CurrenUnits, ModelUnitsC NewUnits)
+        public static void TransformScales(ModelUnitsC CurrentUnits, ModelUnitsC NewUnits)
         {
             // Conversion Factors from one unit set to another //
-            float CLoadConvFac = Units.DistributedForceUnit.ConversionFactor(CurrenUnits, NewUnits);
+            float CLoadConvFac = Units.DistributedForceUnit.ConversionFactor(CurrentUnits, NewUnits);
 
-            _DistrLoadScaleBase /= Units.StressUnit.ConversionFactor(CurrenUnits, NewUnits);
+            _DistrLoadScaleBase /= Units.StressUnit.ConversionFactor(CurrentUnits, NewUnits);
             _ConcLoadScaleBase /= CLoadConvFac;
             _AxialsScaleBase /= CLoadConvFac;
             _ShearsScaleBase /= CLoadConvFac;
-            _MomentsScaleBase /= Units.ForceUnits[CurrenUnits.ForceUnit.ShortName].FactorTo(NewUnits.ForceUnit.ShortName);
+            _MomentsScaleBase /= Units.ForceUnits[CurrentUnits.ForceUnit.ShortName].FactorTo(NewUnits.ForceUnit.ShortName);
         }
 
 
@@ -813,8 +813,6 @@ namespace LiniaModel
         /// <param name="IsAForce">Boolean determining whether to draw a lineal force or a distributed moment.</param>
         public Path DrawDistrForce(Canvas aCanvas, Brush aBrush, int StrokeWidth, float SX, float SY, float EX, float EY, float SValue, float EValue, float Angle, bool IsAForce)
         {
-            float memberLenght = (float)System.Math.Sqrt(System.Math.Pow(EX - SX, 2) + System.Math.Pow(EY - SY, 2));
-
             // Auxiliar variables.
             Point P0, P1, lineStart = new Point(), lineEnd = new Point();
 
@@ -854,18 +852,16 @@ namespace LiniaModel
                         if (System.Math.Sign(length) == -1)
                             ArrowAngle += 180;
 
-                        Point endPoint;
-                        endPoint = new Point(P0.X + (int)System.Math.Round(Model.CurModel._LoadsPBDrawer.DistrLoadArrowSize * System.Math.Cos(ArrowAngle * System.Math.PI / 180) + 0.2f * Model.CurModel._LoadsPBDrawer.DistrLoadArrowSize * System.Math.Sin(ArrowAngle * System.Math.PI / 180)),
+                        Point point1 = new Point(P0.X + (int)System.Math.Round(Model.CurModel._LoadsPBDrawer.DistrLoadArrowSize * System.Math.Cos(ArrowAngle * System.Math.PI / 180) + 0.2f * Model.CurModel._LoadsPBDrawer.DistrLoadArrowSize * System.Math.Sin(ArrowAngle * System.Math.PI / 180)),
                             P0.Y + (int)System.Math.Round(Model.CurModel._LoadsPBDrawer.DistrLoadArrowSize * System.Math.Sin(ArrowAngle * System.Math.PI / 180) - 0.2f * Model.CurModel._LoadsPBDrawer.DistrLoadArrowSize * System.Math.Cos(ArrowAngle * System.Math.PI / 180)));
-                        Point midPoint;
-                        midPoint = new Point(P0.X + (int)System.Math.Round(Model.CurModel._LoadsPBDrawer.DistrLoadArrowSize * System.Math.Cos(ArrowAngle * System.Math.PI / 180) - 0.2f * Model.CurModel._LoadsPBDrawer.DistrLoadArrowSize * System.Math.Sin(ArrowAngle * System.Math.PI / 180)),
+                        Point point2 = new Point(P0.X + (int)System.Math.Round(Model.CurModel._LoadsPBDrawer.DistrLoadArrowSize * System.Math.Cos(ArrowAngle * System.Math.PI / 180) - 0.2f * Model.CurModel._LoadsPBDrawer.DistrLoadArrowSize * System.Math.Sin(ArrowAngle * System.Math.PI / 180)),
                             P0.Y + (int)System.Math.Round(Model.CurModel._LoadsPBDrawer.DistrLoadArrowSize * System.Math.Sin(ArrowAngle * System.Math.PI / 180) + 0.2f * Model.CurModel._LoadsPBDrawer.DistrLoadArrowSize * System.Math.Cos(ArrowAngle * System.Math.PI / 180)));
 
                         myPathFigure = new PathFigure();
-                        myPathFigure.StartPoint = endPoint;
+                        myPathFigure.StartPoint = point1;
 
                         myPathFigure.Segments.Add(new LineSegment(P0, true));
-                        myPathFigure.Segments.Add(new LineSegment(midPoint, true));
+                        myPathFigure.Segments.Add(new LineSegment(point2, true));
 
                         myPathGeometry.Figures.Add(myPathFigure);
                     }
@@ -875,12 +871,11 @@ namespace LiniaModel
                     //Draw an arc
                     float sAngle = 270 - 135 * System.Math.Sign(length);
                     float eAngle = 270 * System.Math.Sign(length);
-                    float Size = Model.CurModel._LoadsPBDrawer.DistrMomentSize / 2;
+                    float arcSize = Model.CurModel._LoadsPBDrawer.DistrMomentSize / 2;
                     float arrowAngle;
 
-                    Point Center = new Point(P0.X, P0.Y);
-                    Point Start = new Point(P0.X + Size * System.Math.Cos(sAngle * System.Math.PI / 180) / 2, P0.Y + Size * System.Math.Sin(sAngle * System.Math.PI / 180) / 2);
-                    Point End = new Point(P0.X + Size * System.Math.Cos((sAngle + eAngle) * System.Math.PI / 180) / 2, P0.Y + Size * System.Math.Sin((sAngle + eAngle) * System.Math.PI / 180) / 2);
+                    Point Start = new Point(P0.X + arcSize * System.Math.Cos(sAngle * System.Math.PI / 180) / 2, P0.Y + arcSize * System.Math.Sin(sAngle * System.Math.PI / 180) / 2);
+                    Point End = new Point(P0.X + arcSize * System.Math.Cos((sAngle + eAngle) * System.Math.PI / 180) / 2, P0.Y + arcSize * System.Math.Sin((sAngle + eAngle) * System.Math.PI / 180) / 2);
 
                     arrowAngle = sAngle + 110 * System.Math.Sign(eAngle);
                     int ArrowSize = 6;
@@ -893,7 +888,7 @@ namespace LiniaModel
 
                     ArcSegment myArcSegment = new ArcSegment();
                     myArcSegment.Point = Start;
-                    myArcSegment.Size = new Size(Size / 2, Size / 2);
+                    myArcSegment.Size = new Size(arcSize / 2, arcSize / 2);
 
                     if (eAngle < 0)
                         myArcSegment.SweepDirection = SweepDirection.Clockwise;

@@ -237,32 +237,26 @@ namespace LiniaModel
         {
             get
             {
-                Member aMember;
-
                 if (!Structure.CurStructure.Nodes.Contains(this)) return true;
-                int nunRel = 0;
+                int numUnreleased = 0;
 
-                foreach (var item in Structure.CurStructure.MembersAtNode[this])
+                foreach (Member aMember in Structure.CurStructure.MembersAtNode[this])
                 {
-                    aMember = (Member)item;
                     if (aMember.SNode == this)
                     {
-                        if (!aMember.SReleases.HasFlag(DOF.Gz)) nunRel++;
+                        if (!aMember.SReleases.HasFlag(DOF.Gz)) numUnreleased++;
                     }
                     else
                     {
-                       if (!aMember.EReleases.HasFlag(DOF.Gz)) nunRel++;
+                       if (!aMember.EReleases.HasFlag(DOF.Gz)) numUnreleased++;
                     }                   
                 }
-                return nunRel < 2 && (!RGz || nunRel <= 0);
+                return numUnreleased < 2 && (!RGz || numUnreleased <= 0);
             }
             set
             {
-                Member aMember;
-
-                foreach (var item in Structure.CurStructure.MembersAtNode[this])
+                foreach (Member aMember in Structure.CurStructure.MembersAtNode[this])
                 {
-                    aMember = (Member)item;
                     if (aMember.SNode == this)
                     {
                         aMember.SGz = value;
@@ -289,17 +283,17 @@ namespace LiniaModel
 
         public Ellipse Draw(Canvas aCanvas)
         {
-            DOF ds = Restr;
-            IEnumerable<SpringSupport> el = from ss in Model.CurModel.Struct.SpringSupports
+            DOF rigidRestr = Restr;
+            IEnumerable<SpringSupport> springs = from ss in Model.CurModel.Struct.SpringSupports
                                             where ss.Node == this
                                             select ss;
-            foreach (SpringSupport e in el)
+            foreach (SpringSupport spring in springs)
             {
-                ds ^= e.RestrDir;
+                rigidRestr ^= spring.RestrDir;
             }
             List<Shape> Dependants = new List<Shape>();
 
-            switch (ds)
+            switch (rigidRestr)
             {
                 case DOF.Dx:
                 case DOF.Dx|DOF.Gz: // support X

@@ -61,7 +61,7 @@ namespace LiniaModel
                 _node.Restr = _node.Restr | _restrDir;
                 } // se restringe el nodo
         }
-        public int NodeMumber
+        public int NodeNumber
         {
             get { return _node.NodeNumber; }
         }
@@ -153,7 +153,7 @@ namespace LiniaModel
                     this.Stiffness *= Units.DistributedForceUnit.ConversionFactor(Model.CurModel.InputUnits,NewUnits);
                     break;
                 case DOF.Gz:
-                    this.Stiffness *= Units.RotationalSiffness.ConversionFactor(Model.CurModel.InputUnits, NewUnits);
+                    this.Stiffness *= Units.RotationalStiffness.ConversionFactor(Model.CurModel.InputUnits, NewUnits);
                     break;
                 default:
                     break;

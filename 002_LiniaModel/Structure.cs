@@ -324,7 +324,7 @@ namespace LiniaModel
             return MemberList.First();
         }
 
-        public List<Member> MembersConectedToNode(Node aNode)
+        public List<Member> MembersConnectedToNode(Node aNode)
         {
             List<Member> MemberList = new List<Member>();
             foreach (Member aMember in Members)
@@ -485,40 +485,40 @@ namespace LiniaModel
 
         public List<Tuple<string, string>> Validate()
         {
-            List<Tuple<string, string>> List = new List<Tuple<string, string>>();
+            List<Tuple<string, string>> problems = new List<Tuple<string, string>>();
 
             foreach (Material aMat in Materials)
             {
                 if (aMat.E <= 0)
-                    List.Add(new Tuple<string, string>("-Material " + aMat.Name, " with non positive Elasticity modulus."));
+                    problems.Add(new Tuple<string, string>("-Material " + aMat.Name, " with non positive Elasticity modulus."));
                 if (aMat.G <= 0)
-                    List.Add(new Tuple<string, string>("-Material " + aMat.Name, " with non positive Shear modulus."));
+                    problems.Add(new Tuple<string, string>("-Material " + aMat.Name, " with non positive Shear modulus."));
             }
             foreach (Section aSec in Sections)
             {
                 if (aSec.Material == null)
-                    List.Add(new Tuple<string,string>("-Section "+aSec.Name," with undefined Material."));
+                    problems.Add(new Tuple<string,string>("-Section "+aSec.Name," with undefined Material."));
                 if (aSec.A <= 0)
-                    List.Add(new Tuple<string, string>("-Section " + aSec.Name, " with non positive Area."));
+                    problems.Add(new Tuple<string, string>("-Section " + aSec.Name, " with non positive Area."));
                 if (aSec.Ay < 0)
-                    List.Add(new Tuple<string, string>("-Section " + aSec.Name, " with negative Shear Area."));
+                    problems.Add(new Tuple<string, string>("-Section " + aSec.Name, " with negative Shear Area."));
                 if (aSec.I <= 0)
-                    List.Add(new Tuple<string, string>("-Section " + aSec.Name, " with non positive Inertia."));
+                    problems.Add(new Tuple<string, string>("-Section " + aSec.Name, " with non positive Inertia."));
             }
             foreach (Member aMem in Members)
             {
                 if (aMem.Sec == null)
-                    List.Add(new Tuple<string, string>("-Member " + aMem.MemberNumber, " with undefined Section."));
+                    problems.Add(new Tuple<string, string>("-Member " + aMem.MemberNumber, " with undefined Section."));
                 if (aMem.SNode == null || aMem.ENode == null)
-                    List.Add(new Tuple<string, string>("-Member " + aMem.MemberNumber, " with undefined end Node."));
+                    problems.Add(new Tuple<string, string>("-Member " + aMem.MemberNumber, " with undefined end Node."));
                 if (aMem.SNode == aMem.ENode)
-                    List.Add(new Tuple<string, string>("-Member " + aMem.MemberNumber, " begins and ends in the same Node."));
+                    problems.Add(new Tuple<string, string>("-Member " + aMem.MemberNumber, " begins and ends in the same Node."));
                 if (aMem.Length <= 0)
-                    List.Add(new Tuple<string, string>("-Member " + aMem.MemberNumber, " with Length 0."));
+                    problems.Add(new Tuple<string, string>("-Member " + aMem.MemberNumber, " with Length 0."));
                 if ((aMem.SDx && aMem.EDx || (aMem.SDy && aMem.EDy || (aMem.SDy && aMem.SGz && aMem.EGz || aMem.EDy && aMem.SGz && aMem.EGz))))
-                    List.Add(new Tuple<string, string>("-Member " + aMem.MemberNumber, " is a mechanism."));
+                    problems.Add(new Tuple<string, string>("-Member " + aMem.MemberNumber, " is a mechanism."));
             }
-            return List;
+            return problems;
         }
 
         public SpringSupport SpringSupportAtNode(Node aNode, DOF Dir)
@@ -615,34 +615,34 @@ namespace LiniaModel
 
         internal XElement GetAsXml()
         {
-            XElement Structure = new XElement("Structure", new XAttribute("name", _Name));
+            XElement XStructure = new XElement("Structure", new XAttribute("name", _Name));
 
             XElement XMaterials = new XElement("Materials");
             foreach (Material Mat in _Materials)
                 XMaterials.Add(Mat.GetAsXml());
-            Structure.Add(XMaterials);
+            XStructure.Add(XMaterials);
 
             XElement XSections = new XElement("Sections");
             foreach (Section Sec in _Sections)
                 XSections.Add(Sec.GetAsXml());
-            Structure.Add(XSections);
+            XStructure.Add(XSections);
 
             XElement XNodes = new XElement("Nodes");
             foreach (Node aNode in _Nodes)
                 XNodes.Add(aNode.GetAsXml());
-            Structure.Add(XNodes);
+            XStructure.Add(XNodes);
 
             XElement XSprings = new XElement("SpringSupports");
             foreach (SpringSupport Spr in _SpringSupports)
                 XSprings.Add(Spr.GetAsXml());
-            Structure.Add(XSprings);
+            XStructure.Add(XSprings);
 
             XElement XMembers = new XElement("Members");
             foreach (Member mem in _Members)
                 XMembers.Add(mem.GetAsXml());
-            Structure.Add(XMembers);
+            XStructure.Add(XMembers);
 
-            return Structure;
+            return XStructure;
 
         }
     }

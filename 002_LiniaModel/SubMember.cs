@@ -68,8 +68,8 @@ namespace LiniaModel
 
         public void InsertConcLoad(MemberConcLoad aLoad)
         {
-            List<SubMember> MemberList = Model.CurModel.LoadCaseInProcess.MembersInternalForcesData[aLoad.Member];
-            List<float> SignificantsPoints = Model.CurModel.LoadCaseInProcess.MembersSignificantPoints[aLoad.Member];
+            List<SubMember> SubMemberList = Model.CurModel.LoadCaseInProcess.MembersInternalForcesData[aLoad.Member];
+            List<float> SignificantPoints = Model.CurModel.LoadCaseInProcess.MembersSignificantPoints[aLoad.Member];
 
             //Split member, adjusting forces and distributed loads
             if (aLoad.Dist == this.SDist)
@@ -101,15 +101,15 @@ namespace LiniaModel
             newSubMember.m2 = this.m2;
             this.m2 = m_for_snewSubMember;
             this.EDist = aLoad.Dist;
-            MemberList.Insert(MemberList.IndexOf(this) + 1, newSubMember);
-            SignificantsPoints.Insert(MemberList.IndexOf(this) + 1, newSubMember.SDist);
+            SubMemberList.Insert(SubMemberList.IndexOf(this) + 1, newSubMember);
+            SignificantPoints.Insert(SubMemberList.IndexOf(this) + 1, newSubMember.SDist);
             newSubMember.InsertConcLoad(aLoad);
         }
 
         public void InsertDistrLoad(MemberDistrLoad aLoad)
         {
-            List<SubMember> MemberList = Model.CurModel.LoadCaseInProcess.MembersInternalForcesData[aLoad.Member];
-            List<float> SignificantsPoints = Model.CurModel.LoadCaseInProcess.MembersSignificantPoints[aLoad.Member];
+            List<SubMember> SubMemberList = Model.CurModel.LoadCaseInProcess.MembersInternalForcesData[aLoad.Member];
+            List<float> SignificantPoints = Model.CurModel.LoadCaseInProcess.MembersSignificantPoints[aLoad.Member];
             float memberLength = this.EDist - this.SDist;
             float tolerance = 0.00001f * aLoad.Member.Length; //distances that differ by no more are the same point: float rounding grows with them
             if (aLoad.SDist + aLoad.Length - this.EDist > tolerance) //aLoad starts in this and ends after this
@@ -125,7 +125,7 @@ namespace LiniaModel
                 NewLoad.SValue = VAtEDistForLoad;
                 NewLoad.EValue = aLoad.EValue;
                 IEnumerable<SubMember> Mems;
-                Mems = from SubMember el in MemberList where NewLoad.SDist < el.EDist - tolerance select el;
+                Mems = from SubMember el in SubMemberList where NewLoad.SDist < el.EDist - tolerance select el;
                 SubMember anotherSubMem = Mems.First();
                 anotherSubMem.InsertDistrLoad(NewLoad);
             }
@@ -146,10 +146,10 @@ namespace LiniaModel
                 newSubMember.m2 = this.m2;
                 this.m2 = m_for_snewSubMember;
                 this.EDist = aLoad.SDist;
-                int target = MemberList.IndexOf(this) + 1;
-                MemberList.Insert(target, newSubMember);
-                SignificantsPoints.Insert(target, newSubMember.SDist);
-                MemberList[target].InsertDistrLoad(aLoad);
+                int target = SubMemberList.IndexOf(this) + 1;
+                SubMemberList.Insert(target, newSubMember);
+                SignificantPoints.Insert(target, newSubMember.SDist);
+                SubMemberList[target].InsertDistrLoad(aLoad);
             }
             else if (memberLength - aLoad.Length > tolerance)  //aLoad ends before this
             {
@@ -167,9 +167,9 @@ namespace LiniaModel
                 newSubMember.m2 = this.m2;
                 this.m2 = m_for_snewSubMember;
                 this.EDist = aLoad.SDist + aLoad.Length;
-                int target = MemberList.IndexOf(this) + 1;
-                MemberList.Insert(target, newSubMember);
-                SignificantsPoints.Insert(target, newSubMember.SDist);
+                int target = SubMemberList.IndexOf(this) + 1;
+                SubMemberList.Insert(target, newSubMember);
+                SignificantPoints.Insert(target, newSubMember.SDist);
                 this.InsertDistrLoad(aLoad);
             }
             else //aLoad is in this (SDists and EDists are the same);

@@ -849,7 +849,7 @@ namespace LiniaSolver
 
         private void ApplySupportsRestrictions()
         {
-            float ToRadians = Units.RotationalSiffness.ConversionFactor(_Model.InputUnits, WithRadiansUnits);
+            float ToRadians = Units.RotationalStiffness.ConversionFactor(_Model.InputUnits, WithRadiansUnits);
 
             foreach (Node aNode in _Model.Struct.Nodes)
             {
@@ -1296,7 +1296,7 @@ namespace LiniaSolver
                     }
                 }
 
-                toRadians = Units.RotationalSiffness.ConversionFactor(_Model.InputUnits, WithRadiansUnits);
+                toRadians = Units.RotationalStiffness.ConversionFactor(_Model.InputUnits, WithRadiansUnits);
                 //Calcular los valores de las fuerzas y reacciones en los apoyos con rigidez
                 foreach (SpringSupport aSupport in _Model.Struct.SpringSupports)
                 {
