@@ -47,31 +47,31 @@ namespace Linia2D
 
          NameTB.Text = OriginalSection.Name;
          ATB.Text = OriginalSection.A.ToString();
-         A = (float)OriginalSection.A;
+         A = OriginalSection.A;
          UnitsA.Content = AreasUnit;
 
          IxTB.Text = OriginalSection.Ix.ToString();
-         Ix = (float)OriginalSection.Ix;
+         Ix = OriginalSection.Ix;
          UnitsIx.Content = InertiasUnit;
 
          IyTB.Text = OriginalSection.Iy.ToString();
-         Iy = (float)OriginalSection.Iy;
+         Iy = OriginalSection.Iy;
          UnitsIy.Content = InertiasUnit;
 
          AyTB.Text = OriginalSection.Ay.ToString();
-         Ay = (float)OriginalSection.Ay;
+         Ay = OriginalSection.Ay;
          UnitsAy.Content = AreasUnit;
 
          AxTB.Text = OriginalSection.Ax.ToString();
-         Ax = (float)OriginalSection.Ax;
+         Ax = OriginalSection.Ax;
          UnitsAx.Content = AreasUnit;
 
          HTB.Text = OriginalSection.H.ToString();
-         H = (float)OriginalSection.H;
+         H = OriginalSection.H;
          UnitsH.Content = DistancesUnit;
 
          WTB.Text = OriginalSection.B.ToString();
-         B = (float)OriginalSection.B;
+         B = OriginalSection.B;
          UnitsW.Content = DistancesUnit;
 
       }

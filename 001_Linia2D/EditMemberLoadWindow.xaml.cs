@@ -13,7 +13,7 @@ namespace Linia2D
         private float _EValue;
         private float _SDist;
         private float _Length;
-        private float _MemberLenth = -1;
+        private float _MemberLength = -1;
         private string LUnitStr;
 
         public MemberConcLoad TheMemberConcLoad;
@@ -32,12 +32,12 @@ namespace Linia2D
                 if (memberLoad as MemberConcLoad != null)
                 {
                     TheMemberConcLoad = memberLoad as MemberConcLoad;
-                    _MemberLenth = TheMemberConcLoad.Member.Length;
+                    _MemberLength = TheMemberConcLoad.Member.Length;
                 }
                 else
                 {
                     TheMemberDistrLoad = memberLoad as MemberDistrLoad;
-                    _MemberLenth = TheMemberDistrLoad.Member.Length;
+                    _MemberLength = TheMemberDistrLoad.Member.Length;
                 }
             }
 
@@ -170,13 +170,13 @@ namespace Linia2D
                     labelEValueUnit.Content = Model.CurModel.InputUnits.ForceUnit.ShortName;
                 }
 
-                label1.Visibility = Visibility.Visible;
+                labelEValue.Visibility = Visibility.Visible;
                 _EValue = _SValue;
-                EValueTB.Text = _EValue == 0 ? "" : _EValue.ToString("F3"); ;
+                EValueTB.Text = _EValue == 0 ? "" : _EValue.ToString("F3");
                 EValueTB.Visibility = Visibility.Visible;
                 labelEValueUnit.Visibility = Visibility.Visible;
 
-                label4.Visibility = Visibility.Visible;
+                labelLength.Visibility = Visibility.Visible;
                 _Length = 0;
                 LengthTB.Text = _Length.ToString("F3");
                 LengthTB.Visibility = Visibility.Visible;
@@ -190,8 +190,8 @@ namespace Linia2D
                 }
                 labelLengthUnit.Visibility = Visibility.Visible;
 
-                label2.Content = "Start Value";
-                label3.Content = "Start Distance";
+                labelSValue.Content = "Start Value";
+                labelSDist.Content = "Start Distance";
             }
         }
 
@@ -206,16 +206,16 @@ namespace Linia2D
                 labelSValueUnit.Content = MomentUnit.ShortName(Model.CurModel.InputUnits);
             }
 
-            label1.Visibility = Visibility.Hidden;
+            labelEValue.Visibility = Visibility.Hidden;
             EValueTB.Visibility = Visibility.Hidden;
             labelEValueUnit.Visibility = Visibility.Hidden;
 
-            label4.Visibility = Visibility.Hidden;
+            labelLength.Visibility = Visibility.Hidden;
             LengthTB.Visibility = Visibility.Hidden;
             labelLengthUnit.Visibility = Visibility.Hidden;
 
-            label2.Content = "      Value";
-            label3.Content = "      Distance";
+            labelSValue.Content = "      Value";
+            labelSDist.Content = "      Distance";
         }
 
         private void MomentRB_Checked(object sender, RoutedEventArgs e)
@@ -227,7 +227,7 @@ namespace Linia2D
 
             if (ConcRB.IsChecked == true)
             {
-                labelSValueUnit.Content = MomentUnit.ShortName(Model.CurModel.InputUnits); ;
+                labelSValueUnit.Content = MomentUnit.ShortName(Model.CurModel.InputUnits);
             }
             else
             {
@@ -262,11 +262,11 @@ namespace Linia2D
             {
                 if (TheLoad != null)
                 {
-                    _SDist = (_SDist * 100) / _MemberLenth;
+                    _SDist = (_SDist * 100) / _MemberLength;
                     SDistTB.Text = _SDist.ToString("F3");
                     if (DistrRB.IsChecked == true)
                     {
-                        _Length = (_Length * 100) / _MemberLenth;
+                        _Length = (_Length * 100) / _MemberLength;
                         LengthTB.Text = _Length.ToString("F3");
                     }
                 }
@@ -275,7 +275,7 @@ namespace Linia2D
                     if (_SDist > 100 && RelCB.IsChecked == true)
                     {
                         _SDist = 0;
-                        SDistTB.Text = _SDist.ToString("F3"); ;
+                        SDistTB.Text = _SDist.ToString("F3");
                     }
 
                     if (DistrRB.IsChecked == true && (_SDist+_Length) > 100)
@@ -297,11 +297,11 @@ namespace Linia2D
         {
             if (TheLoad != null)
             {
-                _SDist = (_SDist * _MemberLenth) / 100;
+                _SDist = (_SDist * _MemberLength) / 100;
                 SDistTB.Text = _SDist.ToString("F3");
                 if (DistrRB.IsChecked == true)
                 {
-                    _Length = (_Length * _MemberLenth) / 100;
+                    _Length = (_Length * _MemberLength) / 100;
                     LengthTB.Text = _Length.ToString("F3");
                 }
             }
@@ -370,15 +370,15 @@ namespace Linia2D
                         LengthTB.Text = _Length.ToString("F3");
                     }
                 }
-                else if (_MemberLenth > 0 && TheLoad != null)
+                else if (_MemberLength > 0 && TheLoad != null)
                 {
-                    if (NewVal > _MemberLenth)
+                    if (NewVal > _MemberLength)
                     {
                         NewVal = 0;
                     }
-                    if ((NewVal + _Length) > _MemberLenth)
+                    if ((NewVal + _Length) > _MemberLength)
                     {
-                        _Length = _MemberLenth - NewVal;
+                        _Length = _MemberLength - NewVal;
                         LengthTB.Text = _Length.ToString("F3");
                     }
                 }
@@ -400,11 +400,11 @@ namespace Linia2D
                         NewVal = 100 - _SDist;
                     }
                 }
-                else if (_MemberLenth > 0 && TheLoad != null)
+                else if (_MemberLength > 0 && TheLoad != null)
                 {
-                    if ((NewVal + _SDist) > _MemberLenth)
+                    if ((NewVal + _SDist) > _MemberLength)
                     {
-                        NewVal = _MemberLenth - _SDist;
+                        NewVal = _MemberLength - _SDist;
                     }
                 }
                 _Length = NewVal;

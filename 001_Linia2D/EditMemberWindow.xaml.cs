@@ -42,7 +42,7 @@ namespace Linia2D {
       InitializeComponent();
       OriginalMember = aMember;
       _Member = new Member(aMember);
-      _MemberNumber = aMember.Ord + 1;
+      _MemberNumber = aMember.MemberNumber;
       labelXNode.Content += " (" + Model.CurModel.InputUnits.LengthUnit.ShortName + ")";
       labelYNode.Content += " (" + Model.CurModel.InputUnits.LengthUnit.ShortName + ")";
     }
@@ -81,7 +81,7 @@ namespace Linia2D {
     /// Puts the node data in the edition controls for the Start node</summary>
     private void SetSNode(Node aNode) {
       if (aNode != null) {
-        SNodeNumberTB.Text = (aNode.Ord+1).ToString();
+        SNodeNumberTB.Text = aNode.NodeNumber.ToString();
         SNodeXTB.Text = aNode.X.ToString("F3");
         SNodeYTB.Text = aNode.Y.ToString("F3");
         SNodeRestrTB.Text = aNode.Restr.ToString();
@@ -98,7 +98,7 @@ namespace Linia2D {
     /// Puts the node data in the edition controls for the End node</summary>
     private void SetENode(Node aNode) {
       if (aNode != null) {
-        ENodeNumberTB.Text = (aNode.Ord+1).ToString();
+        ENodeNumberTB.Text = aNode.NodeNumber.ToString();
         ENodeXTB.Text = aNode.X.ToString("F3");
         ENodeYTB.Text = aNode.Y.ToString("F3");
         ENodeRestrTB.Text = aNode.Restr.ToString();
@@ -194,10 +194,10 @@ namespace Linia2D {
   #endregion
   #region events Nodes
     private void SNodeNumberTB_LostFocus(object sender, RoutedEventArgs e) {
-      int aInt;
-      if (int.TryParse(SNodeNumberTB.Text, out aInt)) {
-        if (Model.CurModel.Struct.NN > 0 && aInt > 0 && aInt <= Model.CurModel.Struct.NN) {
-          Node aNode = Model.CurModel.Struct.Nodes[aInt-1];
+      int nodeNumber;
+      if (int.TryParse(SNodeNumberTB.Text, out nodeNumber)) {
+        if (Model.CurModel.Struct.NN > 0 && nodeNumber > 0 && nodeNumber <= Model.CurModel.Struct.NN) {
+          Node aNode = Model.CurModel.Struct.Nodes[nodeNumber-1];
           if (aNode != _Member.ENode)
             _Member.SNode = aNode;
         }
@@ -206,10 +206,10 @@ namespace Linia2D {
     }
 
     private void ENodeNumberTB_LostFocus(object sender, RoutedEventArgs e) {
-      int aInt;
-      if (int.TryParse(ENodeNumberTB.Text, out aInt)) {
-        if (Model.CurModel.Struct.NN > 0 && aInt > 0 && aInt <= Model.CurModel.Struct.NN) {
-          Node aNode = Model.CurModel.Struct.Nodes[aInt - 1];
+      int nodeNumber;
+      if (int.TryParse(ENodeNumberTB.Text, out nodeNumber)) {
+        if (Model.CurModel.Struct.NN > 0 && nodeNumber > 0 && nodeNumber <= Model.CurModel.Struct.NN) {
+          Node aNode = Model.CurModel.Struct.Nodes[nodeNumber - 1];
           if (aNode != _Member.SNode)
             _Member.ENode = aNode;
         }

@@ -144,7 +144,7 @@ namespace Linia2D
                     ImageNode.Y = (float)((SourceNode.X - BasePoint.X) * Math.Sin(_Angle) + (SourceNode.Y - BasePoint.Y) * Math.Cos(_Angle) + BasePoint.Y);
                     break;
                 case TransfType.Mirror:
-                    float dist1 = SourceNode.X * B - SourceNode.Y * A + Cx; float px = dist1 * B;  float py = -dist1 * A;
+                    float dist = SourceNode.X * B - SourceNode.Y * A + Cx; float px = dist * B;  float py = -dist * A;
                     ImageNode.X = (float)(2 * BasePoint.X + 2f * px - SourceNode.X);
                     ImageNode.Y = (float)(2 * BasePoint.Y + 2f * py - SourceNode.Y);
                     break;
@@ -232,9 +232,7 @@ namespace Linia2D
                     }
                     for (int i = 0; i < Members.Count(); i++)
                     {
-                            DOF originalRestr = Nodes[GhostNodes.IndexOf(GhostMembers[i].SNode)].Restr;
                             Node sNode = Model.CurModel.Struct.NodeAt(GhostMembers[i].SNode.X, GhostMembers[i].SNode.Y);
-                        DOF originalRestrE = Nodes[GhostNodes.IndexOf(GhostMembers[i].ENode)].Restr;
                             Node eNode = Model.CurModel.Struct.NodeAt(GhostMembers[i].ENode.X, GhostMembers[i].ENode.Y);
                         Member mb = Model.CurModel.Struct.MemberAt(eNode, sNode);
                         if (mb != null)
@@ -327,16 +325,16 @@ namespace Linia2D
             return MP.IsEqual;
         }
 
-        public float Dist(int Section)
+        public float Dist(int partIndex)
         {
-            if (Section > MemberParts.Count - 1)
+            if (partIndex > MemberParts.Count - 1)
             {
                 return Length;
             }
             else
             {
                 float pos = 0f;
-                for (int i = 0; i < Section + 1; i++)
+                for (int i = 0; i < partIndex + 1; i++)
                 {
                     pos += MemberParts[i].Length;
                 }
@@ -347,7 +345,7 @@ namespace Linia2D
     public class MemberPart
     {
         private float _length;
-        public int Section
+        public int Number
         {
             get
             {

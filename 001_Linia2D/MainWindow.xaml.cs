@@ -510,7 +510,7 @@ namespace Linia2D
             AnalysisProgressWindow apw = new AnalysisProgressWindow();
             apw.Owner = this;
             bool cancelled = false;
-            apw.button1.Click += (s, a) => cancelled = true;
+            apw.CancelBtn.Click += (s, a) => cancelled = true;
             apw.Closing += (s, a) => cancelled = true;
             apw.Show();
             IsEnabled = false;
@@ -520,7 +520,7 @@ namespace Linia2D
                 List<Func<bool>> steps = new List<Func<bool>> {
                     solver.ComputeLoadVectors, solver.ComputeSStiffnessMatrix, solver.Triangulate, solver.SetForcedNodalDisplacements,
                     solver.ComputeNodesDisplacements, solver.ComputeSupportForces, solver.ComputeEndsForces, solver.ComputeInternalForcesData };
-                apw.progressBar1.Maximum = steps.Count;
+                apw.AnalysisProgressBar.Maximum = steps.Count;
                 foreach (Func<bool> step in steps)
                 {
                     // lets the window draw its progress and take a click on Cancel
@@ -530,7 +530,7 @@ namespace Linia2D
                         ClearResults();
                         break;
                     }
-                    apw.progressBar1.Value++;
+                    apw.AnalysisProgressBar.Value++;
                 }
             }
             catch (Exception ex)

@@ -1,5 +1,4 @@
 using System;
-using Linia2D;
 using LiniaModel;
 using System.Collections.Generic;
 using System.Linq;

@@ -95,7 +95,7 @@ namespace Linia2D
             if (bresult == true)
             {
                 SectionsChanged = true;
-                Model.CurModel.Struct.AddSection((Section)editSectionWindow.OriginalSection);
+                Model.CurModel.Struct.AddSection(editSectionWindow.OriginalSection);
                 sectionViewSource.View.Refresh();
                 if (_ForSelection)
                     OkBtn.IsEnabled = Model.CurModel.Struct.Sections.Count > 0;

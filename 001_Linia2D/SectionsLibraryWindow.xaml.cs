@@ -206,7 +206,7 @@ namespace Linia2D
                     select el;
                 CurStandard = parentStandards.First();
 
-                CurUnits = new ModelUnitsC(Model.CurModel.InputUnits); // Creates a copy of CurInputUnits
+                CurUnits = new ModelUnitsC(Model.CurModel.InputUnits); // Creates a copy of InputUnits
                 CurUnits.LengthUnit = Units.LengthUnits[CurStandard.LengthUnit.ShortName];
 
                 UnitAreaLabel.Content = ((CurStandard.AFactorExp == 0) ? "" : ("10^" + CurStandard.AFactorExp.ToString())) + Units.AreaUnit.ShortName(CurUnits);
@@ -241,7 +241,7 @@ namespace Linia2D
                 CategoryImage.Source = null;
                 CurStandard = Selected as SectionsStandard;
 
-                CurUnits = new ModelUnitsC(Model.CurModel.InputUnits); // Creates a copy of CurInputUnits
+                CurUnits = new ModelUnitsC(Model.CurModel.InputUnits); // Creates a copy of InputUnits
                 CurUnits.LengthUnit = Units.LengthUnits[CurStandard.LengthUnit.ShortName];
 
                 UnitAreaLabel.Content = ((CurStandard.AFactorExp == 0) ? "" : ("10^" + CurStandard.AFactorExp.ToString())) + Units.AreaUnit.ShortName(CurUnits);

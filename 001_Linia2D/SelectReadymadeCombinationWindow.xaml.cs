@@ -31,8 +31,8 @@ namespace Linia2D {
             SelectedReadymadeCombination = (LiniaModel.ReadymadeCombination)readymadeCombinationDataGrid.SelectedItem;
 
             TheReadymadeCombinationsSet.Clear();
-            foreach (LiniaModel.ReadymadeCombination NLC in _ReadymadeCombinationsSet) {
-                TheReadymadeCombinationsSet.Add(NLC);
+            foreach (LiniaModel.ReadymadeCombination combination in _ReadymadeCombinationsSet) {
+                TheReadymadeCombinationsSet.Add(combination);
             }
             DialogResult = true;
         }

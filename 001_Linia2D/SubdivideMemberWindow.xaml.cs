@@ -17,9 +17,9 @@ namespace Linia2D
         public SubdivideMemberWindow(Member aMember)
         {
             InitializeComponent();
-            Style MembersPartConentCenterStyle = new Style();
-            MembersPartConentCenterStyle.Setters.Add(new Setter(DataGridCell.HorizontalContentAlignmentProperty, HorizontalAlignment.Right));
-            memberPartDataGrid.Columns[1].CellStyle = MembersPartConentCenterStyle;
+            Style RightAlignedCellStyle = new Style();
+            RightAlignedCellStyle.Setters.Add(new Setter(DataGridCell.HorizontalContentAlignmentProperty, HorizontalAlignment.Right));
+            memberPartDataGrid.Columns[1].CellStyle = RightAlignedCellStyle;
             _MemberNumber = aMember.MemberNumber;
             aMemberDivider = new MemberDivider(aMember.Length);
             labelLengthUnit.Content = Model.CurModel.InputUnits.LengthUnit.ShortName;

@@ -14,7 +14,6 @@ namespace Linia2D
     using System.Windows.Interop;
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
-    using Linia2D;
 
     /// <summary>
     /// Interaction logic for ViewPrintWindow.xaml
@@ -44,7 +43,7 @@ namespace Linia2D
         {
             public double LeftMargin;
             public double TopMargin;
-            public double RigthMargin;
+            public double RightMargin;
             public double BottomMargin;
         }
 
@@ -94,11 +93,11 @@ namespace Linia2D
             foreach (PaperSize paper in PrinterPapers)
             {
                 WPFPaperSize = null;
-                foreach(PageMediaSize PWF in pageMediaSizes)
+                foreach(PageMediaSize mediaSize in pageMediaSizes)
                 {
-                    if (paper.Width == Math.Round(PWF.Width.GetValueOrDefault() / 96 * 100) && paper.Height == Math.Round(PWF.Height.GetValueOrDefault() / 96 * 100))
+                    if (paper.Width == Math.Round(mediaSize.Width.GetValueOrDefault() / 96 * 100) && paper.Height == Math.Round(mediaSize.Height.GetValueOrDefault() / 96 * 100))
                     {
-                        WPFPaperSize = PWF;
+                        WPFPaperSize = mediaSize;
                         break;
                     }
                 }
@@ -200,8 +199,8 @@ namespace Linia2D
         {
             if (pageMediaSize == null || pageMediaSize.Width == null || pageMediaSize.Height == null)
                 return;
-            double width = Math.Round((double)pageMediaSize.Width.Value / 96 * 100);
-            double height = Math.Round((double)pageMediaSize.Height.Value / 96 * 100);
+            double width = Math.Round(pageMediaSize.Width.Value / 96 * 100);
+            double height = Math.Round(pageMediaSize.Height.Value / 96 * 100);
 
             foreach (HibridPaperSize paper in PrinterPaperSizeCB.Items)
             {
@@ -227,12 +226,12 @@ namespace Linia2D
         {
             if (CurrentPaper == null)
                 return;
-            float PagewidthPerHeight = 480f / 260f;
-            float PageScale = 0;
-            double PrintableAreaX = 0, PrintableAreaY = 0, PrintableAreaWidth = 0, PrintableAreaHeight = 0, PageHeight = 0;
+            float PreviewWidthPerHeight = 480f / 260f;
+            float PageWidthPerHeight = 0;
+            double PrintableAreaTop = 0, PrintableAreaLeft = 0, PrintableAreaWidth = 0, PrintableAreaHeight = 0, PageHeight = 0;
 
             System.Drawing.Printing.PrinterSettings RealPrinter = GetPrinterSettings(CurrentPrinter.FullName);
-            RealPrinter.DefaultPageSettings.PaperSize = CurrentPaper.APISize; ;
+            RealPrinter.DefaultPageSettings.PaperSize = CurrentPaper.APISize;
             System.Drawing.RectangleF PrintableArea = RealPrinter.DefaultPageSettings.PrintableArea;
 
             float AreaX = PrintableArea.X * 96f / 100f;
@@ -251,9 +250,9 @@ namespace Linia2D
             {
                 case PageOrientation.Portrait:
                 case PageOrientation.ReversePortrait:
-                    PageScale = (float)(CurrentPrinter.UserPrintTicket.PageMediaSize.Width / CurrentPrinter.UserPrintTicket.PageMediaSize.Height);
-                    PrintableAreaX = AreaY;
-                    PrintableAreaY = AreaX;
+                    PageWidthPerHeight = (float)(CurrentPrinter.UserPrintTicket.PageMediaSize.Width / CurrentPrinter.UserPrintTicket.PageMediaSize.Height);
+                    PrintableAreaTop = AreaY;
+                    PrintableAreaLeft = AreaX;
                     PrintableAreaWidth = AreaWidth;
                     PageHeight = (double)CurrentPrinter.UserPrintTicket.PageMediaSize.Height;
                     PrintableAreaHeight = AreaHeight;
@@ -261,9 +260,9 @@ namespace Linia2D
 
                 case PageOrientation.Landscape:
                 case PageOrientation.ReverseLandscape:
-                    PageScale = (float)(CurrentPrinter.UserPrintTicket.PageMediaSize.Height / CurrentPrinter.UserPrintTicket.PageMediaSize.Width);
-                    PrintableAreaX = ((double)CurrentPrinter.UserPrintTicket.PageMediaSize.Width - AreaX - AreaWidth);
-                    PrintableAreaY = AreaY;
+                    PageWidthPerHeight = (float)(CurrentPrinter.UserPrintTicket.PageMediaSize.Height / CurrentPrinter.UserPrintTicket.PageMediaSize.Width);
+                    PrintableAreaTop = ((double)CurrentPrinter.UserPrintTicket.PageMediaSize.Width - AreaX - AreaWidth);
+                    PrintableAreaLeft = AreaY;
                     PrintableAreaWidth = AreaHeight;
                     PageHeight = (double)CurrentPrinter.UserPrintTicket.PageMediaSize.Width;
                     PrintableAreaHeight = AreaWidth;
@@ -275,19 +274,19 @@ namespace Linia2D
 
 
 
-            if (PagewidthPerHeight > PageScale)
+            if (PreviewWidthPerHeight > PageWidthPerHeight)
             {
                 Paper.Height = 260;
-                Paper.Width = 260 * PageScale;
+                Paper.Width = 260 * PageWidthPerHeight;
                 Shadow.Height = 260;
-                Shadow.Width = 260 * PageScale;
+                Shadow.Width = 260 * PageWidthPerHeight;
             }
             else
             {
                 Paper.Width = 480;
-                Paper.Height = 480/ PageScale;
+                Paper.Height = 480/ PageWidthPerHeight;
                 Shadow.Width = 480;
-                Shadow.Height = 480 / PageScale;
+                Shadow.Height = 480 / PageWidthPerHeight;
             }
 
             PaperContainer.Width = Paper.Width + 10;
@@ -300,7 +299,7 @@ namespace Linia2D
             PrinterViewPort.Height = PrintableAreaHeight;
 
             PrinterViewPort.Measure(WPFsize);
-            PrinterViewPort.Arrange(new Rect(PrintableAreaY, PrintableAreaX, PrintableAreaWidth, PrintableAreaHeight));
+            PrinterViewPort.Arrange(new Rect(PrintableAreaLeft, PrintableAreaTop, PrintableAreaWidth, PrintableAreaHeight));
 
             printerImage = new System.Windows.Controls.Image();
             printerImage.Source = BMP;
@@ -315,9 +314,9 @@ namespace Linia2D
 
             PrinterTransform = new TransformGroup();
             PrinterTransform.Children.Add(new ScaleTransform(ImageScale, ImageScale));
-            PrinterTransform.Children.Add(new TranslateTransform(PrintableAreaY, PrintableAreaX));
+            PrinterTransform.Children.Add(new TranslateTransform(PrintableAreaLeft, PrintableAreaTop));
             PrinterViewPort.LayoutTransform = PrinterTransform;
-            PrinterViewPort.Margin = new Thickness(PrintableAreaY * ImageScale, PrintableAreaX * ImageScale, 0, 0);
+            PrinterViewPort.Margin = new Thickness(PrintableAreaLeft * ImageScale, PrintableAreaTop * ImageScale, 0, 0);
             PrinterViewPort.UpdateLayout();
 
             Paper.Children.Clear();
